@@ -1,0 +1,3 @@
+namespace BoardPrg4.Biz.Comm {
+    public enum ModbusProtocolType {Rtu, Tcp, Udp};
+}

@@ -1,0 +1,4 @@
+namespace BoardPrg4.Biz.Comm {
+	public enum ProtocolTypes {Modbus};
+	
+}

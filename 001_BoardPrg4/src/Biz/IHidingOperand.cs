@@ -1,0 +1,8 @@
+using System;
+
+namespace BoardPrg4.Biz {
+    public interface IHidingOperand {
+        double getValue();
+        event EventHandler onHidingModifiedEventHandler;
+    }
+}

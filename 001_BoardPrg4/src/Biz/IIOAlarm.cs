@@ -1,0 +1,6 @@
+namespace BoardPrg4.Biz {
+    public interface IIOAlarm {
+        bool isAlarmEnabled( int thresholdIndex );
+        Parameter getMessageParameter();
+    }
+}

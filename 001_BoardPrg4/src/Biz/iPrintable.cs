@@ -1,0 +1,8 @@
+namespace BoardPrg4.Biz {
+    public interface iPrintable {
+     
+        int getNumberOfRequiredLines();
+        string[] getRequiredLines(int index);
+
+    }
+}

@@ -1,0 +1,12 @@
+namespace FenreMex
+{
+    public enum DataManagementStatus
+    {
+        idle,
+        searching,
+        transmit,
+        waitingAnswer,
+        done,
+        delay,
+    }
+}
