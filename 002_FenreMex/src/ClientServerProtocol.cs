@@ -672,7 +672,7 @@ namespace FenreMex
 
                         // Open a software link
                         UInt32 swId = theResource.OpenSoftwareLink(client, theHwID);
-                        if (swId < 0)
+                        if (swId == 0)
                         {
                             clientServermessage.theResponseData = CreateClientServerMessage(theID, OP_S_NACK, null);
                             return ClientServerManagementResult.AnswerAvailable;
@@ -773,7 +773,7 @@ namespace FenreMex
 
                     switch (theProtocol)
                     {
-                        case Protocols.MODBUS_BSC:
+                        case Protocols.Modbus:
                             // Protocol version, broadcast flag, slave ID and Modbus opcode are expected
                             if (data.Count < 11)
                             {
@@ -937,7 +937,7 @@ namespace FenreMex
                     UInt32 messageId = loopbackResource.AddMessage(client, clientServermessage, theHwId, theSwId, theProtocol, sendedMessage, definitions, theTimeout, theTimeout2, repeated, theRequestId);
 
                     // Send back the IDs
-                    if (messageId < 0)
+                    if (messageId == 0)
                     {
                         clientServermessage.theResponseData = CreateClientServerMessage(theID, OP_S_NACK, null);
                         return ClientServerManagementResult.AnswerAvailable;
@@ -1244,7 +1244,7 @@ namespace FenreMex
             switch (message.protocol)
             {
                 // Call Modbus Server protocol answer
-                case Protocols.MODBUS_BSC:
+                case Protocols.Modbus:
                     // First byte is always at this position
                     toAdd = new ClientServerData((byte)message.answerDefinitions[0]).getDataBuffer();
                     theResponceString.Write(toAdd, 0, toAdd.Length);
@@ -1283,7 +1283,7 @@ namespace FenreMex
                             ushort i = 0;
                             while (i < quantity)
                             {
-                                ushort theData = 0;
+                                byte theData = 0;
                                 if ((bool)message.answerDefinitions[5 + i] == true)
                                 {
                                     theData = 0x01;

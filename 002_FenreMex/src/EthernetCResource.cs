@@ -481,7 +481,7 @@ namespace FenreMex
 				theHwRes = getFirstHardwareLinks(false);
 				if (theHwRes == null)
 				{	// la risorsa non risulta piu' attiva
-					mustRelease = true;
+					Status = ResourceStatus.RemoteDisconnected;
 					return;
 				}
 				switch (connectStatus)

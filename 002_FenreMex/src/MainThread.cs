@@ -387,7 +387,7 @@ namespace FenreMex
                                 foreach (Resource theResource in this.theResourceList)
                                 {
                                     ResourceStatus theResourceStatus = theResource.Status;
-                                    if (theResourceStatus == ResourceStatus.Idle
+                                    if (theResourceStatus == ResourceStatus.NotAvailable
                                         || theResourceStatus == ResourceStatus.Free)
                                     {
                                         (theResource as IDisposable).Dispose();

@@ -971,7 +971,7 @@ namespace FenreMex
                 retObj = new Object[3];
                 retObj[(byte)responseDefOffsets.slaveAddress] = (byte)(queryData[offset]);
                 retObj[(byte)responseDefOffsets.opcode] = (byte)(queryData[offset + 1] | 0x80);
-                retObj[(byte)responseExceptionOffsets.exceptionCode] = (byte)(0xff);
+                retObj[(byte)responseExceptionOffsets.exceptionCode] = (byte)(0xfe);
             }
 
             return retObj;
@@ -1000,7 +1000,7 @@ namespace FenreMex
             Object[] retObj = new Object[3];
             retObj[(byte)responseDefOffsets.slaveAddress] = (byte)(queryData[offset]);
             retObj[(byte)responseDefOffsets.opcode] = (byte)(queryData[offset + 1] | 0x80);
-            retObj[(byte)responseExceptionOffsets.exceptionCode] = (byte)(0xfe);
+            retObj[(byte)responseExceptionOffsets.exceptionCode] = (byte)(0xfd);
             return retObj;
         }
 

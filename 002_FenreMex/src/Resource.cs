@@ -467,7 +467,7 @@ namespace FenreMex
         // function dedicated to priveno
         public uint OpenHardwareLinkForListening(Client theClient, string[] theProperties)
         {
-            if (status == ResourceStatus.Free) { LastError = ResourceError.Unavailable; return 0; }
+            if (status == ResourceStatus.NotAvailable) { LastError = ResourceError.Unavailable; return 0; }
             if (supportListen == false) { LastError = ResourceError.ListenNotSupported; return 0; }
             if (supportListenAndCall == false && getFirstHardwareLinks(false) != null) { LastError = ResourceError.AlreadyOpenForCalling;  return 0; }
             if (clientList == null) { LastError = ResourceError.NotAssignedToClient; return 0; }
@@ -508,7 +508,7 @@ namespace FenreMex
 
         public uint OpenHardwareLinkForCalling(Client theClient, string[] theProperties,ushort delayMs)
         {
-            if (status == ResourceStatus.Free) { LastError = ResourceError.Unavailable; return 0; }
+            if (status == ResourceStatus.NotAvailable) { LastError = ResourceError.Unavailable; return 0; }
             if (supportCall == false) { LastError = ResourceError.ListenNotSupported; return 0; }
             if (supportListen == true && supportListenAndCall == false && getFirstHardwareLinks(true) != null) { LastError = ResourceError.AlreadyOpenForListening;  return 0; }
             if (clientList == null) { LastError = ResourceError.NotAssignedToClient; return 0; }

@@ -620,8 +620,8 @@ namespace FenreMex
                 case ResourceStatus.Disconnected:
 
                     // not hwlink for connecting, or attempting lost
-                    HardwareLink theHwChosen = this.getFirstHardwareLinks(false);
-                    if (theHwChosen != null && statusTimer.ElapsedMilliseconds < 1000) {
+                    HardwareLink theHwLinkFound = this.getFirstHardwareLinks(false);
+                    if (theHwLinkFound != null && statusTimer.ElapsedMilliseconds < 1000) {
                         break;
                     }
                     this.Status = ResourceStatus.Owned;

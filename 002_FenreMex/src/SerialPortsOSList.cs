@@ -17,6 +17,8 @@ namespace FenreMex
 {
     public class SerialPortsOSList : List<SerialPortOSInfo>, IDisposable
     {
+        private bool locDisposed;
+
         public SerialPortsOSList() : base()
         {
             locDisposed = false;

@@ -252,7 +252,7 @@ public class UI : Form {
 
 							// Values
 							gridClients.Rows.Add(new Object[] {
-								icon,
+								icon?.ToBitmap(),
 								clientName,
 								client.sentMessages.ToString(),
 								client.correctMessages.ToString(),
@@ -327,7 +327,7 @@ public class UI : Form {
 
 							// Values
 							gridResources.Rows.Add(new Object[] {
-								icon,
+								icon?.ToBitmap(),
 								resourceName,
 								resource.SentBytes.ToString(),
 								resource.ReceivedBytes.ToString(),
@@ -470,9 +470,9 @@ public class UI : Form {
 														resource.TypeOf.ToString() + resource.Name,
 														hwLink.ID.ToString(),
 														swLink.ID.ToString(),
-														clientIcon,
+														clientIcon?.ToBitmap(),
 														clientName,
-														resourceIcon,
+														resourceIcon?.ToBitmap(),
 														resourceName,
 														swLink.tag,
 														swLink.sentMessages.ToString(),
