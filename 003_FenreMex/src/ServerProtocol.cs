@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-namespace FenreMex
+namespace BoardPrg4.Biz.Comm
 {
     public class ServerProtocol
     {
@@ -18,16 +18,20 @@ namespace FenreMex
 
         #region Creates Command Message
 
-        // Serve per far capire al server chi è
-        public static ServerMessage Create_C_WRITE_ID(String clientName)
+        // Serve per far capire al server chi è; dalla versione 1 del protocollo anche la versione
+        public static ServerMessage Create_C_WRITE_ID(String clientName, byte version)
         {
             List<ProtocolData> parameters = new List<ProtocolData>();
             parameters.Add(ProtocolData.CreateUnicodeString(clientName));
+            if (version >= 1)
+            {
+                parameters.Add(ProtocolData.CreateUByte(version));
+            }
 
             return CreateMessage(ProtocolOpcodes.OP_C_WRITE_ID, parameters);
         }
 
-        public static ServerMessage Create_C_GET_RES_LIST(CommResource.ResourceType resourceType)
+        public static ServerMessage Create_C_GET_RES_LIST(ResourceType resourceType)
         {
             List<ProtocolData> parameters = new List<ProtocolData>();
             parameters.Add(ProtocolData.CreateUByte((byte)resourceType));
@@ -35,7 +39,7 @@ namespace FenreMex
             return CreateMessage(ProtocolOpcodes.OP_C_GET_RES_LIST, parameters);
         }
 
-        public static ServerMessage Create_C_SHOW_RES_CONFIG(UInt32 windowHandle, CommResource.ResourceType resourceType, String resourceName, String resourceConfiguration)
+        public static ServerMessage Create_C_SHOW_RES_CONFIG(UInt32 windowHandle, ResourceType resourceType, String resourceName, String resourceConfiguration)
         {
             List<ProtocolData> parameters = new List<ProtocolData>();
             parameters.Add(ProtocolData.CreateULong(windowHandle));
@@ -199,15 +203,20 @@ namespace FenreMex
 
         #region Analize replys
 
-        public static UInt32 Elab_S_CLIENT_ID(ServerMessage message)
+        public static UInt32 Elab_S_CLIENT_ID(ServerMessage message, out byte serverVersion)
         {
             UInt32 clientID = 0;
+            serverVersion = 0;
             try
             {
                 List<ProtocolData> parameters = GetParameters(message.ReceivedData, 5, (ushort)(message.ReceiveDataSize - 7));
                 if (parameters.Count >= 1)
                 {
                     clientID = parameters[0].UnsignedLongValue;
+                }
+                if (parameters.Count >= 2)
+                {
+                    serverVersion = parameters[1].UnsignedByteValue;
                 }
             }
             catch (Exception)
@@ -218,7 +227,7 @@ namespace FenreMex
             return clientID;
         }
 
-        public static List<CommResource> Elab_S_RES_LIST(ServerMessage message)
+        public static List<CommResource> Elab_S_RES_LIST(ServerMessage message, byte serverVersion)
         {
             List<CommResource> resourceList = new List<CommResource>();
 
@@ -229,15 +238,22 @@ namespace FenreMex
                 UInt16 counter = 0;
 
                 //Estraggo i parametri dalla lista in gruppi di 2 e rappresentano Tipo , Nome
-                while (countPar >= 2)
+                //dalla versione 1 in gruppi di 4: Tipo, Nome, Descrizione, Opzioni
+                int groupSize = serverVersion >= 1 ? 4 : 2;
+                while (countPar >= groupSize)
                 {
                     CommResource commResource = new CommResource();
 
-                    commResource.TypeOfRes = (CommResource.ResourceType)parameters[counter++].UnsignedByteValue;
+                    commResource.TypeOfRes = (ResourceType)parameters[counter++].UnsignedByteValue;
                     commResource.Name = parameters[counter++].UnicodeStringValue;
+                    if (serverVersion >= 1)
+                    {
+                        commResource.Description = parameters[counter++].UnicodeStringValue;
+                        commResource.Options = parameters[counter++].UnsignedByteValue;
+                    }
 
                     resourceList.Add(commResource);
-                    countPar -= 2;
+                    countPar -= groupSize;
                 }
 
             }
@@ -258,7 +274,7 @@ namespace FenreMex
                 List<ProtocolData> parameters = GetParameters(message.ReceivedData, 5, (ushort)(message.ReceiveDataSize - 7));
                 if (parameters.Count >= 3)
                 {
-                    commResource.TypeOfRes = (CommResource.ResourceType)parameters[0].UnsignedByteValue;
+                    commResource.TypeOfRes = (ResourceType)parameters[0].UnsignedByteValue;
                     commResource.Name = parameters[1].UnicodeStringValue;
                     commResource.CallerConfig = parameters[2].UnicodeStringValue;
                 }
@@ -286,10 +302,10 @@ namespace FenreMex
 
                     CommResource commResource = new CommResource();
 
-                    commResource.TypeOfRes = (CommResource.ResourceType)parameters[counter++].UnsignedByteValue;
+                    commResource.TypeOfRes = (ResourceType)parameters[counter++].UnsignedByteValue;
                     commResource.Name = parameters[counter++].UnicodeStringValue;
-                    commResource.Status = (CommResource.ResourceStatus)parameters[counter++].UnsignedByteValue;
-                    commResource.LastError = (CommResource.ResourceError)parameters[counter++].UnsignedByteValue;
+                    commResource.Status = (ResourceStatus)parameters[counter++].UnsignedByteValue;
+                    commResource.LastError = (ResourceError)parameters[counter++].UnsignedByteValue;
                     commResource.CallerHardwareID = parameters[counter++].UnsignedLongValue;
 
                     String callerConfEpars = parameters[counter++].UnicodeStringValue;
@@ -506,17 +522,6 @@ namespace FenreMex
         static UInt32 UniqueMessageID = 0;
         static List<BackGroundMessageReference> backGroundMessages = new List<BackGroundMessageReference>();
 
-        class BackGroundMessageReference
-        {
-            public Int64 protocolID;
-            public Int64 serverID;
-
-            public BackGroundMessageReference(Int64 protocolID, Int64 serverID)
-            {
-                this.protocolID = protocolID;
-                this.serverID = serverID;
-            }
-        }
         #endregion Background Messages
 
         #region Routing Methods
@@ -588,279 +593,5 @@ namespace FenreMex
         }
 
         #endregion Constractors
-
-        #region Data Classes
-
-        public class ProtocolData
-        {
-            #region Public Types
-
-            public enum ProtocolDataType
-            {
-                UnsignedByte = 0x00,
-                UnsignedShort = 0x02,
-                UnsignedLong = 0x04,
-                UnicodeString = (0x0a + 0x00),
-            }
-
-            #endregion Public Types
-
-            #region Public Fields
-
-            //Chiamato il tipo di dato
-            public ProtocolDataType DataType;
-
-            //Metto il byte
-            public byte UnsignedByteValue = 0;
-
-            //Metto lo Short
-            public UInt16 UnsignedShortValue = 0;
-
-            public UInt32 UnsignedLongValue = 0;
-
-            //Metto la stringa
-            public string UnicodeStringValue;
-
-            //Metto la dimensione del parametro 
-            public UInt16 BufferSize = 0;
-
-            #endregion Public Fields
-
-            #region Public Methods
-
-            public static ProtocolData CreateUByte(Byte value)
-            {
-                ProtocolData protocolData = new ProtocolData();
-                protocolData.DataType = ProtocolDataType.UnsignedByte;
-                protocolData.UnsignedByteValue = value;
-                protocolData.BufferSize = 2;
-
-                return protocolData;
-            }
-
-            public static ProtocolData CreateUShort(UInt16 value)
-            {
-                ProtocolData protocolData = new ProtocolData();
-                protocolData.DataType = ProtocolDataType.UnsignedShort;
-                protocolData.UnsignedShortValue = value;
-                protocolData.BufferSize = 3;
-
-                return protocolData;
-            }
-
-            public static ProtocolData CreateULong(UInt32 value)
-            {
-                ProtocolData protocolData = new ProtocolData();
-                protocolData.DataType = ProtocolDataType.UnsignedLong;
-                protocolData.UnsignedLongValue = value;
-                protocolData.BufferSize = 5;
-
-                return protocolData;
-            }
-
-            public static ProtocolData CreateUnicodeString(String value)
-            {
-                ProtocolData protocolData = new ProtocolData();
-                protocolData.DataType = ProtocolDataType.UnicodeString;
-                protocolData.UnicodeStringValue = value;
-                protocolData.BufferSize = (UInt16)(3+(value.Length*2));
-
-                return protocolData;
-            }
-
-            public static ProtocolData CreateFromDataBuffer(byte[] buffer, UInt16 offset)
-            {
-
-                ProtocolData protocolData;
-
-                ProtocolDataType pType = (ProtocolDataType)buffer[offset];
-                switch (pType)
-                {
-                    case ProtocolDataType.UnsignedByte:
-                        protocolData = CreateUByte(buffer[offset + 1]);
-                        break;
-
-                    case ProtocolDataType.UnsignedShort:
-                        UInt16 dataShort = buffer[offset + 2];
-                        dataShort <<= 8;
-                        dataShort = (UInt16)(dataShort + buffer[offset + 1]);
-                        protocolData = CreateUShort(dataShort);
-                        break;
-
-                    case ProtocolDataType.UnsignedLong:
-                        UInt32 dataLong = buffer[offset + 4];
-                        dataLong <<= 8;
-                        dataLong = (UInt32)(dataLong + buffer[offset + 3]);
-                        dataLong <<= 8;
-                        dataLong = (UInt32)(dataLong + buffer[offset + 2]);
-                        dataLong <<= 8;
-                        dataLong = (UInt32)(dataLong + buffer[offset + 1]);
-                        protocolData = CreateULong(dataLong);
-                        break;
-
-                    case ProtocolDataType.UnicodeString:
-                    default:
-                        UInt16 sizeS = (UInt16)buffer[offset + 2];
-                        sizeS <<= 8;
-                        sizeS = (UInt16)(sizeS + (UInt16)buffer[offset + 1]);
-                        string stringValue = ConvertByteArrayToUniString(buffer, (UInt16)(offset + 3), (UInt16)(sizeS - 3));
-                        protocolData = CreateUnicodeString(stringValue);
-                        break;
-                }
-
-                return protocolData;
-
-
-            }
-
-            #endregion Public Methods
-            private static string ConvertByteArrayToUniString(byte[] buffer, UInt16 offset, UInt16 size)
-            {
-                StringBuilder sb = new StringBuilder(ServerProtocol.BUFFER_SIZE);
-
-                for (UInt16 ctrBuffer = 0; ctrBuffer < size; ctrBuffer += 2)
-                {
-                    UInt16 chrCode = (UInt16)buffer[offset + ctrBuffer + 1];
-                    chrCode <<= 8;
-                    chrCode = (ushort)(chrCode + buffer[offset + ctrBuffer]);
-                    sb.Append(Convert.ToChar(chrCode));
-                }
-
-                return sb.ToString();
-            }
-
-            private static UInt16 ConvertUniStringToByteArray(string unicodeString, byte[] destinationArray, UInt16 destinationOffset)
-            {
-                UInt16 size = 0;
-                for (UInt16 i = 0; i < unicodeString.Length; i++)
-                {
-                    UInt16 value = (UInt16)Convert.ToInt32(unicodeString[i]);
-                    destinationArray[destinationOffset++] = (byte)(value & 0xFF);
-                    destinationArray[destinationOffset++] = (byte)((value >> 8) & 0xFF);
-                    size += 2;
-                }
-
-                return size;
-            }
-
-            public byte[] CreateDataBuffer()
-            {
-                Byte[] buffer = new Byte[ServerProtocol.BUFFER_SIZE];
-                UInt16 size = 0;
-
-                buffer[size++] = (Byte)DataType;
-
-                switch (DataType)
-                {
-                    case ProtocolDataType.UnsignedByte:
-                        buffer[size++] = UnsignedByteValue;
-                        break;
-
-                    case ProtocolDataType.UnsignedShort:
-                        buffer[size++] = (Byte)(UnsignedShortValue & 0xff);
-                        buffer[size++] = (Byte)((UnsignedShortValue >> 8) & 0xff);
-                        break;
-
-                    case ProtocolDataType.UnsignedLong:
-                        buffer[size++] = (Byte)(UnsignedLongValue & 0xff);
-                        buffer[size++] = (Byte)((UnsignedLongValue >> 8) & 0xff);
-                        buffer[size++] = (Byte)((UnsignedLongValue >> 16) & 0xff);
-                        buffer[size++] = (Byte)((UnsignedLongValue >> 24) & 0xff);
-                        break;
-
-                    case ProtocolDataType.UnicodeString:
-                    default:
-                        buffer[size++] = (Byte)((BufferSize) & 0xff);
-                        buffer[size++] = (Byte)((BufferSize >> 8) & 0xff);
-                        size += ConvertUniStringToByteArray(this.UnicodeStringValue, buffer, size);
-
-                        break;
-
-                }
-
-                Byte[] resultBuffer = new Byte[size];
-                Array.Copy(buffer, 0, resultBuffer, 0, size);
-
-                return resultBuffer;
-            }
-
-        }
-
-        public class ServerMessage
-        {
-            #region Public Fields
-
-            public UInt32 MessageID;
-
-            public Byte[] SentData = new Byte[ServerProtocol.BUFFER_SIZE];
-
-            public Boolean NeedImmediateAnswer;
-
-            public UInt16 SentDataSize;
-
-            public Byte[] ReceivedData = new Byte[ServerProtocol.BUFFER_SIZE];
-
-            public UInt16 ReceiveDataSize;
-
-            #endregion Public Fields
-        }
-
-
-
-        public class MessageAnswer
-        {
-            public UInt32 HardwareID;
-            public UInt32 SwID;
-            public UInt32 MessageID;
-            public ProtocolTypes ProtocolType;
-            public Boolean Correct;
-        }
-
-
-
-
-        #endregion Data Classes
-
-        #region Public Enums
-
-        public enum ProtocolOpcodes
-        {
-            //comandi -----------------------------------
-
-            OP_C_WRITE_ID = 0x00,
-            OP_C_GET_RES_LIST = 0x0a,
-            OP_C_SHOW_RES_CONFIG,
-            OP_C_GET_MY_RES_STATUS,
-            OP_C_CONNECT = 0x14,
-            OP_C_DISCONNECT,
-            OP_C_OPEN_LINK,
-            OP_C_CLOSE_LINK,
-            OP_C_OPEN_LISTEN,
-            OP_C_CLOSE_LISTEN,
-            OP_C_ADD_MESSAGE = 0x1e,
-            OP_C_REMOVE_MESSAGE,
-            OP_C_SUSPEND_BACKGROUND_MESSAGES,
-            OP_C_RESTORE_BACKGROUND_MESSAGES,
-
-            //risposte ------------------------------
-
-            OP_S_CLOSED = 0x00,
-            OP_S_ACK,
-            OP_S_NACK,
-            OP_S_CLIENT_ID,
-            OP_S_RES_LIST = 0x0a,
-            OP_S_RES_CONFIG,
-            OP_S_MY_RES_STATUS,
-            OP_S_LINK_OPENED = 0x16,
-            OP_S_MESSAGE_ADDED = 0x1e,
-            OP_S_MESSAGE,
-        }
-
-        public enum ProtocolTypes
-        {
-            Modbus = 0,
-        }
-
-        #endregion Public Enums
     }
 }

@@ -1,4 +1,4 @@
-namespace FenreMex
+namespace BoardPrg4.Biz.Comm.UI
 {
 	partial class SelectCommResourceForm
 	{

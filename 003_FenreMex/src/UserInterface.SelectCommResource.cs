@@ -1,6 +1,6 @@
 /*
  * Modal dialog that lists communication resources in a sorted checked list, lets the user tick at
- * most one and optionally configure it, then returns its name. Execute fills the list, ticks the
+ * most one and optionally configure it, then returns its name. execute fills the list, ticks the
  * entry whose name matches selectedName, and after OK writes the ticked resource's name back. The
  * ItemCheck handler keeps the list single-choice and enables or disables the Config button.
  * OnConfig_Click hands the ticked resource to the client for editing and stores the result.
@@ -10,12 +10,15 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 
-namespace FenreMex
+using BoardPrg4.GenericBiz;
+using BoardPrg4.Biz.Utility;
+
+namespace BoardPrg4.Biz.Comm.UI
 {
 	public partial class SelectCommResourceForm : Form
 	{
-		TalteZa.ResultCondition	ResultValue		= TalteZa.ResultCondition.Error;
-		TalteZa					ClientReference	= null;
+		ResultCondition	ResultValue		= ResultCondition.Error;
+		CommClient					ClientReference	= null;
 		List<CommResource>						CommResList		= null;
 		/// <summary>
 		/// Window handle passed unchanged to ConfigureTheResource.
@@ -50,33 +53,51 @@ namespace FenreMex
 			CommResList			= null;
 		}
 
-		public TalteZa.ResultCondition
-		Execute
-		( TalteZa	commClient,
+		public static ResultCondition
+		execute
+		( SpecificSettings			settings,
+		  Languages					languages,
+		  CommClient				commClient,
 		  uint						windowHandle,
-		  Point						ownerLocation,
-		  Size						ownerDimension,
 		  List<CommResource>		commResList,
 		  ref string				selectedName
 		)
 		{
-			ResultValue				= TalteZa.ResultCondition.Error;
+			SelectCommResourceForm dlg	= new SelectCommResourceForm();
+			ResultCondition result		= dlg.Execute( settings, languages, commClient, windowHandle, commResList, ref selectedName );
+			dlg.Close();
+			dlg.Dispose();
+			return result;
+		}
+
+		private ResultCondition
+		Execute
+		( SpecificSettings			settings,
+		  Languages					languages,
+		  CommClient				commClient,
+		  uint						windowHandle,
+		  List<CommResource>		commResList,
+		  ref string				selectedName
+		)
+		{
+			ResultValue				= ResultCondition.Error;
 			CommResList				= commResList;
 			ClientReference			= commClient;
 			OwnerHandle				= windowHandle;
 
 			AntiRepeat				= false;
 
+			if( settings != null )
+			{
+				settings.loadWindowInfos( this );
+			}
 			if( ClientReference != null )
 			{
-				Left					= ownerLocation.X + (ownerDimension.Width - Width)/2;
-				Top						= ownerLocation.Y + (ownerDimension.Height - Height)/2;
-
-				Text					= ClientReference.GetLocalizedText( TalteZa.LOCALIZED_MESSAGES.SELRES_TITLE );
-
-				butConfig.Text			= ClientReference.GetLocalizedText( TalteZa.LOCALIZED_MESSAGES.SELRES_BUT_CONFIG );
-				butOk.Text				= ClientReference.GetLocalizedText( TalteZa.LOCALIZED_MESSAGES.SELRES_BUT_OK );
-				butCancel.Text			= ClientReference.GetLocalizedText( TalteZa.LOCALIZED_MESSAGES.SELRES_BUT_CANCEL );
+				FormsUtil.checkOnScreen( this, ClientReference.GetOwnerForm() );
+			}
+			if( languages != null )
+			{
+				languages.loadFormAndControlTexts( this );
 			}
 
 			bool found	= false;
@@ -103,7 +124,12 @@ namespace FenreMex
 			Refresh();
 			ShowDialog();
 
-			if( ResultValue == TalteZa.ResultCondition.Ok )
+			if( settings != null )
+			{
+				settings.saveWindowInfos( this );
+			}
+
+			if( ResultValue == ResultCondition.Ok )
 			{
 				// Takes the first ticked item in display order, which is sorted; with nothing
 				// ticked the name becomes empty.
@@ -178,7 +204,7 @@ namespace FenreMex
 
 			CommResource				res			= (CommResource)(lvResources.CheckedItems[0]);
 			string						newConfig	= ClientReference.GetCommResourceConfig( res.TypeOfRes, res.Name );
-			TalteZa.ResultCondition	itemResult;
+			ResultCondition	itemResult;
 
 			// The list and all buttons stay disabled while the client's configuration runs, so the
 			// selection cannot change meanwhile.
@@ -191,7 +217,7 @@ namespace FenreMex
 
 			// The edited configuration is stored only when the client reports Ok; otherwise
 			// nothing is written.
-			if( itemResult == TalteZa.ResultCondition.Ok )
+			if( itemResult == ResultCondition.Ok )
 			{
 				ClientReference.SetCommResourceConfig( res.TypeOfRes, res.Name, newConfig );
 			}
@@ -205,7 +231,7 @@ namespace FenreMex
 		private void
 		OnOk_Click(object sender, EventArgs e)
 		{
-			ResultValue				= TalteZa.ResultCondition.Ok;
+			ResultValue				= ResultCondition.Ok;
 			Hide();
 		}
 		private void

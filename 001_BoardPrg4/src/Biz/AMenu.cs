@@ -1,6 +1,6 @@
 namespace BoardPrg4.Biz
 {
-	public abstract class AMenu : BoardPrg4.GenericBiz.Ilocalized, BoardPrg4.GenericBiz.IUiObject
+	public abstract class AMenu : BoardPrg4.Biz.Ilocalized, BoardPrg4.Biz.IUiObject
 	{
 		#region SYSTEM KEYS
 		public const string KEY_SYS_MENU = "SystemMenus";
@@ -234,7 +234,7 @@ namespace BoardPrg4.Biz
 			}
 			foreach (Parameter parameter in parameters)
 			{
-				if (((BoardPrg4.GenericBiz.IEditableItem)parameter).isVisible(connected))
+				if (((BoardPrg4.Biz.IEditableItem)parameter).isVisible(connected))
 				{
 					return true;
 				}
@@ -256,7 +256,7 @@ namespace BoardPrg4.Biz
 			}
 			foreach (Parameter parameter in parameters)
 			{
-				if (((BoardPrg4.GenericBiz.IEditableItem)parameter).isDifferent())
+				if (((BoardPrg4.Biz.IEditableItem)parameter).isDifferent())
 				{
 					return true;
 				}
@@ -273,7 +273,7 @@ namespace BoardPrg4.Biz
 			//non faccio alcun controllo che sia chiuso perchè lo fanno anche i figli (e se lo fanno loro non lo faccio io!)
 			if (this.locChilds != null)
 			{
-				foreach (BoardPrg4.GenericBiz.Ilocalized child in this.locChilds)
+				foreach (BoardPrg4.Biz.Ilocalized child in this.locChilds)
 				{
 					child.onLanguageChange(brdFileManager, languages, errorMessages);
 				}
@@ -282,7 +282,7 @@ namespace BoardPrg4.Biz
 		#endregion
 
 		#region IUiObject
-		bool BoardPrg4.GenericBiz.IUiObject.isDifferent()
+		bool BoardPrg4.Biz.IUiObject.isDifferent()
 		{
 			const string METHOD_NAME = "isDifferent";
 			if (this.locClosing)
@@ -293,7 +293,7 @@ namespace BoardPrg4.Biz
 			return this.isDifferent();
 		}
 
-		bool BoardPrg4.GenericBiz.IUiObject.isSupported()
+		bool BoardPrg4.Biz.IUiObject.isSupported()
 		{
 			const string METHOD_NAME = "isSupported";
 			if (this.locClosing)
@@ -317,14 +317,14 @@ namespace BoardPrg4.Biz
 			{
 				for (int index = 0; index < this.locParameters.Count; index++)
 				{
-					((BoardPrg4.GenericBiz.IValue)this.locParameters[index]).setToDefaultValue(devConf);
+					((BoardPrg4.Biz.IValue)this.locParameters[index]).setToDefaultValue(devConf);
 				}
 			}
 			if(this.locChilds != null)
 			{
 				foreach (AMenu child in this.locChilds)
 				{
-					((BoardPrg4.GenericBiz.IUiObject)child).setToDefaultValue(devConf);
+					((BoardPrg4.Biz.IUiObject)child).setToDefaultValue(devConf);
 				}
 			}
 		}
@@ -341,14 +341,14 @@ namespace BoardPrg4.Biz
 			{
 				for (int index = 0; index < this.locParameters.Count; index++)
 				{
-					((BoardPrg4.GenericBiz.IEditableItem)this.locParameters[index]).copyDeviceToEdit(devConf);
+					((BoardPrg4.Biz.IEditableItem)this.locParameters[index]).copyDeviceToEdit(devConf);
 				}
 			}
 			if(this.locChilds != null)
 			{
 				foreach (AMenu child in this.locChilds)
 				{
-					((BoardPrg4.GenericBiz.IUiObject)child).copyDeviceToEdit(devConf);
+					((BoardPrg4.Biz.IUiObject)child).copyDeviceToEdit(devConf);
 				}
 			}
 		}

@@ -1,5 +1,4 @@
 using BoardPrg4.Biz;
-using BoardPrg4.Biz.Exceptions;
 using BoardPrg4.Biz.Utility;
 using BoardPrg4.GenericBiz;
 using System;

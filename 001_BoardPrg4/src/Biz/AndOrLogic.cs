@@ -1,4 +1,3 @@
-using BoardPrg4.Biz.Exceptions;
 using BoardPrg4.Biz.Utility;
 using BoardPrg4.GenericBiz;
 using System;

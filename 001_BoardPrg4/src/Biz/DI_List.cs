@@ -260,7 +260,7 @@ namespace BoardPrg4.Biz
 
 		#region INTERFACES
 		#region Ilocalized
-		void BoardPrg4.GenericBiz.Ilocalized.onLanguageChange(BrdFileManager brdFileManager, BoardPrg4.GenericBiz.Languages languages, BoardPrg4.Biz.Utility.ErrorUtil errorMessages)
+		void BoardPrg4.Biz.Ilocalized.onLanguageChange(BrdFileManager brdFileManager, BoardPrg4.GenericBiz.Languages languages, BoardPrg4.Biz.Utility.ErrorUtil errorMessages)
 		{
 			const string METHOD_NAME = "onLanguageChange";
 			if(this.locClosing)
@@ -280,13 +280,13 @@ namespace BoardPrg4.Biz
 			}
 			foreach (DI item in this)
 			{
-				((BoardPrg4.GenericBiz.Ilocalized)item).onLanguageChange(brdFileManager, languages, errorMessages);
+				((BoardPrg4.Biz.Ilocalized)item).onLanguageChange(brdFileManager, languages, errorMessages);
 			}
 		}
 		#endregion
 
 		#region IValue
-		void BoardPrg4.GenericBiz.IValue.setToDefaultValue(DeviceConfiguration devConf)
+		void BoardPrg4.Biz.IValue.setToDefaultValue(DeviceConfiguration devConf)
 		{
 			const string METHOD_NAME = "setToDefaultValue";
 			if (this.locClosing)
@@ -296,11 +296,11 @@ namespace BoardPrg4.Biz
 			}
 			foreach (DI item in this)
 			{
-				((BoardPrg4.GenericBiz.IValue)item).setToDefaultValue(devConf);
+				((BoardPrg4.Biz.IValue)item).setToDefaultValue(devConf);
 			}
 		}
 
-		void BoardPrg4.GenericBiz.IValue.setToMinimunValue(DeviceConfiguration devConf)
+		void BoardPrg4.Biz.IValue.setToMinimunValue(DeviceConfiguration devConf)
 		{
 			const string METHOD_NAME = "setToMinimunValue";
 			if (this.locClosing)
@@ -310,11 +310,11 @@ namespace BoardPrg4.Biz
 			}
 			foreach (DI item in this)
 			{
-				((BoardPrg4.GenericBiz.IValue)item).setToMinimunValue(devConf);
+				((BoardPrg4.Biz.IValue)item).setToMinimunValue(devConf);
 			}
 		}
 
-		void BoardPrg4.GenericBiz.IValue.setToMaximumValue(DeviceConfiguration devConf)
+		void BoardPrg4.Biz.IValue.setToMaximumValue(DeviceConfiguration devConf)
 		{
 			const string METHOD_NAME = "setToMaximumValue";
 			if (this.locClosing)
@@ -324,11 +324,11 @@ namespace BoardPrg4.Biz
 			}
 			foreach (DI item in this)
 			{
-				((BoardPrg4.GenericBiz.IValue)item).setToMaximumValue(devConf);
+				((BoardPrg4.Biz.IValue)item).setToMaximumValue(devConf);
 			}
 		}
 
-		void BoardPrg4.GenericBiz.IValue.setToRandomValue(DeviceConfiguration devConf)
+		void BoardPrg4.Biz.IValue.setToRandomValue(DeviceConfiguration devConf)
 		{
 			const string METHOD_NAME = "setToRandomValue";
 			if (this.locClosing)
@@ -338,11 +338,11 @@ namespace BoardPrg4.Biz
 			}
 			foreach (DI item in this)
 			{
-				((BoardPrg4.GenericBiz.IValue)item).setToRandomValue(devConf);
+				((BoardPrg4.Biz.IValue)item).setToRandomValue(devConf);
 			}
 		}
 
-		bool BoardPrg4.GenericBiz.IValue.isDefault(DeviceConfiguration devConf)
+		bool BoardPrg4.Biz.IValue.isDefault(DeviceConfiguration devConf)
 		{
 			const string METHOD_NAME = "isDefault";
 			if (this.locClosing)
@@ -352,7 +352,7 @@ namespace BoardPrg4.Biz
 			}
 			foreach (DI item in this)
 			{
-				if(!((BoardPrg4.GenericBiz.IValue)item).isDefault(devConf))
+				if(!((BoardPrg4.Biz.IValue)item).isDefault(devConf))
 				{
 					return false;
 				}
@@ -362,7 +362,7 @@ namespace BoardPrg4.Biz
 		#endregion
 
 		#region IEditableItem
-		void BoardPrg4.GenericBiz.IEditableItem.copyEditToSaved(DeviceConfiguration devConf)
+		void BoardPrg4.Biz.IEditableItem.copyEditToSaved(DeviceConfiguration devConf)
 		{
 			const string METHOD_NAME = "copyEditToSaved";
 			if(this.locClosing)
@@ -372,11 +372,11 @@ namespace BoardPrg4.Biz
 			}
 			foreach (DI item in this)
 			{
-				((BoardPrg4.GenericBiz.IEditableItem)item).copyEditToSaved(devConf);
+				((BoardPrg4.Biz.IEditableItem)item).copyEditToSaved(devConf);
 			}
 		}
 
-		void BoardPrg4.GenericBiz.IEditableItem.copyDeviceToEdit(DeviceConfiguration devConf)
+		void BoardPrg4.Biz.IEditableItem.copyDeviceToEdit(DeviceConfiguration devConf)
 		{
 			const string METHOD_NAME = "copyDeviceToEdit";
 			if(this.locClosing)
@@ -386,11 +386,11 @@ namespace BoardPrg4.Biz
 			}
 			foreach (DI item in this)
 			{
-				((BoardPrg4.GenericBiz.IEditableItem)item).copyDeviceToEdit(devConf);
+				((BoardPrg4.Biz.IEditableItem)item).copyDeviceToEdit(devConf);
 			}
 		}
 
-		bool BoardPrg4.GenericBiz.IEditableItem.isSaved()
+		bool BoardPrg4.Biz.IEditableItem.isSaved()
 		{
 			const string METHOD_NAME = "isSaved";
 			if(this.locClosing)
@@ -400,12 +400,12 @@ namespace BoardPrg4.Biz
 			}
 			foreach (DI item in this)
 			{
-				if(!((BoardPrg4.GenericBiz.IEditableItem)item).isSaved()) return false;
+				if(!((BoardPrg4.Biz.IEditableItem)item).isSaved()) return false;
 			}
 			return true;
 		}
 
-		bool BoardPrg4.GenericBiz.IEditableItem.isDifferent()
+		bool BoardPrg4.Biz.IEditableItem.isDifferent()
 		{
 			const string METHOD_NAME = "isDifferent";
 			if(this.locClosing)
@@ -415,12 +415,12 @@ namespace BoardPrg4.Biz
 			}
 			foreach (DI item in this)
 			{
-				if(((BoardPrg4.GenericBiz.IEditableItem)item).isDifferent()) return true;
+				if(((BoardPrg4.Biz.IEditableItem)item).isDifferent()) return true;
 			}
 			return false;
 		}
 
-		void BoardPrg4.GenericBiz.IEditableItem.setEnabled(bool value, bool setDefault, DeviceConfiguration devConf)
+		void BoardPrg4.Biz.IEditableItem.setEnabled(bool value, bool setDefault, DeviceConfiguration devConf)
 		{
 			const string METHOD_NAME = "setEnabled";
 			if(this.locClosing)
@@ -430,11 +430,11 @@ namespace BoardPrg4.Biz
 			}
 			foreach (DI item in this)
 			{
-				((BoardPrg4.GenericBiz.IEditableItem)item).setEnabled(value, setDefault, devConf);
+				((BoardPrg4.Biz.IEditableItem)item).setEnabled(value, setDefault, devConf);
 			}
 		}
 
-		bool BoardPrg4.GenericBiz.IEditableItem.isEnabled()
+		bool BoardPrg4.Biz.IEditableItem.isEnabled()
 		{
 			const string METHOD_NAME = "isEnabled";
 			if(this.locClosing)
@@ -444,7 +444,7 @@ namespace BoardPrg4.Biz
 			}
 			foreach (DI item in this)
 			{
-				if(((BoardPrg4.GenericBiz.IEditableItem)item).isEnabled())
+				if(((BoardPrg4.Biz.IEditableItem)item).isEnabled())
 				{
 					return true;
 				}
@@ -452,7 +452,7 @@ namespace BoardPrg4.Biz
 			return false;
 		}
 
-		bool BoardPrg4.GenericBiz.IEditableItem.isVisible(bool connected)
+		bool BoardPrg4.Biz.IEditableItem.isVisible(bool connected)
 		{
 			const string METHOD_NAME = "isVisible";
 			if (this.locClosing)
@@ -462,7 +462,7 @@ namespace BoardPrg4.Biz
 			}
 			foreach (DI item in this)
 			{
-				if (((BoardPrg4.GenericBiz.IEditableItem)item).isVisible(connected))
+				if (((BoardPrg4.Biz.IEditableItem)item).isVisible(connected))
 				{
 					return true;
 				}

@@ -5,7 +5,7 @@ namespace BoardPrg4.Biz {
     class DataReadWrite {
         //---------------------------------------------------------------------
         public static IDataReadWriteResult join(IDataReadWriteResult original, IDataReadWriteResult newOne) {
-            if(newOne != IDataReadWriteResult.Success) {
+            if(newOne != IDataReadWriteResult.ok) {
                 original = newOne;
             }
             return original;

@@ -5626,17 +5626,17 @@ namespace BoardPrg4.Biz
 			}
 			if (areAndOrLogicsSupported())
 			{
-				if (level < ProtectionLevel.TechPwd)
+				if (level < ProtectionLevel.Installer)
 					level = ProtectionLevel.None;
 			}
 			if (this.areCurveSupported())
 			{
-				if (level < ProtectionLevel.TechPwd)
+				if (level < ProtectionLevel.Installer)
 					level = ProtectionLevel.None;
 			}
 			if (areArchivesSupported())
 			{
-				if (level < ProtectionLevel.TechPwd)
+				if (level < ProtectionLevel.Installer)
 					level = ProtectionLevel.None;
 			}
 		}

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Linq;
-using BoardPrg4.Biz.Autoreg;
 using BoardPrg4.Biz.Comm;
 using BoardPrg4.GenericBiz;
 using BoardPrg4.Biz.Utility;

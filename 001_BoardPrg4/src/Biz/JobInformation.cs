@@ -1,7 +1,6 @@
 using BoardPrg4.GenericBiz;
 using BoardPrg4.Biz.Utility;
 using System;
-using BoardPrg4.Protocol;
 
 namespace BoardPrg4.Biz
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using BoardPrg4.GenericBiz;
 using BoardPrg4.Biz.Utility;
 using System;
-using BoardPrg4.Protocol;
 
 namespace BoardPrg4.Biz
 {

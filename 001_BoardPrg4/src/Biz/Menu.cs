@@ -314,7 +314,7 @@ namespace BoardPrg4.Biz
 		{
 			const string METHOD_NAME = "IO_ContainerMenu";
 			this.locCodeName = key.Trim();
-			((BoardPrg4.GenericBiz.Ilocalized)this).onLanguageChange(brdFileManager, languages, errorMessages);
+			((BoardPrg4.Biz.Ilocalized)this).onLanguageChange(brdFileManager, languages, errorMessages);
 		}
 
 		#region INTERFACES

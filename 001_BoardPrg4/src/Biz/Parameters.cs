@@ -267,7 +267,7 @@ namespace BoardPrg4.Biz
                 UInt16 realRegNumber;
                 List<UInt16> lstRegs = new List<UInt16>();
                 ModBusProtocol.getRealRegisterNumber(mTask.firstRegister, out modInfo, out realRegNumber);
-                if (commWrapper.ReadHoldingRegisters(realRegNumber, (UInt16)mTask.numberOfRegisters, lstRegs) != ModbusExceptionCode.noError)
+                if (commWrapper.ReadHoldingRegisters(realRegNumber, (UInt16)mTask.numberOfRegisters, lstRegs) != ModbusExceptionCode.ModbusOk)
                 {
                     res = IDataReadWriteResult.error;
                 }
@@ -364,7 +364,7 @@ namespace BoardPrg4.Biz
                 }
                 if (res == IDataReadWriteResult.abort) { break; }
                 ModBusProtocol.getRealRegisterNumber(mTask.firstRegister, out modInfo, out realRegNumber);
-                if (commWrapper.presetHoldingRegistersWithLogin(devConf, passwordCallback, realRegNumber, (UInt16)mTask.numberOfRegisters, lstRegs) != ModbusExceptionCode.noError)
+                if (commWrapper.presetHoldingRegistersWithLogin(devConf, passwordCallback, realRegNumber, (UInt16)mTask.numberOfRegisters, lstRegs) != ModbusExceptionCode.ModbusOk)
                 {
                     foreach (Parameter par in mTask.items)
                     {
@@ -373,7 +373,7 @@ namespace BoardPrg4.Biz
                         ((IConvertReadWrite)par).toDevice(lstRegs, ref offset, devConf.modbusMSWF, devConf.charSets, errorMessages, languages);
                         ModBusProtocol.getRealRegisterNumber(par.firstModbusRegister, out modInfo, out realRegNumber);
                         ModbusExceptionCode errCode = commWrapper.presetHoldingRegistersWithLogin(devConf, passwordCallback, realRegNumber, (UInt16)par.numberOfModbusRegisters, lstRegs);
-                        if (errCode != ModbusExceptionCode.noError)
+                        if (errCode != ModbusExceptionCode.ModbusOk)
                         {
                             res = IDataReadWriteResult.error;
                             if (errorMessages != null)

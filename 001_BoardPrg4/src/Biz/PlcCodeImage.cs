@@ -729,7 +729,7 @@ namespace BoardPrg4.Biz
         /// </summary>
         /// <param name="item">Object to be compared against this one</param>
         /// <returns>true if equal, false otherwise</returns>
-        bool IManage<PlcCodeImage>.isEqualTo(PlcCodeImage item)
+        public bool isEqualTo(PlcCodeImage item)
         {
             if (locClosing)
             {
@@ -778,7 +778,7 @@ namespace BoardPrg4.Biz
         /// Copies the contents of this object into the 'item' object
         /// </summary>
         /// <param name="item">Object to copy this one to</param>
-        void IManage<PlcCodeImage>.copyTo(PlcCodeImage item)
+        public void copyTo(PlcCodeImage item)
         {
             if (locClosing)
             {

@@ -1,4 +1,3 @@
-using BoardPrg4.Biz.Autoreg;
 using BoardPrg4.Biz.Comm;
 using BoardPrg4.Biz.Utility;
 using BoardPrg4.GenericBiz;

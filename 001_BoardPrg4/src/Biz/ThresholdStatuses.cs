@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using BoardPrg4.Biz.Utility;
 using BoardPrg4.GenericBiz;
-using BoardPrg4.GenericBiz.Utility;
 
 namespace BoardPrg4.Biz
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using BoardPrg4.Biz.Utility;
 using BoardPrg4.GenericBiz;
-using BoardPrg4.GenericBiz.Utility;
 
 namespace BoardPrg4.Biz
 {
@@ -562,7 +561,7 @@ namespace BoardPrg4.Biz
 
         #region IResource
 
-        string GenericBiz.Utility.IResource.codeName()
+        string IResource.codeName()
         {
             if (locClosing)
             {
@@ -572,7 +571,7 @@ namespace BoardPrg4.Biz
             return locCodeName;
         }
 
-        string GenericBiz.Utility.IResource.description()
+        string IResource.description()
         {
             if (locClosing)
             {
@@ -582,7 +581,7 @@ namespace BoardPrg4.Biz
             return localizedDescription;
         }
 
-        string GenericBiz.Utility.IResource.shortDescription()
+        string IResource.shortDescription()
         {
             if (locClosing)
             {
@@ -592,7 +591,7 @@ namespace BoardPrg4.Biz
             return localizedDescription;
         }
 
-        bool GenericBiz.Utility.IResource.isEnabled()
+        bool IResource.isEnabled()
         {
             if (locClosing)
             {
@@ -602,7 +601,7 @@ namespace BoardPrg4.Biz
             return locEnabled;
         }
 
-        int GenericBiz.Utility.IResource.numericCode()
+        int IResource.numericCode()
         {
             if (locClosing)
             {

@@ -13,11 +13,11 @@ namespace BoardPrg4.UI {
 		private int locIndex;
 		private string locTag;
 		private DisplayCategoryType locCategoryType;
-		private Control locContainer;
+		private TabPage locContainer;
 		private IUiManager locUiManager;
 		private IUiObject locConnectedObject;
 
-		public DisplayCategory(int index, string tag, DisplayCategoryType categoryType, Control container, IUiManager manager) {
+		public DisplayCategory(int index, string tag, DisplayCategoryType categoryType, TabPage container, IUiManager manager) {
 			locClosing = false;
 			locIndex = index;
 			locTag = tag;
@@ -68,7 +68,7 @@ namespace BoardPrg4.UI {
 				return locCategoryType;
 			}
 		}
-		public Control container {
+		public TabPage container {
 			get {
 				if(locClosing) {
 					Logger.LogError(ERR_OBJECT_CLOSED);

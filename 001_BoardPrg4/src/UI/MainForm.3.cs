@@ -183,14 +183,14 @@ namespace BoardPrg4.UI
       if (checkModifiedAndSave())
       {
         DisplayCategoryType what = locCurrentOnDisplay;
-        if (what == DisplayCategoryType.None)
+        if (what == DisplayCategoryType.NONE)
         {
           what = DisplayCategoryType.CONFIG;
         }
 
         if (readFromDevice(true, false, what, false))
         {
-          if (locCurrentOnDisplay == DisplayCategoryType.None)
+          if (locCurrentOnDisplay == DisplayCategoryType.NONE)
           {
             ShowCategories(DisplayCategoryType.CONFIG);
           }
@@ -220,7 +220,7 @@ namespace BoardPrg4.UI
 
       bool keepConnected = !wasConnected;
       DisplayCategoryType what = locCurrentOnDisplay;
-      if (what == DisplayCategoryType.None)
+      if (what == DisplayCategoryType.NONE)
       {
         what = DisplayCategoryType.CONFIG;
       }
@@ -422,7 +422,7 @@ namespace BoardPrg4.UI
         }
       }
 
-      if (oldDisplayType != DisplayCategoryType.None)
+      if (oldDisplayType != DisplayCategoryType.NONE)
       {
         ShowCategories(oldDisplayType);
       }
@@ -437,7 +437,7 @@ namespace BoardPrg4.UI
         return;
       }
 
-      if (categoryType == DisplayCategoryType.None)
+      if (categoryType == DisplayCategoryType.NONE)
       {
         if (!locDisplayOptions[0])
         {
@@ -470,7 +470,7 @@ namespace BoardPrg4.UI
       enableUpdate();
 
       locCurrentOnDisplay = categoryType;
-      if (categoryType == DisplayCategoryType.None)
+      if (categoryType == DisplayCategoryType.NONE)
       {
         onNewDisplayCategory(-1);
         return;
@@ -562,7 +562,7 @@ namespace BoardPrg4.UI
         }
         else
         {
-          locCurrentCategory.container.Controls.Add(locCurrentCategory.uiManager);
+          locCurrentCategory.container.Controls.Add((Control)locCurrentCategory.uiManager);
 
           if (locCurrentCategory.connectedObject != null)
           {

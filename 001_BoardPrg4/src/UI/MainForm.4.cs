@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 using BoardPrg4.Biz;
 using BoardPrg4.Biz.Comm;
-using BoardPrg4.Biz.CommErrors;
 using BoardPrg4.Biz.Utility;
 using BoardPrg4.GenericBiz;
 using BoardPrg4.Properties;
@@ -597,7 +596,7 @@ namespace BoardPrg4.UI
             ResourceStatus resStatus = locCommWrapper.currentResourceStatus;
             Color col;
 
-            if ((resStatus == ResourceStatus.Closed) || (resStatus == ResourceStatus.Free)) // tutto ok, dato che nessuna risorsa è stata aperta, il colore è quello di background del form
+            if ((resStatus == ResourceStatus.Disconnected) || (resStatus == ResourceStatus.Free)) // tutto ok, dato che nessuna risorsa è stata aperta, il colore è quello di background del form
             {
                 col = SystemColors.Control;
             }

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using BoardPrg4.GenericBiz;
 using BoardPrg4.Biz;
 using BoardPrg4.Biz.Utility;
-using BoardPrg4.Biz.Ftp;
 using BoardPrg4.Biz.Comm;
 
 namespace BoardPrg4.UI

@@ -6,9 +6,7 @@ using System.IO.Ports;
 using System.Linq;
 using System.Windows.Forms;
 using BoardPrg4.GenericBiz;
-using BoardPrg4.GenericBiz.Compare;
 using BoardPrg4.Biz;
-using BoardPrg4.Biz.Actions;
 using BoardPrg4.Biz.Comm;
 using BoardPrg4.Biz.Utility;
 

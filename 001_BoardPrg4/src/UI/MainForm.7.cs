@@ -12,11 +12,8 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
-using BoardPrg4.Lib;
 using BoardPrg4.GenericBiz;
 using BoardPrg4.Biz.Comm;
-using BoardPrg4.Biz.Board;
-using BoardPrg4.Biz.Commands;
 
 namespace BoardPrg4.UI
 {
@@ -204,20 +201,6 @@ namespace BoardPrg4.UI
 			{
 				executeCommands(new UICommand(UICommandType.CLOSE, null, false));
 			}
-		}
-
-		/// <summary>
-		/// Clean up any resources being used.
-		/// </summary>
-		protected override void Dispose( bool disposing )
-		{
-			if( disposing )
-			{
-				if (components != null) {
-					components.Dispose();
-				}
-			}
-			base.Dispose( disposing );
 		}
 	}
 }

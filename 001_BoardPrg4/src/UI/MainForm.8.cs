@@ -8,24 +8,12 @@
  */
 namespace BoardPrg4.UI {
     using BoardPrg4.Biz;
-    using BoardPrg4.Biz.ServiceMenuAccess;
     using BoardPrg4.Biz.Utility;
-    using BoardPrg4.Database;
-    using BoardPrg4.Datalogger;
-    using BoardPrg4.DeviceLibrary;
     using BoardPrg4.GenericBiz;
-    using BoardPrg4.GenericBiz.Communication;
-    using BoardPrg4.GenericBiz.GenericUsb.WinUsb;
-    using BoardPrg4.GenericBiz.Grabbing;
-    using BoardPrg4.GenericBiz.SpecificSettings;
-    using BoardPrg4.GenericBiz.SpecificSettings.SettingsForCom;
-    using BoardPrg4.GenericBiz.Xml.Access;
-    using BoardPrg4.GenericBiz.Xml.Serialization;
+    using static BoardPrg4.GenericBiz.SpecificSettings;
     using BoardPrg4.Properties;
-    using BoardPrg4.SpecificAccess;
     using BoardPrg4.UI;
     using BoardPrg4.UI.UserControls;
-    using BoardPrg4.UI.Utility;
     using FluentFTP;
     using System.Collections.Generic;
     using System.Drawing.Printing;

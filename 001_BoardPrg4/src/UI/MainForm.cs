@@ -1,10 +1,6 @@
 using BoardPrg4.Biz.Comm;
 using BoardPrg4.Biz;
-using BoardPrg4.Composite;
 using BoardPrg4.GenericBiz;
-using BoardPrg4.Options;
-using BoardPrg4.UI.Dialogs;
-using BoardPrg4.UI.Printing;
 using FluentFTP;
 using System;
 using System.ComponentModel;
@@ -13,24 +9,9 @@ using System.Windows.Forms;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
-using BoardPrg4.Biz.Actions;
-using BoardPrg4.Biz.Actions.Commands;
 using BoardPrg4.UI;
-using BoardPrg4.Actions.Commands;
-using BoardPrg4.UiCommands;
-using BoardPrg4.Actions;
-using BoardPrg4.Biz.Device;
-using BoardPrg4.UI.Adapter;
-using BoardPrg4.Biz.Comm.ModBus;
-using BoardPrg4.Biz.Comm.Direct;
-using BoardPrg4.Biz.Comm.ModBus.Tcp;
-using BoardPrg4.Biz.Comm.Simone;
 using System.Runtime.ExceptionServices;
 using System.Security;
-using BoardPrg4.Biz.Device.ProgramParameters;
-using BoardPrg4.Biz.Device.Statistics;
-using BoardPrg4.UI.ProgramSections;
-using BoardPrg4.UI.ProgramStatistics;
 using BoardPrg4.UI.UserControls;
 
 namespace BoardPrg4.UI
@@ -93,7 +74,6 @@ namespace BoardPrg4.UI
 
 		private const string ERR_OBJECT_CLOSED = "'MainForm' object already closed";
 
-		private IContainer						components;
 		private MenuStrip						menuStripMain;
 		private ToolStripMenuItem				toolStripMenuFile;
 		private ToolStripMenuItem				toolStripMenuFileLang;

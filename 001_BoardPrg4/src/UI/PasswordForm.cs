@@ -8,7 +8,6 @@
 namespace BoardPrg4.UI {
     using BoardPrg4.Biz.Utility;
     using BoardPrg4.GenericBiz;
-    using BoardPrg4.GenericBiz.SpecificSettings;
     using BoardPrg4.Properties;
     using System;
     using System.Drawing;

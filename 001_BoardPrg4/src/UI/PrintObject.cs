@@ -8,9 +8,7 @@
  */
 namespace BoardPrg4.UI {
     using BoardPrg4.Biz;
-    using BoardPrg4.Biz.Actions;
     using BoardPrg4.GenericBiz;
-    using BoardPrg4.GenericBiz.SpecificSettings;
     using BoardPrg4.Properties;
     using System;
     using System.Collections.Generic;

@@ -18,7 +18,7 @@ namespace BoardPrg4.UI
         Object locParameters;
         Boolean locSilent;
 
-        public UICommand(UICommandType type, Object parameters, Boolean silent)
+        public UICommand(UICommandType type, Object parameters = null, Boolean silent = false)
         {
             locClosing = false;
             locType = type;

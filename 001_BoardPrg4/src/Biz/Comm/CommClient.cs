@@ -9,10 +9,11 @@ using System.Threading;
 using System.Windows.Forms;
 using BoardPrg4.Biz.Comm.UI;
 using BoardPrg4.GenericBiz;
-using Timer = System.Windows.Forms.Timer;
 
 namespace BoardPrg4.Biz.Comm
 {
+    using Timer = System.Windows.Forms.Timer;
+
     public class CommClient
     {
         public delegate void IncomingCallEventHandler(object sender, CallNotificationEventArgs e);
@@ -821,7 +822,7 @@ namespace BoardPrg4.Biz.Comm
                 {
                     if (locUsedResource.TypeOfRes == resource.TypeOfRes && locUsedResource.Name == resource.Name)
                     {
-                        if (locUsedResource.LastError == ResourceError.NoErrors)
+                        if (locUsedResource.LastError == ResourceError.None)
                         {
                             hardwareID = locUsedResource.CallerHardwareID;
                         }
@@ -853,7 +854,7 @@ namespace BoardPrg4.Biz.Comm
                 {
                     if (locUsedResource.TypeOfRes == resource.TypeOfRes && locUsedResource.Name == resource.Name)
                     {
-                        if (locUsedResource.LastError == ResourceError.NoErrors)
+                        if (locUsedResource.LastError == ResourceError.None)
                         {
                             hardwareID = locUsedResource.CallerHardwareID;
                         }

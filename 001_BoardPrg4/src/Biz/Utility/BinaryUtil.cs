@@ -157,7 +157,7 @@ namespace BoardPrg4.Biz.Utility
         /*
          * uint for getting a 16 bit value big endian parameters (like in C#, Java etc)
          **/
-        public static int getUnsignedInt(List<byte> data, int start, bool bigEndian)
+        public static int getUnsignedInt(List<byte> data, int start, bool bigEndian = false)
         {
             if (data == null)
             {
@@ -353,7 +353,7 @@ namespace BoardPrg4.Biz.Utility
         /*
          * int for getting a 32 bit value big endian parameters (like in C#, Java etc)
          **/
-        public static long getSignedLong(List<byte> data, int start, bool bigEndian)
+        public static long getSignedLong(List<byte> data, int start, bool bigEndian = false)
         {
             long resultValue = getUnsignedLong(data, start, bigEndian);
             if (resultValue > 2147483647)

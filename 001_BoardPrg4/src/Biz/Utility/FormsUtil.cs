@@ -15,7 +15,7 @@ namespace BoardPrg4.Biz.Utility
         /*
          * https://stackoverflow.com/questions/360770/easy-check-that-a-form-is-visible-on-the-screen-in-c-sharp
          */
-        public static void checkOnScreen(Form form, Form mainForm)
+        public static void checkOnScreen(Form form, Form mainForm = null)
         {
             if (form == null)
             {

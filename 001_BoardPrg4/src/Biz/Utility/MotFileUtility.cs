@@ -11,7 +11,7 @@ namespace BoardPrg4.Biz.Utility
         private static byte motCheckSum = 0;
         private static StringBuilder motLine = new StringBuilder();
 
-        public static List<byte> fromFile(string filename, ErrorUtil errorMessages)
+        public static List<byte> fromFile(string filename, ErrorUtil errorMessages = null)
         {
             string[] Lines = null;
 

@@ -5,7 +5,7 @@ using BoardPrg4.GenericBiz;
 
 namespace BoardPrg4.Biz.Utility
 {
-    public class StringUtil
+    public static class StringUtil
     {
         private static Random   randomTool;
 
@@ -15,7 +15,7 @@ namespace BoardPrg4.Biz.Utility
             randomTool = new Random();
         }
 
-        public static string notNull( string source )
+        public static string notNull( this string source )
         {
             if ( source == null )
             {
@@ -61,7 +61,7 @@ namespace BoardPrg4.Biz.Utility
 
 
         // Split string "param = value" in two substrings around the first equal sign
-        public static string[] splitOnFirstEqual( string source)
+        public static string[] splitOnFirstEqual( this string source)
         {
             List<string>    list = new List<string>();
 

@@ -415,7 +415,7 @@ namespace BoardPrg4.UI.UserControls
         /// object is known, and updates are muted so nothing triggered by the text load writes back
         /// into the parameters.
         /// </summary>
-        void Ilocalized.onLanguageChange(BrdFileManager brdFileManager, Languages languages, Utility.ErrorUtil errorMessages)
+        void Ilocalized.onLanguageChange(BrdFileManager brdFileManager, Languages languages, Biz.Utility.ErrorUtil errorMessages)
         {
             if (locClosing)
             {
@@ -1199,7 +1199,7 @@ namespace BoardPrg4.UI.UserControls
 
             Rectangle rect = new Rectangle();
             Point tempPoint = textBox.Location;
-            rect.Location = Utility.FormsUtil.RelativeToForm(tempPoint, textBox);
+            rect.Location = Biz.Utility.FormsUtil.RelativeToForm(tempPoint, textBox);
             rect.Size = textBox.Size;
             Parameter parameter = (Parameter)textBox.Tag;
             if (parameter != null)

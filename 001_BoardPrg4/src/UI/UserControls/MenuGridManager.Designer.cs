@@ -8,7 +8,6 @@ namespace BoardPrg4.UI.UserControls
 
 	using BoardPrg4.Biz;
 	using BoardPrg4.GenericBiz;
-	using BoardPrg4.GenericBiz.GenericEnum;
 
 
 	partial class MenuGridManager

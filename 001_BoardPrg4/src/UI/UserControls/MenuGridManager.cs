@@ -19,7 +19,6 @@ namespace BoardPrg4.UI.UserControls
 
 	using BoardPrg4.Biz;
 	using BoardPrg4.GenericBiz;
-	using BoardPrg4.GenericBiz.GenericEnum;
     using BoardPrg4.Biz.Utility;
 
     public partial class MenuGridManager : UserControl, Ilocalized, IUiManager

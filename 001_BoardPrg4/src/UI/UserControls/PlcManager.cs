@@ -14,7 +14,6 @@ using System.Drawing;
 using BoardPrg4.Biz;
 using BoardPrg4.GenericBiz;
 using BoardPrg4.Biz.Utility;
-using BoardPrg4.UI.Forms;
 
 namespace BoardPrg4.UI.UserControls 
 {
