@@ -861,7 +861,7 @@ namespace BoardPrg4.UI
 				return;
 			}
 			
-			if (locDisableUpdate > 0)
+			if (locDisableUpdate > 0 || tabControlCategories.SelectedTab == null)
 				return;
 
 			UICommandType cmdType = (UICommandType)tabControlCategories.SelectedTab.Tag;

@@ -1,0 +1,23 @@
+#!/usr/bin/env bash
+# Builds both programs, puts the data where BoardPrg4 reads it and the comm server where BoardPrg4
+# starts it from, then starts BoardPrg4 under Mono (arguments are passed on: /TYPE=..., a .par
+# file, ...). Writes under /usr/share (Mono's CommonApplicationData) and /Priveno, so it needs root.
+# Needs an X display: xvfb-run -a ./start.sh
+set -euo pipefail
+shopt -s nullglob
+cd "$(dirname "$0")"
+dotnet build BoardPrg4.slnx -v q -nologo
+# program texts: CommonApplicationData\PRIVENO\BoardPrg4\BoardPrg4.lang.xml
+mkdir -p /usr/share/PRIVENO/BoardPrg4
+cp 001_BoardPrg4/data/BoardPrg4.lang.xml /usr/share/PRIVENO/BoardPrg4/
+# device definitions and the other data: CommonApplicationData\Priveno\BoardPrg3
+mkdir -p /usr/share/Priveno/BoardPrg3
+for folder in 001_BoardPrg4/data/*/; do
+    cp -r "$folder" /usr/share/Priveno/BoardPrg3/
+done
+# the comm server: ProgramFilesX86\Priveno\Shared\FenreMex\1.0\FenreMex.exe (ProgramFilesX86 is "" under Mono)
+mkdir -p /Priveno/Shared/FenreMex/1.0
+cp 002_FenreMex/bin/Debug/net48/*.exe 002_FenreMex/bin/Debug/net48/*.dll 002_FenreMex/bin/Debug/net48/*.config /Priveno/Shared/FenreMex/1.0/
+# backslashes in the program's paths; the server is started by that path, so its folder is given to Mono too
+export MONO_IOMAP=all MONO_PATH=/Priveno/Shared/FenreMex/1.0
+exec mono 001_BoardPrg4/bin/Debug/net48/BoardPrg4.exe "$@"
