@@ -50,7 +50,7 @@ namespace Tests
 
         private ushort Modbus(uint[] link, bool background, ushort rateMs, byte framing, byte slave, ModbusOpcode opcode, params ushort[] parameters)
         {
-            List<object> items = new List<object> { link[0], link[1], (byte)(background ? 1 : 0), rateMs, (ushort)1, (ushort)300, (byte)Protocols.Modbus, framing, (byte)1, slave, (byte)opcode };
+            List<object> items = new List<object> { link[0], link[1], (byte)(background ? 1 : 0), rateMs, (ushort)1, (ushort)1000, (byte)Protocols.Modbus, framing, (byte)1, slave, (byte)opcode };
             items.AddRange(parameters.Cast<object>());
             return client.Send(AddMessage, items.ToArray());
         }

@@ -1398,7 +1398,15 @@ namespace FenreMex
 
             if (theResource != null)
             {
-                resourceConfiguration = theResource.ShowOptionDialog(resourceConfiguration, theHandler);
+                try
+                {
+                    resourceConfiguration = theResource.ShowOptionDialog(resourceConfiguration, theHandler);
+                }
+                catch (Exception exc)
+                {
+                    // a dialog the system lacks (the Windows one of the serial ports under Mono): the configuration stays as it was
+                    Logger.LogError(exc.Message);
+                }
             }
 
             // Add data 

@@ -759,7 +759,7 @@ namespace FenreMex
 														resolvedIP = theStrList[4].Trim();
 														try
 														{
-															resolvedPort = Convert.ToUInt16(theStrList[5]);
+															resolvedPort = Convert.ToUInt16(theStrList[5].TrimEnd(';'));	// l'ultimo campo porta con se' il terminatore ';'
 														}
 														catch (Exception)
 														{

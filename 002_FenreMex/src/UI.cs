@@ -610,11 +610,14 @@ public class UI : Form {
 	}
 
 	/// <summary>
-	/// components owns the tray icon, context menu, timer and image list. Disposing it stops the
-	/// timer and removes the tray icon, along with disposing the grids through base.Dispose.
+	/// components owns the context menu, timer and image list, and the tray icon under .NET; Mono's
+	/// NotifyIcon does not join the container it is given, so it is disposed by itself. This stops
+	/// the timer and removes the tray icon, along with disposing the grids through base.Dispose.
 	/// </summary>
 	protected override void Dispose(bool disposing) {
 		if (disposing && (components != null)) {
+			// else its finalizer removes it at exit, through a closed X connection, and the process dies
+			trayIcon.Dispose();
 			components.Dispose();
 		}
 		base.Dispose(disposing);
@@ -711,7 +714,7 @@ public class UI : Form {
 		tabDifferentViews.SelectedIndex = 0;
 		tabDifferentViews.Size = new Size(833, 312);
 		tabDifferentViews.TabIndex = 1;
-		tabDifferentViews.TabIndexChanged += new EventHandler(tabDifferentViews_TabIndexChanged);
+		tabDifferentViews.SelectedIndexChanged += new EventHandler(tabDifferentViews_TabIndexChanged);
 
 		// tabInfos
 		tabInfos.Controls.Add(gridClients);

@@ -232,12 +232,12 @@ namespace BoardPrg4.Biz.Comm.UI
 		OnOk_Click(object sender, EventArgs e)
 		{
 			ResultValue				= ResultCondition.Ok;
-			Hide();
+			DialogResult			= DialogResult.OK;
 		}
 		private void
 		OnCancel_Click(object sender, EventArgs e)
 		{
-			Hide();
+			DialogResult			= DialogResult.Cancel;
 		}
 	}
 }

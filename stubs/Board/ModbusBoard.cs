@@ -17,7 +17,7 @@ using System.Threading;
 
 namespace BoardStandIn
 {
-    public class ModbusBoard : IDisposable
+    public partial class ModbusBoard : IDisposable
     {
         public readonly ushort[] HoldingRegisters = new ushort[65536];
         public readonly ushort[] InputRegisters = new ushort[65536];
@@ -186,6 +186,18 @@ namespace BoardStandIn
         {
             MemoryStream answer = new MemoryStream();
             answer.WriteByte(function);
+            int written = function == 16 ? Word(pdu, 3) : function == 6 || function == 22 ? 1 : function == 23 ? Word(pdu, 7) : 0;
+            int firstWritten = function == 23 ? Word(pdu, 5) : written > 0 ? Word(pdu, 1) : 0;
+            if (written > 0 && !WriteAllowed(firstWritten, written))
+                return Exception(function, 1);
+            byte[] result = Run(function, pdu, answer);
+            if (written > 0 && function != 23 && result[0] == function)
+                AfterWrite(firstWritten, written);
+            return result;
+        }
+
+        private byte[] Run(byte function, byte[] pdu, MemoryStream answer)
+        {
             switch (function)
             {
                 case 1:
@@ -210,6 +222,8 @@ namespace BoardStandIn
                         int first = Word(pdu, 1), quantity = Word(pdu, 3);
                         if (quantity < 1 || quantity > 125)
                             return Exception(function, 3);
+                        if (function == 3)
+                            BeforeRead(first, quantity);
                         WriteRegisters(answer, registers, first, quantity);
                         break;
                     }
@@ -260,6 +274,8 @@ namespace BoardStandIn
                             return Exception(function, 3);
                         for (int i = 0; i < writeQuantity; i++)
                             HoldingRegisters[writeFirst + i] = Word(pdu, 10 + 2 * i);
+                        AfterWrite(writeFirst, writeQuantity);
+                        BeforeRead(readFirst, readQuantity);
                         WriteRegisters(answer, HoldingRegisters, readFirst, readQuantity);
                         break;
                     }

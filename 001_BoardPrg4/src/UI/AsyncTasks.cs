@@ -1,6 +1,7 @@
 /*
  * Tasks to run later on the UI thread: AddTask queues them (from any thread), and each tick of the
- * form's timer runs the queued ones in order.
+ * form's timer runs the queued ones in order. A tick that comes while a task runs (a task showing a
+ * dialog runs the message loop) leaves the queue alone, so dialogs never nest.
  */
 using System;
 using System.Collections.Generic;
@@ -12,6 +13,7 @@ namespace BoardPrg4.UI
     {
         private Timer locTimer;
         private Queue<KeyValuePair<AsyncTasksDelegate, object>> locTasks = new Queue<KeyValuePair<AsyncTasksDelegate, object>>();
+        private bool locRunning;
 
         public AsyncTasks(Timer timer)
         {
@@ -36,6 +38,10 @@ namespace BoardPrg4.UI
 
         private void timerTick(object sender, EventArgs e)
         {
+            // the message loop of a task's dialog: the next tasks wait for it (nested dialogs leave the
+            // main window disabled under Mono)
+            if (locRunning)
+                return;
             while (true)
             {
                 KeyValuePair<AsyncTasksDelegate, object> task;
@@ -45,7 +51,15 @@ namespace BoardPrg4.UI
                         return;
                     task = locTasks.Dequeue();
                 }
-                task.Key(task.Value);
+                locRunning = true;
+                try
+                {
+                    task.Key(task.Value);
+                }
+                finally
+                {
+                    locRunning = false;
+                }
             }
         }
     }

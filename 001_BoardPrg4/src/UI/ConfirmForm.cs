@@ -173,37 +173,37 @@ namespace BoardPrg4.UI {
 
 		private void buttonOk_Click(object sender, EventArgs e) {
 			locResult = DialogResult.OK;
-			this.Hide();
+			DialogResult = locResult;
 		}
 
 		private void buttonCancel_Click(object sender, EventArgs e) {
 			locResult = DialogResult.Cancel;
-			this.Hide();
+			DialogResult = locResult;
 		}
 
 		private void buttonYes_Click(object sender, EventArgs e) {
 			locResult = DialogResult.Yes;
-			this.Hide();
+			DialogResult = locResult;
 		}
 
 		private void buttonNo_Click(object sender, EventArgs e) {
 			locResult = DialogResult.No;
-			this.Hide();
+			DialogResult = locResult;
 		}
 
 		private void buttonAbort_Click(object sender, EventArgs e) {
 			locResult = DialogResult.Abort;
-			this.Hide();
+			DialogResult = locResult;
 		}
 
 		private void buttonRetry_Click(object sender, EventArgs e) {
 			locResult = DialogResult.Retry;
-			this.Hide();
+			DialogResult = locResult;
 		}
 
 		private void buttonIgnore_Click(object sender, EventArgs e) {
 			locResult = DialogResult.Ignore;
-			this.Hide();
+			DialogResult = locResult;
 		}
 
 		protected override void Dispose(bool disposing) {

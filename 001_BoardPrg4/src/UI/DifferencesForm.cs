@@ -110,13 +110,13 @@ namespace BoardPrg4.UI
         private void buttonYes_Click(object sender, EventArgs e)
         {
             locResult = DialogResult.Yes;
-            Hide();
+            DialogResult = locResult;
         }
 
         private void buttonNo_Click(object sender, EventArgs e)
         {
             locResult = DialogResult.No;
-            Hide();
+            DialogResult = locResult;
         }
 
         protected override void Dispose(bool disposing)

@@ -86,17 +86,18 @@ namespace BoardPrg4.UI {
         }
         private void buttonOk_Click(object sender, EventArgs e) {
             locResult = DialogResult.OK;
-            // Hiding ends the modal ShowDialog loop but keeps the controls alive, so execute can
-            // still read the text box and save the window info.
-            Hide();
+            // Setting DialogResult ends the modal ShowDialog loop but keeps the controls alive, so
+            // execute can still read the text box and save the window info; unlike Hide, it also
+            // raises FormClosed, with which Mono enables again the forms the dialog disabled.
+            DialogResult = locResult;
         }
         private void buttonCancel_Click(object sender, EventArgs e) {
             locResult = DialogResult.Cancel;
-            Hide();
+            DialogResult = locResult;
         }
         private void buttonIgnore_Click(object sender, EventArgs e) {
             locResult = DialogResult.Ignore;
-            Hide();
+            DialogResult = locResult;
         }
     }
 }

@@ -265,12 +265,12 @@ namespace BoardPrg4.Biz.Comm.UI
 			// This is the only place the result becomes Ok; Cancel and other ways out leave the
 			// Error default.
 			locResultValue = ResultCondition.Ok;
-			this.Hide();
+			DialogResult = DialogResult.OK;
 		}
 
 		private void OnCancel_Click(object sender, EventArgs e)
 		{
-			this.Hide();
+			DialogResult = DialogResult.Cancel;
 		}
 
 		//---------------------------------------------------------
