@@ -591,6 +591,7 @@ namespace FenreMex
         private static string GetInstallFileName()
         {
             string downloadedPageContent = "";
+            string thePage = "";
             string setupFileName = "";
             {
                 string theUrl = Settings.Default.defaultUrl;
@@ -611,7 +612,8 @@ namespace FenreMex
                     {
                         StreamReader streamReader = new StreamReader(response.GetResponseStream());
                         StringBuilder theStringBuilder = new StringBuilder(streamReader.ReadToEnd());
-                        downloadedPageContent = theStringBuilder.ToString().ToUpper();
+                        thePage = theStringBuilder.ToString();
+                        downloadedPageContent = thePage.ToUpper();
                         theStringBuilder.Clear();
                         streamReader.Close();
                         streamReader.Dispose();
@@ -652,6 +654,8 @@ namespace FenreMex
                     {
                         theCandidateList.Sort();
                         setupFileName = theCandidateList[theCandidateList.Count - 1];
+                        // the name as the site lists it: a site on Linux tells the case apart
+                        setupFileName = thePage.Substring(downloadedPageContent.IndexOf(setupFileName), setupFileName.Length);
                     }
                 }
             }
@@ -668,7 +672,7 @@ namespace FenreMex
             if (!setupFileName.Equals(""))
             {
                 string theRemoteVersion = setupFileName.Substring(SETUPFILE.Length);
-                theRemoteVersion = theRemoteVersion.Substring(0, theRemoteVersion.IndexOf(SETUPFILEEXT));
+                theRemoteVersion = theRemoteVersion.Substring(0, theRemoteVersion.ToUpper().IndexOf(SETUPFILEEXT));
 
                 string[] theSplittedVersion = theRemoteVersion.Split('.');
 

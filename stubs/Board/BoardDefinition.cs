@@ -12,6 +12,10 @@
  *   written and stores them (two bytes a register, low byte first) at the address (two registers,
  *   low word first) in the memory of the channel (and of the data type, for AnyFlash); reading
  *   the data registers gives that memory from the address, 0xFF where nothing was written.
+ *   The information registers (AnyFlashRegForInfo, 20 registers) describe the file the data-type
+ *   register names in the file table of the AnyFlashTypeFiles memory (by its type in a table of
+ *   version 100, by its row from version 101): type, driver level, file level, size, then the
+ *   file's name (its first message, 16 registers, two characters a register, low byte first).
  */
 using System;
 using System.Collections.Generic;
@@ -28,7 +32,11 @@ namespace BoardStandIn
             public int Erase, Write, Exit, StatusOk;
             public readonly Dictionary<int, List<byte>> Memory = new Dictionary<int, List<byte>>();
             public int WrittenDataRegisters;
+            public int Info = -1, FilesType;
         }
+
+        /// <summary>where each external file type keeps the offset of its message table</summary>
+        private static readonly Dictionary<int, int> MessageTables = new Dictionary<int, int> { { 1, 12 }, { 2, 12 }, { 3, 8 }, { 4, 18 } };
 
         public string Password;
         public int LoginFirst = -1, LoginCount;
@@ -119,10 +127,41 @@ namespace BoardStandIn
             HoldingRegisters[channel.SequenceAnswer]++;
         }
 
+        private static int Word(List<byte> memory, int at)
+        {
+            return at + 1 < memory.Count ? memory[at] | memory[at + 1] << 8 : 0;
+        }
+
+        /// <summary>the information registers of the file the data-type register names</summary>
+        private ushort[] FileInfo(FlashChannel channel)
+        {
+            ushort[] info = new ushort[20];
+            List<byte> memory = FlashMemory(channel, channel.FilesType);
+            int index = HoldingRegisters[channel.TypeOfData], size = Word(memory, 0), type = -1, offset = 0;
+            bool version101 = Word(memory, 4) == 0xFF00 && Word(memory, 6) == 0x55AA;
+            int rowSize = version101 ? 6 : 4;
+            for (int row = version101 ? 10 : 4, at = 0; row + rowSize <= size - 4 && type < 0; row += rowSize, at++)
+                if (version101 ? at == index : Word(memory, row) == index)
+                {
+                    type = Word(memory, row);
+                    offset = version101 ? Word(memory, row + 2) | Word(memory, row + 4) << 16 : Word(memory, row + 2);
+                }
+            if (!MessageTables.ContainsKey(type))
+                return info;
+            ushort[] values = { (ushort)type, (ushort)Word(memory, offset + 4), (ushort)Word(memory, offset + 6), (ushort)Word(memory, offset) };
+            values.CopyTo(info, 0);
+            int text = offset + Word(memory, offset + MessageTables[type]);
+            for (int i = 0; i < 32 && text + 2 + i < memory.Count && i < memory[text + 1]; i++)
+                info[4 + i / 2] |= (ushort)(memory[text + 2 + i] << 8 * (i % 2));
+            return info;
+        }
+
         private void BeforeRead(int first, int count)
         {
             foreach (FlashChannel channel in Channels)
             {
+                if (Overlaps(first, count, channel.Info, 20))
+                    FileInfo(channel).CopyTo(HoldingRegisters, channel.Info);
                 if (!Overlaps(first, count, channel.Data, channel.DataRegisters))
                     continue;
                 List<byte> memory = FlashMemory(channel, DataType(channel));
@@ -198,6 +237,8 @@ namespace BoardStandIn
                     Write = int.Parse(config["FlashCmdWrite"]),
                     Exit = int.Parse(config["FlashCmdExit"]),
                     StatusOk = int.Parse(config["FlashStatusOk"]),
+                    Info = RegisterIndex(config, prefix + "RegForInfo"),
+                    FilesType = config.ContainsKey(prefix + "TypeFiles") ? int.Parse(config[prefix + "TypeFiles"]) : -1,
                 });
             }
         }

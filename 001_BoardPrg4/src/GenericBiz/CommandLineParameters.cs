@@ -137,7 +137,7 @@ public class CommandLineParameters : ListWithClose<CommandLineParameter>
 				string arg = argument.Trim();
 				string key = ""; 
 				string value = "";
-				if (arg.StartsWith("/"))
+				if (arg.StartsWith("/") && !System.IO.File.Exists(arg)) // an absolute path of Linux is a file, not a switch
 				{
 					int p = arg.IndexOf("=");
 					if (p > 0)

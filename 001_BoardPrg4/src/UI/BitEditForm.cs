@@ -281,13 +281,13 @@ namespace BoardPrg4.UI
         private void buttonOk_Click(object sender, EventArgs e)
         {
             locResult = true;
-            Hide();
+            DialogResult = DialogResult.OK;
         }
 
         private void buttonCancel_Click(object sender, EventArgs e)
         {
             locResult = false;
-            Hide();
+            DialogResult = DialogResult.Cancel;
         }
 
         protected override void Dispose(bool disposing)

@@ -56,12 +56,12 @@ namespace BoardPrg4.UI {
 
 		private void buttonOk_Click(object sender, EventArgs e) {
 			result = true;
-			this.Hide();
+			DialogResult = DialogResult.OK;
 		}
 
 		private void buttonCancel_Click(object sender, EventArgs e) {
 			result = false;
-			this.Hide();
+			DialogResult = DialogResult.Cancel;
 		}
 
 		protected override void Dispose(bool disposing) {

@@ -538,15 +538,15 @@ namespace BoardPrg4.UI
                 locDataFoldersPath,
                 ( ( m != 0 ) ),
                 new mCheckForUpdatesFolder[] { 
-                    new mCheckForUpdatesFolder( "boardprg4/CommonLanguageFiles", @"..\BoardPrg4\CommonLanguageFiles", mUpdateFileType.filesWithVersionInside, new string[] { "ini" }, false ),
-                    new mCheckForUpdatesFolder( "boardprg3/brdu", "brdu", mUpdateFileType.filesWithVersionInside, new string[] { "brd" }, false ),
-                    new mCheckForUpdatesFolder( "boardprg3/sicesbrdu", "brdu", mUpdateFileType.filesWithVersionInside, new string[] { "brd" }, true ),
-                    new mCheckForUpdatesFolder( "boardprg3/sensorsu", "sensorsu", mUpdateFileType.filesWithVersionInside, new string[] { "sns" }, false ),
+                    new mCheckForUpdatesFolder( "boardprg4/CommonLanguageFiles", COMMON_LANGUAGES_FOLDER, mUpdateFileType.filesWithVersionInside, new string[] { "ini" }, false ),
+                    new mCheckForUpdatesFolder( "boardprg3/brdu", DEVICE_FOLDER, mUpdateFileType.filesWithVersionInside, new string[] { "brd" }, false ),
+                    new mCheckForUpdatesFolder( "boardprg3/sicesbrdu", DEVICE_FOLDER, mUpdateFileType.filesWithVersionInside, new string[] { "brd" }, true ),
+                    new mCheckForUpdatesFolder( "boardprg3/sensorsu", SENSOR_FOLDER, mUpdateFileType.filesWithVersionInside, new string[] { "sns" }, false ),
                     new mCheckForUpdatesFolder( "boardprg3/plc", "plc", mUpdateFileType.filesWithVersionInside, new string[] { "plc.xml" }, false ),
-                    new mCheckForUpdatesFolder( "boardprg3/files", "files", mUpdateFileType.filesWithoutVersion, new string[] { "mot" }, false ),
-                    new mCheckForUpdatesFolder( "boardprg3/languages", "languages", mUpdateFileType.filesWithoutVersion, new string[] { "mot" }, false ),
+                    new mCheckForUpdatesFolder( "boardprg3/files", FILES_FOLDER, mUpdateFileType.filesWithoutVersion, new string[] { "mot" }, false ),
+                    new mCheckForUpdatesFolder( "boardprg3/languages", LANGUAGE_FOLDER, mUpdateFileType.filesWithoutVersion, new string[] { "mot" }, false ),
                     new mCheckForUpdatesFolder( "boardprg4", @"..\BoardPrg4", mUpdateFileType.setupFiles, new string[] { "msi", "exe" }, false ),
-                    new mCheckForUpdatesFolder( "boardprg4/Language", @"..\BoardPrg4", mUpdateFileType.filesWithCurrentVersionInTheName, new string[] { "lang.xml" }, false ),
+                    new mCheckForUpdatesFolder( "boardprg4/Language", @"..\..\PRIVENO\BoardPrg4", mUpdateFileType.filesWithCurrentVersionInTheName, new string[] { "lang.xml" }, false ),
                 }
             );
             locUpdateTask = new mCheckForUpdates( info );
@@ -588,6 +588,7 @@ namespace BoardPrg4.UI
             {
                 ( (mIUiManager) menuGridManager ).enableUi( true );
                 ( (mIUiManager )plcManager ).enableUi( true );
+                locProgressBar.clear();
                 if( update )
                 {
                     updateUI();

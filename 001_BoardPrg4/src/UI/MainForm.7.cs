@@ -3,8 +3,8 @@
  * refills the port combo box from the client's resource list. While the link is idle, it drops a
  * current resource that has disappeared and may auto-select a USB serial port. Update callbacks
  * only queue work on locAsyncTask. onUpdateChanged, onUpdateDone and onInstallNew then show
- * progress, list the updated files, or start a newer installer and close. Every handler that
- * checks locClosing does nothing once it is set.
+ * progress, list the updated files and read the device list again, or start a newer installer
+ * and close. Every handler that checks locClosing does nothing once it is set.
  */
 using System;
 using System.Collections.Generic;
@@ -178,6 +178,8 @@ namespace BoardPrg4.UI
 		{
 			List<string> updatedFiles =  (List<string>)argument;
 			UpdatedFilesForm.execute(this, locSettings, locLanguages, updatedFiles);
+			// the device list is read again, so that new device definitions can be selected
+			LoadDevicesList(true);
 		}
 
 		private void onInstallNew(object argument)
@@ -196,7 +198,16 @@ namespace BoardPrg4.UI
 				return;
 			}
 			// The form is closed only when Process.Start returns a process object.
-			Process p = Process.Start(fileName);
+			Process p = null;
+			try
+			{
+				p = Process.Start(fileName);
+			}
+			catch (Exception ex)
+			{
+				// a setup this system cannot start (on Linux, one that is not a .NET program)
+				Logger.LogException(ex);
+			}
 			if (p != null)
 			{
 				executeCommands(new UICommand(UICommandType.CLOSE, null, false));

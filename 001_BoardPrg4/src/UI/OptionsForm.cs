@@ -207,12 +207,12 @@ namespace BoardPrg4.UI {
 				return;
 			}
 			result = true;
-			this.Hide();
+			DialogResult = DialogResult.OK;
 		}
 
 		private void buttonCancel_Click(object sender, EventArgs e) {
 			result = false;
-			this.Hide();
+			DialogResult = DialogResult.Cancel;
 		}
 
 		private void OptionsForm_FormClosing(object sender, FormClosingEventArgs e) {

@@ -21,6 +21,8 @@ namespace BoardPrg4.UI
         /// </summary>
         public Boolean result;
 
+        private TreeNode locSelectedNode;
+
         public SelectResourceForm()
         {
             result = false;
@@ -60,12 +62,12 @@ namespace BoardPrg4.UI
 
             dialog.ShowDialog();
 
-            // The dialog is only hidden after ShowDialog, so its tree is still readable here.
+            // The node selected when OK was pressed: under Mono the end of the modal loop clears the tree's selection.
             Boolean locResult = dialog.result;
 
             if (locResult)
             {
-                TreeNode selectedNode = dialog.treeViewResources.SelectedNode;
+                TreeNode selectedNode = dialog.locSelectedNode;
                 if ((selectedNode != null) && (selectedNode.Tag != null)) resource = (IResource)selectedNode.Tag;
             }
 
@@ -102,13 +104,14 @@ namespace BoardPrg4.UI
         private void buttonOk_Click(object sender, EventArgs e)
         {
             result = true;
-            Hide();
+            locSelectedNode = treeViewResources.SelectedNode;
+            DialogResult = DialogResult.OK;
         }
 
         private void buttonCancel_Click(object sender, EventArgs e)
         {
             result = false;
-            Hide();
+            DialogResult = DialogResult.Cancel;
         }
 
         private void treeViewResources_AfterSelect(object sender, TreeViewEventArgs e)

@@ -1,7 +1,8 @@
 /*
  * The progress shown on the status bar during long exchanges: a message, a bar and an Abort
  * button. progressCallback (a ProgressDelegate) shows, moves and hides it, and answers whether the
- * user pressed Abort since the progress was shown.
+ * user pressed Abort since the last operation ended (clear, which MainForm calls then), so that the
+ * abort also stops the steps an operation has left.
  */
 using System;
 using System.Windows.Forms;
@@ -51,7 +52,6 @@ namespace BoardPrg4.UI
             switch (action)
             {
                 case ProgressAction.show:
-                    locAbortRequested = false;
                     if (messageKey != null && locLanguages != null)
                     {
                         string[] key = messageKey.Split('#');
@@ -72,6 +72,12 @@ namespace BoardPrg4.UI
             }
             Application.DoEvents();
             return locAbortRequested;
+        }
+
+        public void clear()
+        {
+            locAbortRequested = false;
+            setVisible(false);
         }
 
         public bool progressCheckAbort()

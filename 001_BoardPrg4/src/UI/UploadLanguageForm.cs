@@ -165,12 +165,14 @@ namespace BoardPrg4.UI {
 
 		private void buttonOk_Click(object sender, EventArgs e) {
 			result = true;
-			this.Hide();
+			// setting DialogResult ends the modal loop and, unlike Hide, raises FormClosed, with which
+			// Mono enables again the forms the dialog disabled
+			DialogResult = DialogResult.OK;
 		}
 
 		private void buttonCancel_Click(object sender, EventArgs e) {
 			result = false;
-			this.Hide();
+			DialogResult = DialogResult.Cancel;
 		}
 
 		protected override void Dispose(bool disposing) {

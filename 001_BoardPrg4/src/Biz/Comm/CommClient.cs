@@ -733,7 +733,7 @@ namespace BoardPrg4.Biz.Comm
             }
             if (locSettings != null)
             {
-                text = locSettings.getSetting(SpecificSettings.BaseElements.UserData, "Comm_ResConfig_" + resourceName, text);
+                text = locSettings.getSetting(SpecificSettings.BaseElements.UserData, KEY_RES_CONFIG + System.Xml.XmlConvert.EncodeLocalName(resourceName), text); // the name as a settings element: a modem's name has blanks, a port's slashes
             }
             return text;
         }
@@ -742,7 +742,7 @@ namespace BoardPrg4.Biz.Comm
         {
             if (locSettings != null)
             {
-                locSettings.setSetting(SpecificSettings.BaseElements.UserData, "Comm_ResConfig_" + resourceName, resourceConfig);
+                locSettings.setSetting(SpecificSettings.BaseElements.UserData, KEY_RES_CONFIG + System.Xml.XmlConvert.EncodeLocalName(resourceName), resourceConfig);
             }
         }
 

@@ -657,8 +657,10 @@ namespace BoardPrg4.Biz.Comm
             int sequenceAnswerRegister, int sequenceStatusRegister, int sequenceStatusCompleted, int maxTry)
         {
             aborted = false;
-            if (data == null || numberOfDataBytes < 2)
+            if (numberOfDataBytes < 2)
                 return ModbusExceptionCode.ModbusError;
+            if (data == null)
+                data = new List<byte>();    // no image (a PLC program removed): the erased memory stays empty
             int chunkSize = numberOfDataBytes & ~1;
             if (progressCallback != null)
                 progressCallback(ProgressAction.show, messageKey, 0, data.Count, 0);
