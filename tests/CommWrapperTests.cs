@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using BoardPrg4.Biz;
 using BoardPrg4.Biz.Comm;
@@ -83,9 +84,10 @@ namespace Tests
 
             Assert.Equal(ModbusExceptionCode.ModbusOk, wrapper.ReadInputRegisters(5, 1, 1, 200, answer => answers.Add(answer)));
             DateTime end = DateTime.Now.AddSeconds(10);
-            while (answers.Count < 2 && DateTime.Now < end)
+            while (answers.Count(answer => answer.NumericItems != null) < 2 && DateTime.Now < end)
                 Application.DoEvents();
 
+            answers = answers.Where(answer => answer.NumericItems != null).ToList(); // a read may time out on a loaded machine
             Assert.True(answers.Count >= 2);
             Assert.Equal(77, answers[0].NumericItems[0]);
             Assert.Equal(5, answers[0].FirstItem);

@@ -272,6 +272,7 @@ namespace Tests
                 wrapper.configuredIpAddress = "127.0.0.1";
                 wrapper.configuredTcpPort = (ushort)board.Port;
                 wrapper.configuredBusAddress = 1;
+                Thread.Sleep(1000); // the server releases the resource the test before used
                 Assert.Equal(0, wrapper.connect());
                 List<byte> data = Enumerable.Range(0, 101).Select(i => (byte)i).ToList();
                 List<int> progress = new List<int>();

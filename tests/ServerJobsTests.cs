@@ -62,6 +62,7 @@ namespace Tests
             {
                 settings.setSetting(SpecificSettings.BaseElements.UserData, "UseOldVisualStyle", "0");
                 settings.setSetting(SpecificSettings.BaseElements.UserData, "Comm_SelectedResource", "");
+                settings.setSetting(SpecificSettings.BaseElements.UserData, SpecificSettings.KEY_USERDATA_DEST_IP_MODE, "0"); // the others' tests give explicit addresses
             }
         }
 

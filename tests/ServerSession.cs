@@ -22,6 +22,9 @@ namespace Tests
 
         public ServerProcess()
         {
+            // the server of the class before may still be ending: a second one could not take the port
+            for (int i = 0; i < 200 && System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == 1117); i++)
+                Thread.Sleep(100);
             process = Process.Start(new ProcessStartInfo("mono", "\"" + new Uri(typeof(ClientServerData).Assembly.CodeBase).LocalPath + "\"") { UseShellExecute = false });
             for (int i = 0; keeper == null; i++)
             {

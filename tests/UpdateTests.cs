@@ -149,6 +149,7 @@ namespace Tests
                     // the list is disposed once its task, which reads the device list again, has run
                     return offered && listed && Application.OpenForms["UpdatedFilesForm"] == null;
                 });
+                Thread.Sleep(2000); // the task goes on reading the device list, and lets messages through while it does
                 form.BeginInvoke(new Action(() => MainFormTests.Execute(form, UICommandType.MULTI_NEW_PROJECT)));
                 Until(form, () =>
                 {
