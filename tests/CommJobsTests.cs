@@ -74,7 +74,7 @@ namespace Tests
             jobs.Settings("UseOldVisualStyle", "1", "Comm_SelectedResource", "", "LastIPAddress", "192.168.0.1", "LastTCPPort", "502", "LastBusAddress", "7");
             jobs.Text(3, 8, "Boiler 3");
 
-            string[] log = jobs.Run(SelectResourceAddressConnectAndRead);
+            string[] log = CommJobs.Run(SelectResourceAddressConnectAndRead);
 
             Assert.Contains("after config: ok enabled True", log);
             Assert.Contains("device DemoBoard 1.00 connected", log);
@@ -113,7 +113,7 @@ namespace Tests
             board.HoldingRegisters[14] = 0x0A00;
             board.HoldingRegisters[16] = 0xFFCE;
 
-            string[] log = jobs.Run(ComboSettingsAndRead, "/TYPE=DemoBoard", "/CODE=DB1", "/RELEASE=100", "/SHOWPARAMETERS");
+            string[] log = CommJobs.Run(ComboSettingsAndRead, "/TYPE=DemoBoard", "/CODE=DB1", "/RELEASE=100", "/SHOWPARAMETERS");
 
             // the resource-configuration button sits in the modem group, which TCP/IP hides
             Assert.Contains("config button visible False", log);
@@ -141,7 +141,7 @@ namespace Tests
             jobs.Settings("Comm_SelectedResource", "", "LastIPMode", "1", "LastBusAddress", "7");
             board.HoldingRegisters[0] = 57;
 
-            string[] log = jobs.Run(Nothing, "/RESOURCE=ETHERNET", "/RESCONFIG=TCP", "/ADDRESS=1", "/IPMODE=0", "/IPADDRESS=127.0.0.1", "/TCPPORT=" + board.Port,
+            string[] log = CommJobs.Run(Nothing, "/RESOURCE=ETHERNET", "/RESCONFIG=TCP", "/ADDRESS=1", "/IPMODE=0", "/IPADDRESS=127.0.0.1", "/TCPPORT=" + board.Port,
                 "/CONNECT", "/SHOWPARAMETERS", "/READPARAMETERS");
 
             Assert.Contains("device DemoBoard 1.00 connected", log);
@@ -172,7 +172,7 @@ namespace Tests
         {
             board.HoldingRegisters[0] = 42;
 
-            string[] log = jobs.Run(ChangeAndWrite, jobs.Connected("/READPARAMETERS"));
+            string[] log = CommJobs.Run(ChangeAndWrite, jobs.Connected("/READPARAMETERS"));
 
             Assert.Contains("difference P.0001 - Display contrast: 42 -> 75", log);
             Assert.Equal(75, board.HoldingRegisters[0]);
@@ -204,7 +204,7 @@ namespace Tests
             board.Password = "pw12";
             board.AccessCodes[1234] = 2;
 
-            string[] log = jobs.Run(WriteAll, jobs.Connected());
+            string[] log = CommJobs.Run(WriteAll, jobs.Connected());
 
             Assert.Equal(new[] { "ConfirmForm", "PasswordForm", "PasswordForm" }, log.Where(l => l.StartsWith("dialog ")).Select(l => l.Split(' ')[1].TrimEnd(':')).Take(3));
             Assert.Equal(1234, board.HoldingRegisters[1010]);
@@ -227,7 +227,7 @@ namespace Tests
         public void SyncClockSetsTheBoardsClockToThisMachinesTime()
         {
             DateTime before = DateTime.Now;
-            string[] log = jobs.Run(SyncClock, jobs.Connected());
+            string[] log = CommJobs.Run(SyncClock, jobs.Connected());
             DateTime after = DateTime.Now;
 
             Assert.Contains("dialog MessageBox: The device clock has been set.", log);
@@ -256,7 +256,7 @@ namespace Tests
         {
             board.AccessCodes[4321] = (ushort)ProtectionLevel.Installer;
 
-            string[] log = jobs.Run(RaiseAccessLevel, jobs.Connected());
+            string[] log = CommJobs.Run(RaiseAccessLevel, jobs.Connected());
 
             Assert.Contains("level None", log);
             Assert.Equal(4321, board.HoldingRegisters[1010]);
@@ -286,7 +286,7 @@ namespace Tests
             board.InputRegisters[1001] = 0x1234;
             board.HoldingRegisters[1009] = (ushort)ProtectionLevel.User;
 
-            string[] log = jobs.Run(StatusBar, jobs.Connected());
+            string[] log = CommJobs.Run(StatusBar, jobs.Connected());
 
             string counted = log.First(l => l.StartsWith("serial "));
             Assert.StartsWith("serial 12345678, level User, counters ", counted);
@@ -324,7 +324,7 @@ namespace Tests
         [Fact]
         public void AbortStopsARunningExchange()
         {
-            string[] log = jobs.Run(AbortRead, jobs.Connected());
+            string[] log = CommJobs.Run(AbortRead, jobs.Connected());
 
             Assert.Contains("abort", log);
             Assert.Contains("read took less than 10 s", log);
@@ -344,7 +344,7 @@ namespace Tests
         {
             board.Address = 9;
 
-            string[] log = jobs.Run(ConnectToNoBoard, "/TYPE=DemoBoard", "/CODE=DB1", "/RELEASE=100", "/SHOWPARAMETERS", "/RESOURCE=ETHERNET", "/IPADDRESS=127.0.0.1", "/TCPPORT=" + board.Port, "/ADDRESS=1");
+            string[] log = CommJobs.Run(ConnectToNoBoard, "/TYPE=DemoBoard", "/CODE=DB1", "/RELEASE=100", "/SHOWPARAMETERS", "/RESOURCE=ETHERNET", "/IPADDRESS=127.0.0.1", "/TCPPORT=" + board.Port, "/ADDRESS=1");
 
             Assert.Equal(new[] { "dialog MessageBox: Cannot read the device identification." }, log.Where(l => l.StartsWith("dialog ")));
             Assert.Contains("idle True", log);
@@ -377,7 +377,7 @@ namespace Tests
         [Fact]
         public void AServerThatClosesIsReportedOnceAndBoardPrg4Closes()
         {
-            string[] log = jobs.Run(EndTheServer, jobs.Connected());
+            string[] log = CommJobs.Run(EndTheServer, jobs.Connected());
 
             Assert.Equal(new[] { "dialog MessageBox: The communication server has closed. The program will close." }, log.Where(l => l.StartsWith("dialog ")));
             Assert.Contains("main form closed", log);
@@ -463,20 +463,21 @@ namespace Tests
         }
 
         /// <summary>starts BoardPrg4 (on a thread of its own: it names the thread it runs on), runs the script once its start is over, and gives back what the script noted</summary>
-        public string[] Run(Action<MainForm> script, params string[] arguments)
+        public static string[] Run(Action<MainForm> script, params string[] arguments)
         {
             MainFormTests.Probe probe = null;
             Exception error = null;
-            Environment.SetEnvironmentVariable(ScriptVariable, script.Method.Name);
+            Environment.SetEnvironmentVariable(ScriptVariable, script.Method.DeclaringType.FullName + ":" + script.Method.Name);
             Thread thread = new Thread(() =>
             {
                 try { probe = MainFormTests.RunBoardPrg4(arguments, RunScript); }
                 catch (Exception e) { error = e; }
             });
             thread.SetApartmentState(ApartmentState.STA);
+            Environment.SetEnvironmentVariable(LogVariable, null);
             thread.Start();
             if (!thread.Join(TimeSpan.FromMinutes(2)))
-                throw new TimeoutException("BoardPrg4 did not end within 2 minutes");
+                throw new TimeoutException("BoardPrg4 did not end within 2 minutes:\n" + Environment.GetEnvironmentVariable(LogVariable));
             if (error != null)
                 throw error;
             Assert.True(probe.Done, string.Join("\n", probe.Texts));
@@ -485,7 +486,7 @@ namespace Tests
 
         // ---- commands from the scripts, carried out in the tests' domain ----
 
-        private const string CommandVariable = "COMMJOBS_COMMAND", PortVariable = "COMMJOBS_BOARD_PORT", ScriptVariable = "COMMJOBS_SCRIPT";
+        private const string CommandVariable = "COMMJOBS_COMMAND", PortVariable = "COMMJOBS_BOARD_PORT", ScriptVariable = "COMMJOBS_SCRIPT", LogVariable = "COMMJOBS_LOG";
 
         private void RunCommands()
         {
@@ -576,6 +577,7 @@ namespace Tests
                 Log.Add(text);
                 if (Probe != null)
                     Probe.Texts = Log.ToArray();
+                Environment.SetEnvironmentVariable(LogVariable, string.Join("\n", Log));
             }
         }
 
@@ -668,8 +670,8 @@ namespace Tests
             Probe = probe;
             WatchDialogs();
             form.FormClosed += (sender, e) => Note("main form closed");
-            MethodInfo script = typeof(CommJobsTests).GetMethod(Environment.GetEnvironmentVariable(ScriptVariable), BindingFlags.Static | BindingFlags.NonPublic)
-                ?? typeof(CommServerClosedTests).GetMethod(Environment.GetEnvironmentVariable(ScriptVariable), BindingFlags.Static | BindingFlags.NonPublic);
+            string[] name = Environment.GetEnvironmentVariable(ScriptVariable).Split(':');
+            MethodInfo script = Type.GetType(name[0]).GetMethod(name[1], BindingFlags.Static | BindingFlags.NonPublic);
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
             timer.Tick += (sender, e) =>
             {

@@ -296,6 +296,35 @@ namespace Tests
             return new[] { reset, Param(form, "P.0001").editValue };
         }
 
+        private static string[] PageSetupAndPrintToAFile(MainForm form)
+        {
+            string file = Path.Combine(Work, "printed.pdf");
+            Execute(form, UICommandType.SHOW_CONFIG);
+            WhenShown("DialogForm", dialog =>
+            {
+                ((RadioButton)All(dialog).First(c => c.Name == "radio_landscape")).Checked = true;
+                Press(dialog, "button_ok");
+            });
+            Click(form, "toolStripMenuFilePrintSetup");
+            WhenShown("DialogForm", dialog =>
+            {
+                All(dialog).OfType<CheckBox>().First(c => c.Text.Replace("&", "") == "Print to file").Checked = true;
+                WhenFileDialogShown(file);
+                All(dialog).OfType<Button>().First(b => b.Text == "OK").PerformClick();
+            });
+            Click(form, "toolStripMenuFilePrint");
+            return File.ReadAllLines(file).Where(l => l.StartsWith("%%Pages:") || l.StartsWith("%%DocumentMedia:")).ToArray();
+        }
+
+        [Fact]
+        public void PrintsTheConfigurationToAFileOnThePageSetUp()
+        {
+            string[] comments = Run(nameof(PageSetupAndPrintToAFile));
+
+            Assert.Contains("%%Pages: 6", comments);
+            Assert.Contains(comments, l => l.StartsWith("%%DocumentMedia: 297x210mm")); // A4, landscape
+        }
+
         [Fact]
         public void SavesTheEditedValuesToAParFileThatLoadsBack()
         {

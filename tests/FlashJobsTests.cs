@@ -68,7 +68,7 @@ namespace Tests
         [Fact]
         public void UploadLanguageFlashesTheChosenLanguageFile()
         {
-            string[] log = Run(UploadLanguage, jobs.Connected());
+            string[] log = CommJobs.Run(UploadLanguage, jobs.Connected());
 
             Assert.Contains("files IT - Italiano DemoBoard#1#IT.mot", log);
             Assert.Equal(new[] { "dialog UploadLanguageForm: Upload a language", "dialog ConfirmForm: Upload the language Italiano into the device?" },
@@ -95,7 +95,7 @@ namespace Tests
         [Fact]
         public void AbortStopsTheUploadAfterTheChunkUnderWay()
         {
-            string[] log = Run(AbortUpload, jobs.Connected());
+            string[] log = CommJobs.Run(AbortUpload, jobs.Connected());
 
             Assert.Contains("abort", log);
             Assert.Contains("dialog MessageBox: The command was not carried out.", log);
@@ -123,7 +123,7 @@ namespace Tests
             silence.Start();
 
             DateTime start = DateTime.Now;
-            string[] log = Run(UploadToABoardThatStopsAnswering, jobs.Connected());
+            string[] log = CommJobs.Run(UploadToABoardThatStopsAnswering, jobs.Connected());
 
             Assert.Contains("dialog MessageBox: The command was not carried out.", log);
             Assert.InRange(Memory(AnyFlash, 1).Count, 256, 256 + 64);
@@ -147,7 +147,7 @@ namespace Tests
         {
             board.HoldingRegisters[1009] = (ushort)ProtectionLevel.PRIVENO;
 
-            string[] log = Run(WriteEventLog, jobs.Connected());
+            string[] log = CommJobs.Run(WriteEventLog, jobs.Connected());
 
             List<byte> image = Memory(Configuration, 0);
             Assert.Equal(image.Count, BitConverter.ToInt32(image.ToArray(), 0));
@@ -190,7 +190,7 @@ namespace Tests
         {
             board.HoldingRegisters[1009] = (ushort)ProtectionLevel.PRIVENO;
 
-            string[] log = Run(LoadAndWritePlc, jobs.Connected());
+            string[] log = CommJobs.Run(LoadAndWritePlc, jobs.Connected());
 
             Assert.Contains("load enabled True", log);
             Assert.Equal(Mot("plc/DemoPlc.mot"), Memory(Plc, 0));
@@ -219,7 +219,7 @@ namespace Tests
         {
             board.HoldingRegisters[1009] = (ushort)ProtectionLevel.PRIVENO;
 
-            string[] log = Run(ChooseAndWriteFile, jobs.Connected());
+            string[] log = CommJobs.Run(ChooseAndWriteFile, jobs.Connected());
 
             List<byte> file = Mot("Files/01#0100#DEMOECU#0001.mot");
             List<byte> table = new List<byte> { 12, 0, 0, 0, 1, 0, 12, 0, 0x00, 0xFF, 0xAA, 0x55 };
@@ -288,57 +288,6 @@ namespace Tests
                 Assert.Equal(data.Concat(new byte[] { 0xFF }), Memory(AnyFlash, 1));
                 Assert.Equal(2, board.HoldingRegisters[2002]);
             }
-        }
-
-        // ---- BoardPrg4's domain ----
-
-        private const string ScriptVariable = "FLASHJOBS_SCRIPT";
-
-        /// <summary>runs a script of this class as CommJobs.Run does for CommJobsTests', with CommJobs' dialog answers and notes</summary>
-        private static string[] Run(Action<MainForm> script, params string[] arguments)
-        {
-            MainFormTests.Probe probe = null;
-            Exception error = null;
-            Environment.SetEnvironmentVariable(ScriptVariable, script.Method.Name);
-            Thread thread = new Thread(() =>
-            {
-                try { probe = MainFormTests.RunBoardPrg4(arguments, RunScript); }
-                catch (Exception e) { error = e; }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.IsBackground = true;
-            thread.Start();
-            Assert.True(thread.Join(TimeSpan.FromSeconds(120)), "BoardPrg4 did not end");
-            if (error != null)
-                throw error;
-            Assert.True(probe.Done, string.Join("\n", probe.Texts));
-            return probe.Texts;
-        }
-
-        private static void RunScript(MainForm form, MainFormTests.Probe probe)
-        {
-            typeof(CommJobs).GetField("Probe", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, probe);
-            typeof(CommJobs).GetMethod("WatchDialogs", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-            MethodInfo script = typeof(FlashJobsTests).GetMethod(Environment.GetEnvironmentVariable(ScriptVariable), BindingFlags.Static | BindingFlags.NonPublic);
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
-            timer.Tick += (sender, e) =>
-            {
-                if (CommJobs.Get<object>(form, "locUpdateTask") == null || CommJobs.Get<int>(form, "locDisableUi") > 0)
-                    return;
-                timer.Stop();
-                try
-                {
-                    script.Invoke(null, new object[] { form });
-                    probe.Done = true;
-                }
-                catch (Exception ex)
-                {
-                    CommJobs.Note((ex.InnerException ?? ex).ToString());
-                }
-                if (!form.IsDisposed && !CommJobs.Get<bool>(form, "locClosing"))
-                    MainFormTests.Execute(form, UICommandType.CLOSE);
-            };
-            timer.Start();
         }
     }
 }

@@ -57,6 +57,9 @@ namespace Tests
                 while ((form = Application.OpenForms["MainForm"] as MainForm) == null || !form.Visible)
                     Thread.Sleep(100);
                 Thread.Sleep(500);
+                // the start-up (the server's handshake) turns DoEvents: a script must not run inside it
+                while ((bool)form.Invoke(new Func<bool>(() => new System.Diagnostics.StackTrace().ToString().Contains("MainForm_Shown"))))
+                    Thread.Sleep(100);
                 form.BeginInvoke(new Action(() => script(form, probe)));
             }) { IsBackground = true }.Start();
         }

@@ -12,6 +12,7 @@ using BoardPrg4.UI;
 using BoardStandIn;
 using SimoneStandIn;
 using Xunit;
+using static Tests.CommJobs;
 
 namespace Tests
 {
@@ -19,7 +20,7 @@ namespace Tests
     /// The jobs of the server's other resources, from BoardPrg4's start: the modem (the TAPI stand-in's line calls
     /// the board stand-in on 127.0.0.1:5021) and the Ethernet resource in IP mode Simone (the Simone stand-in gives
     /// the board's address). The board stand-in is set up from the demo board's definition; the scripts drive the main
-    /// form as CommJobsTests' do (a copy of what they need of CommJobs).
+    /// form with CommJobs' helpers, as CommJobsTests' do.
     /// </summary>
     [Collection("server")]
     public class ServerJobsTests : IClassFixture<ServerProcess>, IDisposable
@@ -165,175 +166,6 @@ namespace Tests
 
             Assert.Equal(new[] { "dialog MessageBox: Cannot get the device address from the Simone server." }, log.Where(l => l.StartsWith("dialog ")));
             Assert.Contains("idle True", log);
-        }
-
-        // ---- running BoardPrg4 (from CommJobs) ----
-
-        private const string ScriptVariable = "SERVERJOBS_SCRIPT", LogVariable = "SERVERJOBS_LOG";
-
-        private static string[] Run(Action<MainForm> script, params string[] arguments)
-        {
-            MainFormTests.Probe probe = null;
-            Exception error = null;
-            Environment.SetEnvironmentVariable(ScriptVariable, script.Method.Name);
-            Thread thread = new Thread(() =>
-            {
-                try { probe = MainFormTests.RunBoardPrg4(arguments, RunScript); }
-                catch (Exception e) { error = e; }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.IsBackground = true;
-            Environment.SetEnvironmentVariable(LogVariable, null);
-            thread.Start();
-            Assert.True(thread.Join(120000), "BoardPrg4 did not end:\n" + Environment.GetEnvironmentVariable(LogVariable));
-            if (error != null)
-                throw error;
-            Assert.True(probe.Done, string.Join("\n", probe.Texts));
-            return probe.Texts;
-        }
-
-        // ---- in BoardPrg4's domain ----
-
-        private static readonly List<string> Log = new List<string>();
-        private static readonly List<KeyValuePair<string, Action<Form>>> Answers = new List<KeyValuePair<string, Action<Form>>>();
-        private static MainFormTests.Probe Probe;
-
-        private static T Get<T>(object owner, string name)
-        {
-            FieldInfo field = null;
-            for (Type type = owner.GetType(); field == null && type != null; type = type.BaseType)
-                field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            return (T)field.GetValue(owner);
-        }
-
-        private static T Find<T>(Form dialog, string name) where T : Control
-        {
-            return (T)dialog.Controls.Find(name, true).First();
-        }
-
-        private static DeviceConfiguration Configuration(MainForm form)
-        {
-            return Get<DeviceConfiguration>(form, "locSelectedDeviceConf");
-        }
-
-        private static CommWrapper Comm(MainForm form)
-        {
-            return Get<CommWrapper>(form, "locCommWrapper");
-        }
-
-        private static string Device(MainForm form)
-        {
-            DeviceConfiguration device = Configuration(form);
-            return (device == null ? "none" : device.specificDevice.device.name + " " + (device.firmwareLevel / 100) + "." + (device.firmwareLevel % 100).ToString("00"))
-                + (Comm(form).isRealConnected ? " connected" : "");
-        }
-
-        private static void NoteParameters(MainForm form, params string[] codes)
-        {
-            foreach (Parameter parameter in Configuration(form).parameters)
-                if (codes.Contains(parameter.codeName))
-                    Note(parameter.codeName + " device " + parameter.deviceValue + " PC " + parameter.editValue);
-        }
-
-        private static void Note(string text)
-        {
-            lock (Log)
-            {
-                Log.Add(text);
-                if (Probe != null)
-                    Probe.Texts = Log.ToArray();
-                Environment.SetEnvironmentVariable(LogVariable, string.Join("\n", Log));
-            }
-        }
-
-        private static void Click(MainForm form, string name)
-        {
-            ToolStripItem item = Get<ToolStripItem>(form, name);
-            if (!item.Available || !item.Enabled)
-                throw new InvalidOperationException(name + " cannot be clicked");
-            item.PerformClick();
-        }
-
-        private static void Answer(string type, Action<Form> answer)
-        {
-            lock (Answers)
-                Answers.Add(new KeyValuePair<string, Action<Form>>(type, answer));
-        }
-
-        private static void Press(Form dialog, string button)
-        {
-            if (dialog.GetType().Name == "MessageBoxForm")
-                Get<Button[]>(dialog, "buttons").First(b => b != null && b.Text.Replace("&", "") == button).PerformClick();
-            else
-                Find<Button>(dialog, button).PerformClick();
-        }
-
-        /// <summary>answers each dialog shown with the next answer given for its type; message boxes get OK, confirmations No (or OK), others are closed</summary>
-        private static void WatchDialogs()
-        {
-            HashSet<Form> seen = new HashSet<Form>();
-            new Thread(() =>
-            {
-                while (true)
-                {
-                    Thread.Sleep(100);
-                    Form[] forms;
-                    try { forms = Application.OpenForms.Cast<Form>().ToArray(); }
-                    catch (Exception) { continue; }
-                    foreach (Form dialog in forms.Where(f => !(f is MainForm) && f.Visible && f.Modal && !seen.Contains(f)))
-                    {
-                        seen.Add(dialog);
-                        Thread.Sleep(300);
-                        dialog.BeginInvoke(new Action(() =>
-                        {
-                            Note("dialog " + (dialog.GetType().Name == "MessageBoxForm" ? "MessageBox: " + Get<string>(dialog, "msgbox_text")
-                                : dialog is ConfirmForm ? "ConfirmForm: " + Get<Label>(dialog, "labelMessage").Text : dialog.GetType().Name));
-                            Action<Form> answer = null;
-                            lock (Answers)
-                            {
-                                int index = Answers.FindIndex(a => a.Key == dialog.GetType().Name);
-                                if (index >= 0)
-                                {
-                                    answer = Answers[index].Value;
-                                    Answers.RemoveAt(index);
-                                }
-                            }
-                            if (answer == null && dialog.GetType().Name == "MessageBoxForm")
-                                answer = d => Press(d, "OK");
-                            if (answer == null && dialog is ConfirmForm)
-                                answer = d => Press(d, Find<Button>(d, "buttonNo").Visible ? "buttonNo" : "buttonOk");
-                            (answer ?? (d => d.Close()))(dialog);
-                        }));
-                    }
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        /// <summary>once BoardPrg4's start (which runs the command line) is over, the script runs; then BoardPrg4 is closed</summary>
-        private static void RunScript(MainForm form, MainFormTests.Probe probe)
-        {
-            Probe = probe;
-            WatchDialogs();
-            MethodInfo script = typeof(ServerJobsTests).GetMethod(Environment.GetEnvironmentVariable(ScriptVariable), BindingFlags.Static | BindingFlags.NonPublic);
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
-            timer.Tick += (sender, e) =>
-            {
-                if (Get<object>(form, "locUpdateTask") == null || Get<int>(form, "locDisableUi") > 0)
-                    return;
-                timer.Stop();
-                try
-                {
-                    script.Invoke(null, new object[] { form });
-                    probe.Done = true;
-                }
-                catch (Exception ex)
-                {
-                    Note((ex.InnerException ?? ex).ToString());
-                }
-                if (!form.IsDisposed && !Get<bool>(form, "locClosing"))
-                    MainFormTests.Execute(form, UICommandType.CLOSE);
-            };
-            timer.Start();
         }
     }
 }

@@ -752,7 +752,7 @@ namespace BoardPrg4.UI
 
             bool doNothing = false;
             string pdfFileName = "";
-            if (printDialog.PrintToFile)
+            if (printDialog.PrintToFile || printDialog.PrinterSettings.PrintToFile) // Mono's dialog only sets the latter
             {
                 SaveFileDialog doc = new SaveFileDialog();
                 doc.AddExtension = true;

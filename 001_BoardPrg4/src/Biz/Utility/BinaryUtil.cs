@@ -4,6 +4,9 @@ using System.Text;
 using BoardPrg4.GenericBiz;
 using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace BoardPrg4.Biz.Utility
@@ -486,6 +489,7 @@ namespace BoardPrg4.Biz.Utility
         public static string serializeToAsciiHex(object anyObject)
         {
             BinaryFormatter fmt = new BinaryFormatter();
+            fmt.SurrogateSelector = new SkipUnserializable();
             MemoryStream stm = new MemoryStream();
             fmt.Serialize(stm, anyObject);
             return toHexString(ListOfByteUtil.fromByteArray(stm.ToArray()));
@@ -495,7 +499,45 @@ namespace BoardPrg4.Biz.Utility
         {
             MemoryStream stm = new MemoryStream(fromHexString(asciiHex).ToArray(), false);
             BinaryFormatter fmt = new BinaryFormatter();
+            fmt.SurrogateSelector = new SkipUnserializable();
             return fmt.Deserialize(stm);
+        }
+
+        /// <summary>
+        /// leaves out the members whose type is not serializable (under Mono, the printing services and the
+        /// printer's lists that PrinterSettings holds): they come back as a new object of the type has them
+        /// </summary>
+        private class SkipUnserializable : SurrogateSelector, ISerializationSurrogate
+        {
+            private static FieldInfo[] members(Type type, bool kept)
+            {
+                return FormatterServices.GetSerializableMembers(type).Cast<FieldInfo>()
+                    .Where(f => kept == (!f.FieldType.IsClass || f.FieldType == typeof(object) || f.FieldType.IsSerializable)).ToArray();
+            }
+
+            public override ISerializationSurrogate GetSurrogate(Type type, StreamingContext context, out ISurrogateSelector selector)
+            {
+                selector = this;
+                if (type.IsSerializable && !typeof(ISerializable).IsAssignableFrom(type) && members(type, false).Length > 0)
+                    return this;
+                return base.GetSurrogate(type, context, out selector);
+            }
+
+            public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
+            {
+                object[] values = FormatterServices.GetObjectData(obj, members(obj.GetType(), true));
+                for (int i = 0; i < values.Length; i++)
+                    info.AddValue(i.ToString(), values[i]);
+            }
+
+            public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
+            {
+                FieldInfo[] kept = members(obj.GetType(), true), skipped = members(obj.GetType(), false);
+                FormatterServices.PopulateObjectMembers(obj, kept, kept.Select((f, i) => info.GetValue(i.ToString(), f.FieldType)).ToArray());
+                if (obj.GetType().GetConstructor(Type.EmptyTypes) != null)
+                    FormatterServices.PopulateObjectMembers(obj, skipped, FormatterServices.GetObjectData(Activator.CreateInstance(obj.GetType()), skipped));
+                return obj;
+            }
         }
 
         #endregion
