@@ -21,6 +21,12 @@ namespace Tests
         public CommWrapperTests(ServerProcess server)
         {
             board = server.Board;
+            SetUp(wrapper, settings, board);
+        }
+
+        /// <summary>the wrapper initialized and set to reach the board on the server's ETHERNET resource, at bus address 1</summary>
+        public static void SetUp(CommWrapper wrapper, SpecificSettings settings, ModbusBoard board)
+        {
             Assert.True(wrapper.initialize("Tests", null, settings, new Languages("BoardPrg4Tests"), () => false));
             wrapper.selectCommResource("ETHERNET");
             wrapper.configuredIpType = IpAddressType.Explicit;

@@ -10,6 +10,7 @@ using BoardPrg4.GenericBiz;
 using BoardPrg4.UI;
 using BoardPrg4.UI.UserControls;
 using Xunit;
+using static Tests.CommJobs;
 
 namespace Tests
 {
@@ -74,16 +75,7 @@ namespace Tests
             return probe.Texts;
         }
 
-        // ---- helpers that run in BoardPrg4's domain ----
-
-        private static T Get<T>(object owner, string name)
-        {
-            Type type = owner.GetType();
-            FieldInfo field = null;
-            for (; field == null && type != null; type = type.BaseType)
-                field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            return (T)field.GetValue(owner);
-        }
+        // ---- helpers that run in BoardPrg4's domain (Get and Press are CommJobs') ----
 
         private static object Call(object owner, string name, params object[] arguments)
         {
@@ -139,15 +131,6 @@ namespace Tests
                 try { dialog?.BeginInvoke(new Action(() => answer(dialog))); }
                 catch (InvalidOperationException) { }
             }) { IsBackground = true }.Start();
-        }
-
-        /// <summary>a button of a dialog, by name, or by text in a message box</summary>
-        private static void Press(Form dialog, string button)
-        {
-            if (dialog.GetType().Name == "MessageBoxForm")
-                Get<Button[]>(dialog, "buttons").First(b => b != null && b.Text.Replace("&", "") == button).PerformClick();
-            else
-                ((Button)All(dialog).First(c => c.Name == button)).PerformClick();
         }
 
         /// <summary>answers a file dialog of Mono (Open, Save As) with the file name</summary>

@@ -266,12 +266,7 @@ namespace Tests
             using (SpecificSettings settings = new SpecificSettings("BoardPrg4Tests"))
             {
                 CommWrapper wrapper = new CommWrapper();
-                Assert.True(wrapper.initialize("Tests", null, settings, new Languages("BoardPrg4Tests"), () => false));
-                wrapper.selectCommResource("ETHERNET");
-                wrapper.configuredIpType = IpAddressType.Explicit;
-                wrapper.configuredIpAddress = "127.0.0.1";
-                wrapper.configuredTcpPort = (ushort)board.Port;
-                wrapper.configuredBusAddress = 1;
+                CommWrapperTests.SetUp(wrapper, settings, board);
                 Thread.Sleep(1000); // the server releases the resource the test before used
                 Assert.Equal(0, wrapper.connect());
                 List<byte> data = Enumerable.Range(0, 101).Select(i => (byte)i).ToList();
