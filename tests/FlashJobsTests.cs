@@ -172,6 +172,8 @@ namespace Tests
             TabControl tabs = CommJobs.Get<TabControl>(form, "tabControlCategories");
             tabs.SelectedTab = CommJobs.Get<TabPage>(form, "tabPagePlc");
             ToolStripButton load = CommJobs.Get<ToolStripButton>(CommJobs.Get<object>(form, "plcManager"), "toolStripButtonLoadPlc");
+            for (int i = 0; i < 50 && !load.Enabled; i++)
+                CommJobs.Wait(100); // the PLC page's buttons follow the connection and access level once it has been redrawn
             CommJobs.Note("load enabled " + load.Enabled);
             load.PerformClick();
             foreach (Parameter setpoint in device.parameters.Cast<Parameter>().Where(p => p.codeName == "P.0070" || p.codeName == "P.0071"))
