@@ -236,7 +236,8 @@ namespace FenreMex
                     theLastRxTime = DateTime.Now;
                     try
                     {
-                        theConnected = ((theSocket.Poll(1, SelectMode.SelectRead)) && (theSocket.Available == 0)) ? false : true;
+                        // closed only if still readable with nothing to read: the pending BeginReceive may take the bytes between Poll and Available
+                        theConnected = ((theSocket.Poll(1, SelectMode.SelectRead)) && (theSocket.Available == 0) && theSocket.Poll(1, SelectMode.SelectRead)) ? false : true;
                     }
                     catch (SocketException)
                     {

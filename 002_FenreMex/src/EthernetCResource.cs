@@ -950,7 +950,8 @@ namespace FenreMex
 						LastRxTime = DateTime.Now;
                        	try
 		                {	// questo e' l'algoritmo per il check di connessione non bloccante
-							isConnected = !(theSocket.Poll(1, SelectMode.SelectRead) && (theSocket.Available == 0));
+							// closed only if still readable with nothing to read: the pending BeginReceive may take the bytes between Poll and Available
+							isConnected = !(theSocket.Poll(1, SelectMode.SelectRead) && (theSocket.Available == 0) && theSocket.Poll(1, SelectMode.SelectRead));
 		                }
 		                catch (SocketException)
 		                {
@@ -1068,14 +1069,14 @@ namespace FenreMex
 					{
 						NextTransactionID = 0;
 					}
+					// discard possible old messages
+					ResourceReceive();
+					receiveBuffer = new MemoryStream();
 					ResourceSend(thisMsg);
 					sentBytes += thisMsg.sentData.Length;
 					sentMessages++;
 					thisMsg.client.sentMessages++;
 					((HardwareLink)thisMsg.softwareLink).sentMessages++;
-					// discard possible old messages
-					ResourceReceive();
-					receiveBuffer = new MemoryStream();
 					// start the response timeout
 					dataManagementTimer.Restart();
 					dataManagementStatus = DataManagementStatus.waitingAnswer;

@@ -278,13 +278,13 @@ namespace FenreMex
                         break;
                     case DataManagementStatus.transmit:
                         theMessage.setQueryBinary(0);
+                        ResourceReceive(); // discard old bytes
+                        receiveBuffer = new MemoryStream();
                         ResourceSend(theMessage.sentData);
                         sentBytes += theMessage.sentData.Length;
                         sentMessages++;
                         theMessage.client.sentMessages++;
                         theMessage.softwareLink.sentMessages++;
-                        ResourceReceive(); // discard old bytes
-                        receiveBuffer = new MemoryStream();
                         dataManagementTimer.Restart();
                         dataManagementStatus = DataManagementStatus.waitingAnswer;
                         goOn = true;

@@ -1059,7 +1059,8 @@ namespace BoardPrg4.Biz.Comm
                     locLastRxTime = DateTime.Now;
                     try
                     {
-                        flag = !locServerSocket.Poll(1, SelectMode.SelectRead) || locServerSocket.Available != 0;
+                        // closed only if still readable with nothing to read: the pending BeginReceive may take the bytes between Poll and Available
+                        flag = !locServerSocket.Poll(1, SelectMode.SelectRead) || locServerSocket.Available != 0 || !locServerSocket.Poll(1, SelectMode.SelectRead);
                     }
                     catch (SocketException)
                     {
