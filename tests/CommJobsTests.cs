@@ -672,12 +672,8 @@ namespace Tests
             form.FormClosed += (sender, e) => Note("main form closed");
             string[] name = Environment.GetEnvironmentVariable(ScriptVariable).Split(':');
             MethodInfo script = Type.GetType(name[0]).GetMethod(name[1], BindingFlags.Static | BindingFlags.NonPublic);
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
-            timer.Tick += (sender, e) =>
+            WhenStarted(form, () =>
             {
-                if (Get<object>(form, "locUpdateTask") == null || Get<int>(form, "locDisableUi") > 0)
-                    return;
-                timer.Stop();
                 try
                 {
                     script.Invoke(null, new object[] { form });
@@ -695,6 +691,19 @@ namespace Tests
                         MainFormTests.Execute(form, UICommandType.CLOSE);
                 };
                 close.Start();
+            });
+        }
+
+        /// <summary>in BoardPrg4's domain: runs the action once the start (OnStart, which runs the command line and lets messages through while it waits for the server) is over</summary>
+        public static void WhenStarted(MainForm form, Action action)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (sender, e) =>
+            {
+                if (Get<object>(form, "locUpdateTask") == null || Get<int>(form, "locDisableUi") > 0)
+                    return;
+                timer.Stop();
+                action();
             };
             timer.Start();
         }

@@ -181,16 +181,7 @@ namespace Tests
         /// </summary>
         private static void Guard(MainForm form, MainFormTests.Probe probe)
         {
-            // the start (OnStart, which lets messages through while it waits for the server) must be over
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
-            timer.Tick += (sender, e) =>
-            {
-                if (Get<object>(form, "locUpdateTask") == null || Get<int>(form, "locDisableUi") > 0)
-                    return;
-                timer.Stop();
-                RunScript(form, probe);
-            };
-            timer.Start();
+            WhenStarted(form, () => RunScript(form, probe));
         }
 
         private static void RunScript(MainForm form, MainFormTests.Probe probe)
