@@ -126,6 +126,32 @@ namespace Tests
             Assert.Contains("P.0009 device -5.0 PC -5.0", log);
         }
 
+        private static void ModemSettingsConfigure(MainForm form)
+        {
+            ToolStripComboBox combo = CommJobs.Get<ToolStripComboBox>(form, "toolStripComboBoxCommRes");
+            combo.SelectedItem = combo.Items.Cast<string>().First(item => item == "TAPI stand-in modem");
+            CommJobs.Answer("SelectAddressForm", dialog =>
+            {
+                // runs in the message loop that the dialog turns while it waits for the server's answer
+                dialog.BeginInvoke(new Action(() => CommJobs.Note("waiting: address enabled " + CommJobs.Find<TextBox>(dialog, "txtModbusAddress").Enabled)));
+                CommJobs.Press(dialog, "butConfig");
+                CommJobs.Note("answered: address enabled " + CommJobs.Find<TextBox>(dialog, "txtModbusAddress").Enabled + ", config " + CommJobs.Comm(form).currentResourceConfig);
+                CommJobs.Press(dialog, "butOk");
+            });
+            CommJobs.Click(form, "toolStripButtonCommSettings");
+        }
+
+        [Fact]
+        public void TheModemsConfigureInSettingsAsksTheServer()
+        {
+            jobs.Settings(CommClient.KEY_RES_CONFIG + System.Xml.XmlConvert.EncodeLocalName("TAPI stand-in modem"), "ATX3");
+
+            string[] log = CommJobs.Run(ModemSettingsConfigure, "/TYPE=DemoBoard", "/CODE=DB1", "/RELEASE=100", "/SHOWPARAMETERS");
+
+            // under Mono the TAPI stand-in has no configuration dialog: the configuration comes back as it was sent
+            Assert.Equal(new[] { "waiting: address enabled False", "answered: address enabled True, config ATX3" }, log.Where(l => l.Contains("address enabled")));
+        }
+
         // ---- the command line ----
 
         private static void Nothing(MainForm form)
@@ -331,6 +357,57 @@ namespace Tests
             Assert.Contains("dialog MessageBox: The device clock has been set.", log);
         }
 
+        // ---- View > Counters ----
+
+        private static void ReadTheCounters(MainForm form)
+        {
+            CommJobs.Click(form, "toolStripMenuViewCounters");
+            CommJobs.Click(form, "toolStripMenuCommRead");
+            foreach (DataGridViewRow row in CommJobs.Get<BoardPrg4.UI.UserControls.MenuGridManager>(form, "menuGridManager").dataGridViewParams.Rows)
+                CommJobs.Note("counter " + string.Join(" | ", row.Cells.Cast<DataGridViewCell>().Select(c => c.Value)));
+            CommJobs.Click(form, "toolStripMenuViewConfiguration");
+            CommJobs.Note("tabs " + string.Join(" ", CommJobs.Get<TabControl>(form, "tabControlCategories").TabPages.Cast<TabPage>().Select(p => p.Name)));
+        }
+
+        [Fact]
+        public void ViewCountersShowsTheCountersThatReadFillsAndConfigurationComesBack()
+        {
+            board.HoldingRegisters[200] = 1234;
+            board.HoldingRegisters[201] = 0;
+
+            string[] log = CommJobs.Run(ReadTheCounters, jobs.Connected());
+
+            Assert.Contains(log, l => l.StartsWith("counter C.0001 | Working hours | h | 1234"));
+            Assert.Contains(log, l => l.StartsWith("tabs tabPageParameters tabPageIO"));
+        }
+
+        // ---- a board that is lost ----
+
+        private static void LoseTheBoardAndConnectAgain(MainForm form)
+        {
+            CommJobs.Command("board-off");
+            ToolStripItem connect = CommJobs.Get<ToolStripItem>(form, "toolStripMenuCommConnect");
+            for (int i = 0; i < 100 && !connect.Available; i++)
+                CommJobs.Wait(100);
+            CommJobs.Note("idle " + CommJobs.Comm(form).isIdle + ", status " + CommJobs.Get<ToolStripItem>(form, "toolStripStatusCommRes").Text);
+            CommJobs.Click(form, "toolStripMenuCommConnect");
+            CommJobs.Note("device " + CommJobs.Device(form));
+            CommJobs.Click(form, "toolStripMenuCommRead");
+            CommJobs.NoteParameters(form, "P.0001");
+        }
+
+        [Fact]
+        public void ALostBoardLeavesTheLinkAndConnectReachesItAgain()
+        {
+            board.HoldingRegisters[0] = 33;
+
+            string[] log = CommJobs.Run(LoseTheBoardAndConnectAgain, jobs.Connected());
+
+            Assert.Contains("idle True, status TCP/IP: free", log);
+            Assert.Contains("device DemoBoard 1.00 connected", log);
+            Assert.Contains("P.0001 device 33 PC 33", log);
+        }
+
         // ---- a board that does not answer ----
 
         private static void ConnectToNoBoard(MainForm form)
@@ -500,6 +577,8 @@ namespace Tests
                     Board.Address = 9;
                 if (command == "board-answers")
                     Board.Address = 1;
+                if (command == "board-off")
+                    Board.CloseLinks();
                 if (command == "server-ends")
                     ((Process)typeof(ServerProcess).GetField("process", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(server)).Kill();
                 Environment.SetEnvironmentVariable(CommandVariable, null);

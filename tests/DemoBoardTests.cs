@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -274,6 +275,7 @@ namespace Tests
         {
             string file = Path.Combine(Work, "printed.pdf");
             Execute(form, UICommandType.SHOW_CONFIG);
+            EditCell(form, "P.0004", "Printed plant");
             WhenShown("DialogForm", dialog =>
             {
                 ((RadioButton)All(dialog).First(c => c.Name == "radio_landscape")).Checked = true;
@@ -297,6 +299,8 @@ namespace Tests
 
             Assert.Contains("%%Pages: 6", comments);
             Assert.Contains(comments, l => l.StartsWith("%%DocumentMedia: 297x210mm")); // A4, landscape
+            Process text = Process.Start(new ProcessStartInfo("ps2ascii", Path.Combine(Work, "printed.pdf")) { UseShellExecute = false, RedirectStandardOutput = true });
+            Assert.Matches(@"P\.0004 +Plant name +Printed plant", text.StandardOutput.ReadToEnd());
         }
 
         [Fact]
@@ -405,20 +409,68 @@ namespace Tests
             Assert.Equal(new[] { "The activation code is not valid.", "False" }, Run(nameof(WrongActivationCode)));
         }
 
+        /// <summary>input given as a user gives it, through the X server: xdotool with the arguments</summary>
+        private static void User(params string[] arguments)
+        {
+            Process tool = Process.Start(new ProcessStartInfo("xdotool", string.Join(" ", arguments)) { UseShellExecute = false });
+            while (!tool.HasExited)
+                Wait(20);
+            Wait(300);
+        }
+
+        /// <summary>the parameter's value cell on the grid clicked (twice: a double click)</summary>
+        private static void ClickCell(MainForm form, string code, int clicks)
+        {
+            DataGridView grid = Get<MenuGridManager>(form, "menuGridManager").dataGridViewParams;
+            System.Drawing.Rectangle cell = grid.GetCellDisplayRectangle(4, grid.Rows.Cast<DataGridViewRow>().First(r => ((Parameter)r.Tag).codeName == code).Index, true);
+            System.Drawing.Point point = grid.PointToScreen(new System.Drawing.Point(cell.X + cell.Width / 2, cell.Y + cell.Height / 2));
+            User("mousemove", point.X.ToString(), point.Y.ToString(), "click", "--repeat", clicks.ToString(), "--delay", "100", "1");
+        }
+
         private static string[] EditEachKindOfCell(MainForm form)
         {
             Execute(form, UICommandType.SHOW_CONFIG);
             string[] codes = { "P.0002", "P.0003", "P.0004", "P.0006", "P.0007", "P.0009" };
-            string[] values = { "19200", "2 - Automatic", "Plant B", "09:15", "10.0.0.5", "90.5" };
-            for (int i = 0; i < codes.Length; i++)
-                EditCell(form, codes[i], values[i]);
+            // a double click on the current row (the one found) and on another, a list by its arrow keys
+            Find(form, "P.0002");
+            ClickCell(form, "P.0002", 2);
+            User("key", "Down", "Return");
+            ClickCell(form, "P.0007", 2);
+            User("type", "10.0.0.5");
+            User("key", "Return");
+            Find(form, "P.0004");
+            ClickCell(form, "P.0004", 2);
+            User("type", "'Plant B'");
+            User("key", "Return");
+            Find(form, "P.0006");
+            ClickCell(form, "P.0006", 2);
+            User("type", "09:15");
+            User("key", "Return");
+            // a digit typed on a list and on a number starts the edit with it
+            ClickCell(form, "P.0003", 1);
+            User("type", "2");
+            User("key", "Return");
+            ClickCell(form, "P.0009", 1);
+            User("type", "90.5");
+            User("key", "Return");
             return codes.Select(c => Param(form, c).editValue).ToArray();
         }
 
         [Fact]
         public void EachKindOfParameterCellIsEdited()
         {
-            Assert.Equal(new[] { "19200", "2 - Automatic", "Plant B", "09:15", "10.0.0.5", "90.5" }, Run(nameof(EditEachKindOfCell)));
+            // SendKeys, by which an editor gets the key that started it, reaches the active window only: X has one under a window manager
+            using (Process manager = Process.Start(new ProcessStartInfo("openbox") { UseShellExecute = false }))
+            {
+                try
+                {
+                    Assert.Equal(new[] { "19200", "2 - Automatic", "Plant B", "09:15", "10.0.0.5", "90.5" }, Run(nameof(EditEachKindOfCell)));
+                }
+                finally
+                {
+                    manager.Kill();
+                }
+            }
         }
 
         private static string[] ContextMenuDefault(MainForm form)

@@ -25,6 +25,7 @@ namespace BoardStandIn
         public readonly bool[] DiscreteInputs = new bool[65536];
 
         private readonly TcpListener listener;
+        private readonly List<TcpClient> links = new List<TcpClient>();
         private readonly byte[] firmwareCode;
         private readonly string productCode;
 
@@ -51,6 +52,14 @@ namespace BoardStandIn
             listener.Stop();
         }
 
+        /// <summary>Closes the links open now, as a board switched off and on again does; new ones are answered.</summary>
+        public void CloseLinks()
+        {
+            lock (links)
+                foreach (TcpClient link in links)
+                    link.Client.Shutdown(SocketShutdown.Both);
+        }
+
         private void Accept()
         {
             try
@@ -58,6 +67,8 @@ namespace BoardStandIn
                 while (true)
                 {
                     TcpClient client = listener.AcceptTcpClient();
+                    lock (links)
+                        links.Add(client);
                     new Thread(() => Serve(client)) { IsBackground = true }.Start();
                 }
             }
@@ -91,6 +102,8 @@ namespace BoardStandIn
                 }
                 catch (IOException) { }
             }
+            lock (links)
+                links.Remove(client);
         }
 
         // Takes one whole frame off the front of the buffer; the answer is null when none is due.

@@ -824,7 +824,7 @@ namespace BoardPrg4.Biz
                 {
                     int val = (int)e.KeyCode;
                     val -= (int)Keys.NumPad0;
-                    additionalKeys = "{" + val.ToString() + "}";
+                    additionalKeys = val.ToString();
                 }
 
                 if (e.KeyCode >= Keys.D0 &&
@@ -832,7 +832,7 @@ namespace BoardPrg4.Biz
                 {
                     int val = (int)e.KeyCode;
                     val -= (int)Keys.D0;
-                    additionalKeys = "{" + val.ToString() + "}";
+                    additionalKeys = val.ToString();
                 }
 
                 if (e.KeyCode >= Keys.A &&
@@ -841,7 +841,7 @@ namespace BoardPrg4.Biz
                     int val = (int)e.KeyCode;
                     val -= (int)Keys.A;
                     char letter = (char)(Keys.A + val);
-                    additionalKeys = "{" + letter + "}";
+                    additionalKeys = letter.ToString();
                 }
 
                 if (additionalKeys == null)

@@ -328,13 +328,13 @@ namespace BoardPrg4.Biz
                 {
                     int key = (int)e.KeyCode;
                     key -= (int)Keys.NumPad0;
-                    charToSend = "{" + key.ToString() + "}";
+                    charToSend = key.ToString();
                 }
                 if (e.KeyCode >= Keys.D0 &&  e.KeyCode <= Keys.D9)
                 {
                     int key = (int)e.KeyCode;
                     key -= (int)Keys.D0;
-                    charToSend = "{" + key.ToString() + "}";
+                    charToSend = key.ToString();
                 }
                 if (charToSend == null)
                 {

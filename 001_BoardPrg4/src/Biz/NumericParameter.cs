@@ -210,13 +210,13 @@ namespace BoardPrg4.Biz
                         {
                             int num = (int)e.KeyCode;
                             num = num - (int)Keys.NumPad0;
-                            augmentText = "{" + num.ToString() + "}";
+                            augmentText = num.ToString();
                         }
                         else if (e.KeyCode >= Keys.D0 && e.KeyCode <= Keys.D9)
                         {
                             int num = (int)e.KeyCode;
                             num = num - (int)Keys.D0;
-                            augmentText = "{" + num.ToString() + "}";
+                            augmentText = num.ToString();
                         }
                         break;
                 }

@@ -260,20 +260,20 @@ namespace BoardPrg4.Biz
                 {
                     int keyConverted = (int)e.KeyCode;
                     keyConverted -= (int)Keys.NumPad0;
-                    charToSend = "{" + keyConverted.ToString() + "}";
+                    charToSend = keyConverted.ToString();
                 }
                 if (e.KeyCode >= Keys.D0 && e.KeyCode <= Keys.D9)
                 {
                     int keyConverted = (int)e.KeyCode;
                     keyConverted -= (int)Keys.D0;
-                    charToSend = "{" + keyConverted.ToString() + "}";
+                    charToSend = keyConverted.ToString();
                 }
                 if (e.KeyCode >= Keys.A && e.KeyCode <= Keys.Z)
                 {
                     int key1 = (int)e.KeyCode;
                     key1 -= (int)Keys.A;
                     char keyChar = (char)((int)'A' + key1);
-                    charToSend = "{" + keyChar.ToString() + "}";
+                    charToSend = keyChar.ToString();
                 }
                 if (charToSend == null)
                 {

@@ -197,13 +197,13 @@ namespace BoardPrg4.Biz
                 {
                     int ikey = (int)e.KeyCode;
                     ikey -= 96;
-                    key = "{" + ikey + "}";
+                    key = ikey.ToString();
                 }
                 if ((int)e.KeyCode >= 48 && (int)e.KeyCode <= 57)
                 {
                     int ikey = (int)e.KeyCode;
                     ikey -= 48;
-                    key = "{" + ikey + "}";
+                    key = ikey.ToString();
                 }
 
                 if (key == null)

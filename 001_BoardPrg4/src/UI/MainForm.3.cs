@@ -477,6 +477,7 @@ namespace BoardPrg4.UI
       }
       else
       {
+        disableUpdate();
         foreach (var iCategory in locAllDisplayCategories)
         {
           if (iCategory.categoryType == categoryType)
@@ -510,6 +511,7 @@ namespace BoardPrg4.UI
             }
           }
         }
+        enableUpdate();
 
         switch (categoryType)
         {

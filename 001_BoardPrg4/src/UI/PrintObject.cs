@@ -187,8 +187,9 @@ namespace BoardPrg4.UI {
                 Logger.LogError("baseFont is null");
                 baseFont = new Font("Arial", 8);
             }
-            locBaseFont = baseFont;
-            locBoldFont = new Font(baseFont, System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Italic);
+            // drawn on a page scaled by 72/100 (onBeginPage), the fonts are 100/72 larger to print at their size
+            locBaseFont = new Font(baseFont.FontFamily, baseFont.SizeInPoints * 100 / 72, baseFont.Style);
+            locBoldFont = new Font(locBaseFont, System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Italic);
             locLineHeight = baseFont.GetHeight() + 3;
 
             // Category -1 means no category has started; newCategory sets a real one.
@@ -338,6 +339,10 @@ namespace BoardPrg4.UI {
             // Counts the whole lines that fit between the margins, rounded down: a margin height
             // of 900 with line height 15 gives 60. It is recalculated on every page.
             this.locLinesPerPage = (int)(ev.MarginBounds.Height / locLineHeight);
+            // Mono places text in the printer's points whatever the page unit, while lines and clip rectangles follow
+            // it: in points scaled by 72/100 (hundredths of an inch, a printer's Display unit) both draw alike
+            ev.Graphics.PageUnit = GraphicsUnit.Point;
+            ev.Graphics.Transform = new System.Drawing.Drawing2D.Matrix(0.72f, 0, 0, 0.72f, 0, 0);
             locPageIndex++;
             locLineIndex = 0;
             // Each onBeginLine adds one line height. With a top margin of 100 and line height 15,

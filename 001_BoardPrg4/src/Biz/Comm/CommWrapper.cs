@@ -120,6 +120,14 @@ namespace BoardPrg4.Biz.Comm
 
         private void commClientResourceStatusChanged(object sender, EventArgs e)
         {
+            // the server has released the resource of the open link (the board is gone): nothing of the link is left there to close
+            CommResource used = usedLinkResource;
+            if (isConnected && (used == null || used.Status == ResourceStatus.Free))
+            {
+                locLink.ID = 0;
+                locLink.HardwareID = 0;
+                disconnect();
+            }
             onCurrentResourceStatusChanged?.Invoke();
             updateConnectedStatus();
         }
@@ -336,10 +344,19 @@ namespace BoardPrg4.Biz.Comm
         {
             get
             {
-                if (!isConnected || locLink.Resource == null)
-                    return false;
-                CommResource used = locCommClient.GetUsedResourcesList(false).Find(r => r.GetUniqueName() == locLink.Resource.GetUniqueName());
+                CommResource used = usedLinkResource;
                 return used != null && (used.Status == ResourceStatus.Connected || used.Status == ResourceStatus.DataExchanged);
+            }
+        }
+
+        /// <summary>the server's entry of the open link's resource, null if the server does not list it for this client</summary>
+        private CommResource usedLinkResource
+        {
+            get
+            {
+                if (!isConnected || locLink.Resource == null)
+                    return null;
+                return locCommClient.GetUsedResourcesList(false).Find(r => r.GetUniqueName() == locLink.Resource.GetUniqueName());
             }
         }
 
@@ -399,15 +416,18 @@ namespace BoardPrg4.Biz.Comm
         {
             if (locLink == null)
                 return;
+            // the link counts as closed while the server is told: a status change meanwhile does not drop it again
+            uint linkID = locLink.ID;
+            locLink.ID = 0;
             foreach (MessageReference message in locBackgroundMessages)
             {
-                if (locLink.ID != 0)
-                    locCommClient.RemoveBackGroundMessage(locLink.HardwareID, locLink.ID, message.ID);
+                if (linkID != 0)
+                    locCommClient.RemoveBackGroundMessage(locLink.HardwareID, linkID, message.ID);
                 message.close();
             }
             locBackgroundMessages.Clear();
-            if (locLink.ID != 0)
-                locCommClient.RemoveLink(locLink.HardwareID, locLink.ID);
+            if (linkID != 0)
+                locCommClient.RemoveLink(locLink.HardwareID, linkID);
             if (locLink.HardwareID != 0)
                 locCommClient.Disconnect(locLink.Resource, locLink.HardwareID);
             locLink.close();

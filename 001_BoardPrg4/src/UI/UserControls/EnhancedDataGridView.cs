@@ -10,6 +10,16 @@ namespace BoardPrg4.UI.UserControls
 {
     public class EnhancedDataGridView : DataGridView
     {
+        /// <summary>
+        /// with EditProgrammatically no edit of the grid's own begins: Mono's grid begins one on a click on the current
+        /// cell or a key, whatever the mode, and its text box then keeps the keyboard from the parameter's editor
+        /// </summary>
+        protected override void OnCellBeginEdit(DataGridViewCellCancelEventArgs e)
+        {
+            e.Cancel = EditMode == DataGridViewEditMode.EditProgrammatically;
+            base.OnCellBeginEdit(e);
+        }
+
         public void saveSelectedCell(out int row, out int column)
         {
             row = CurrentCell == null ? -1 : CurrentCell.RowIndex;

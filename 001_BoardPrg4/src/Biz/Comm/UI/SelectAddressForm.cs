@@ -662,6 +662,7 @@ namespace BoardPrg4.Biz.Comm.UI
 			this.butConfig.Text = "butConfig";
 			this.butConfig.TextAlign = System.Drawing.ContentAlignment.BottomCenter;
 			this.butConfig.UseVisualStyleBackColor = true;
+			this.butConfig.Click += new System.EventHandler(this.butConfig_Click);
 			// 
 			// grpSerial
 			// 
