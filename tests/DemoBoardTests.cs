@@ -164,12 +164,18 @@ namespace Tests
             Click(form, "toolStripButtonCommandsSearch");
         }
 
+        /// <summary>the index of the parameter's row on the grid</summary>
+        private static int RowOf(DataGridView grid, string code)
+        {
+            return grid.Rows.Cast<DataGridViewRow>().First(r => ((Parameter)r.Tag).codeName == code).Index;
+        }
+
         /// <summary>the parameter found, its value cell double-clicked, the value put in the editor and Enter pressed</summary>
         private static void EditCell(MainForm form, string code, string value)
         {
             Find(form, code);
             MenuGridManager grid = Get<MenuGridManager>(form, "menuGridManager");
-            int row = grid.dataGridViewParams.Rows.Cast<DataGridViewRow>().First(r => ((Parameter)r.Tag).codeName == code).Index;
+            int row = RowOf(grid.dataGridViewParams, code);
             Call(grid, "dataGridViewParams_CellDoubleClick", grid.dataGridViewParams, new DataGridViewCellEventArgs(4, row));
             Control editor = form.Controls[0];
             editor.Text = value;
@@ -422,7 +428,7 @@ namespace Tests
         private static void ClickCell(MainForm form, string code, int clicks)
         {
             DataGridView grid = Get<MenuGridManager>(form, "menuGridManager").dataGridViewParams;
-            System.Drawing.Rectangle cell = grid.GetCellDisplayRectangle(4, grid.Rows.Cast<DataGridViewRow>().First(r => ((Parameter)r.Tag).codeName == code).Index, true);
+            System.Drawing.Rectangle cell = grid.GetCellDisplayRectangle(4, RowOf(grid, code), true);
             System.Drawing.Point point = grid.PointToScreen(new System.Drawing.Point(cell.X + cell.Width / 2, cell.Y + cell.Height / 2));
             User("mousemove", point.X.ToString(), point.Y.ToString(), "click", "--repeat", clicks.ToString(), "--delay", "100", "1");
         }

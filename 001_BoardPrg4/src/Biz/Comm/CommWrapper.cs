@@ -126,7 +126,8 @@ namespace BoardPrg4.Biz.Comm
             {
                 locLink.ID = 0;
                 locLink.HardwareID = 0;
-                disconnect();
+                disconnect();   // which tells MainForm of the status, as below
+                return;
             }
             onCurrentResourceStatusChanged?.Invoke();
             updateConnectedStatus();
