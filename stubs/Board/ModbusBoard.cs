@@ -47,9 +47,11 @@ namespace BoardStandIn
         /// <summary>Frames answered so far.</summary>
         public int Answered;
 
+        /// <summary>The board switched off: it takes no new links and closes those open now.</summary>
         public void Dispose()
         {
             listener.Stop();
+            CloseLinks();
         }
 
         /// <summary>Closes the links open now, as a board switched off and on again does; new ones are answered.</summary>
