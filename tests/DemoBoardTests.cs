@@ -306,7 +306,11 @@ namespace Tests
             Assert.Contains("%%Pages: 6", comments);
             Assert.Contains(comments, l => l.StartsWith("%%DocumentMedia: 297x210mm")); // A4, landscape
             Process text = Process.Start(new ProcessStartInfo("ps2ascii", Path.Combine(Work, "printed.pdf")) { UseShellExecute = false, RedirectStandardOutput = true });
-            Assert.Matches(@"P\.0004 +Plant name +Printed plant", text.StandardOutput.ReadToEnd());
+            string printed = text.StandardOutput.ReadToEnd();
+            Assert.Matches(@"P\.0004 +Plant name +Printed plant", printed);
+            Assert.Contains("P.0060_1", printed); // the calendar's mode: its code fits the column
+            // the text prints at the 8 points asked: cairo's PostScript gives each piece of text its size in a Tm
+            Assert.All(File.ReadLines(Path.Combine(Work, "printed.pdf")).Where(l => l.EndsWith(" Tm")), l => Assert.StartsWith("8 0 0 -8 ", l));
         }
 
         [Fact]

@@ -118,6 +118,7 @@ namespace FenreMex
             /***
              * NOTE: I made changes here because sometimes the Client 
              * object was already disposed and we could not access it!
+             * Its socket and lock object are read once: stopping the client sets them to null while this runs.
              ***/
 
             Client state = (Client)ar.AsyncState;
@@ -138,10 +139,11 @@ namespace FenreMex
             {
                 //Do nothing !
             }
-            if (bytesRead > 0)
+            object theLock = state.theLockObject;
+            if ((bytesRead > 0) && (theLock != null))
             {
                 state.theLastRxTime = DateTime.Now;
-                lock (state.theLockObject)
+                lock (theLock)
                 {
                     try
                     {
@@ -168,11 +170,12 @@ namespace FenreMex
             }
 
             //and see if we should read more bytes !
-            if ((!state.disposed) && (state.theSocket.Connected))
+            Socket theSocket = state.theSocket;
+            if ((!state.disposed) && (theSocket != null) && (theSocket.Connected))
             {
                 try
                 {
-                    state.theSocket.BeginReceive(state.theRxBuffer, 0, RX_BUFFER_SIZE, 0, new AsyncCallback(ReadCallback), state);
+                    theSocket.BeginReceive(state.theRxBuffer, 0, RX_BUFFER_SIZE, 0, new AsyncCallback(ReadCallback), state);
                     state.theMainThread.theTrigger.Set();
                 }
                 catch (Exception)

@@ -187,8 +187,9 @@ namespace BoardPrg4.UI {
                 Logger.LogError("baseFont is null");
                 baseFont = new Font("Arial", 8);
             }
-            // drawn on a page scaled by 72/100 (onBeginPage), the fonts are 100/72 larger to print at their size
-            locBaseFont = new Font(baseFont.FontFamily, baseFont.SizeInPoints * 100 / 72, baseFont.Style);
+            // drawn on a page scaled by 72/100 (onBeginPage), the fonts are 100/72 larger to print at their size; in
+            // world units, as Mono takes a size in points for 96-dpi pixels and prints those as points
+            locBaseFont = new Font(baseFont.FontFamily, baseFont.SizeInPoints * 100 / 72, baseFont.Style, GraphicsUnit.World);
             locBoldFont = new Font(locBaseFont, System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Italic);
             locLineHeight = baseFont.GetHeight() + 3;
 
