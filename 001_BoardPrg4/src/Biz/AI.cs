@@ -393,8 +393,7 @@ namespace BoardPrg4.Biz
             if (!aux.Equals(""))
             {
                 res.locHardwareParam = (GenericNumericParameter)parameters[aux];
-                if (res.locHardwareParam == null) return null;
-                res.locHardwareParam.onModified += res.hwParameterModified;
+                if (res.locHardwareParam == null) { if (errorMessages != null) errorMessages.Add(err); return null; }
             }
             res.locDefaultHwMeasurementUnit = ss[i++].Trim();
             if (!NumberUtil.TryParse(ss[i++], out res.locSupportsCurve))
@@ -404,13 +403,16 @@ namespace BoardPrg4.Biz
             }
             aux = ss[i++].Trim();
             if (!aux.Equals("")) res.locFunctionParam = (GenericNumericParameter)parameters[aux];
-            if (res.locFunctionParam == null) return null;
-            res.locFunctionParam.onModified += res.funParameterModified;
+            if (res.locFunctionParam == null)
+            {
+                if (errorMessages != null) errorMessages.Add(err);
+                return null;
+            }
             aux = ss[i++].Trim();
             if (!aux.Equals(""))
             {
                 res.locMessageParam = (Parameter)parameters[aux];
-                if (res.locMessageParam == null) return null;
+                if (res.locMessageParam == null) { if (errorMessages != null) errorMessages.Add(err); return null; }
             }
 
             int numThr;
@@ -431,21 +433,21 @@ namespace BoardPrg4.Biz
                 if (!aux.Equals(""))
                 {
                     thrParam = (GenericNumericParameter)parameters[aux];
-                    if (thrParam == null) return null;
+                    if (thrParam == null) { if (errorMessages != null) errorMessages.Add(err); return null; }
                 }
                 GenericNumericParameter delParam = null;
                 aux = ss[i++].Trim();
                 if (!aux.Equals(""))
                 {
                     delParam = (GenericNumericParameter)parameters[aux];
-                    if (delParam == null) return null;
+                    if (delParam == null) { if (errorMessages != null) errorMessages.Add(err); return null; }
                 }
                 BitsParameter optParam = null;
                 aux = ss[i++].Trim();
                 if (!aux.Equals(""))
                 {
                     optParam = (BitsParameter)parameters[aux];
-                    if (optParam == null) return null;
+                    if (optParam == null) { if (errorMessages != null) errorMessages.Add(err); return null; }
                 }
                 AI_Threshold threshold = new AI_Threshold(thrParam, delParam, optParam);
                 res.locThreshods.Add(threshold);
@@ -454,6 +456,8 @@ namespace BoardPrg4.Biz
             i = 7 + numThr * 3 + 3;
             if (ss.Length > i) res.locAlias = ss[i++].Trim();
             
+            if (res.locHardwareParam != null) res.locHardwareParam.onModified += res.hwParameterModified;
+            res.locFunctionParam.onModified += res.funParameterModified;
             ((Ilocalized)res).onLanguageChange(brdFileManager, languages, errorMessages);
             res.locMenu = new IO_Menu(res.codeName, brdFileManager, errorMessages, languages);
             res.locResourceMenu = new Res_Menu(res.codeName, brdFileManager, errorMessages, languages);
@@ -494,7 +498,7 @@ namespace BoardPrg4.Biz
                 }
             }
 
-            if (locCurSoftwareFunction != null && locCurSoftwareFunction.supportsCurve && ((IEditableItem)locCurves).isVisible(connected)) locMenu.curves = locCurves;
+            if (locSupportsCurve && locCurSoftwareFunction != null && locCurSoftwareFunction.supportsCurve && ((IEditableItem)locCurves).isVisible(connected)) locMenu.curves = locCurves;
 
             createResourceDescription();
             locMenu.localizedDescription = ((IResource)this).description();
@@ -1036,7 +1040,7 @@ namespace BoardPrg4.Biz
             }
 
             locResourceDescription = desc;
-            locResourceShortDescription = desc;
+            locResourceShortDescription = descCompl;
 
             if (locHardwareParam != null) locHardwareParam.setExtension(locDesc);
             if (locFunctionParam != null) locFunctionParam.setExtension(locDesc);
