@@ -251,6 +251,9 @@ public class AI_SoftwareFunction: Ilocalized {
             newObj.locDirectScaling1Param = parameters[directScaling1Name];
          }
          if (newObj.locDirectScaling1Param == null) {
+            if (errorMessages != null) {
+               errorMessages.Add(errMsg);
+            }
             return null;
          }
 
@@ -259,6 +262,9 @@ public class AI_SoftwareFunction: Ilocalized {
             newObj.locDirectScaling2Param = parameters[directScaling2Name];
          }
          if (newObj.locDirectScaling2Param == null) {
+            if (errorMessages != null) {
+               errorMessages.Add(errMsg);
+            }
             return null;
          }
       }
