@@ -341,6 +341,7 @@ namespace BoardPrg4.Biz
 				res.locHardwareParam= (GenericNumericParameter)parameters[name];
 				if (res.locHardwareParam == null) 
 				{
+					if (errorMessages != null) { errorMessages.Add(errMsg); }
 					return null;
 				}
 				res.locHardwareParam.onModified 	+= res.hwParameterModified;
@@ -350,6 +351,7 @@ namespace BoardPrg4.Biz
 
 			if (!NumberUtil.TryParse(elements[index++], out res.locSupportsCurve))
 			{
+				if (res.locHardwareParam != null) { res.locHardwareParam.onModified -= res.hwParameterModified; }
 				if (errorMessages != null) { errorMessages.Add(errMsg); }
 				return null;
 			}
@@ -361,6 +363,8 @@ namespace BoardPrg4.Biz
 			}
 			if (res.locFunctionParam == null) 
 			{
+				if (res.locHardwareParam != null) { res.locHardwareParam.onModified -= res.hwParameterModified; }
+				if (errorMessages != null) { errorMessages.Add(errMsg); }
 				return null;
 			}
 			if (elements.Length >= 9) { res.locAlias = elements[8].Trim(); }
@@ -399,7 +403,7 @@ namespace BoardPrg4.Biz
 			}
 
 			// Curves
-			if (locCurSoftwareFunction != null && locCurSoftwareFunction.supportsCurve && ((IEditableItem)locCurves).isVisible(connected) )
+			if (locSupportsCurve && locCurSoftwareFunction != null && locCurSoftwareFunction.supportsCurve && ((IEditableItem)locCurves).isVisible(connected) )
 			{
 				locMenu.curves							= locCurves;
 			}
