@@ -58,7 +58,7 @@ namespace BoardPrg4.Biz
                 menu.close();
             }
             locRes2ndMenus = null;
-            locResMenu.close();
+            locResMenu?.close();
             locResMenu = null;
 
             foreach (var menu in loc2ndMenus)
@@ -66,7 +66,7 @@ namespace BoardPrg4.Biz
                 menu.close();
             }
             loc2ndMenus = null;
-            locMenu.close();
+            locMenu?.close();
             locMenu = null;
 
             foreach (var item in this)
