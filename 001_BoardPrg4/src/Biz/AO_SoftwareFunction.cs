@@ -227,6 +227,8 @@ namespace BoardPrg4.Biz
                 }
                 if (ret.locReverseParam == null)
                 {
+                    if (errorMessages != null)
+                        errorMessages.Add(error);
                     return null; // found error!!
                 }
             }
@@ -241,6 +243,8 @@ namespace BoardPrg4.Biz
                 }
                 if (ret.locDirectScaling1Param == null)
                 {
+                    if (errorMessages != null)
+                        errorMessages.Add(error);
                     return null; // found error!!
                 }
                 param = vals[5].Trim();
@@ -250,6 +254,8 @@ namespace BoardPrg4.Biz
                 }
                 if (ret.locDirectScaling2Param == null)
                 {
+                    if (errorMessages != null)
+                        errorMessages.Add(error);
                     return null; // found error!!
                 }
             }
