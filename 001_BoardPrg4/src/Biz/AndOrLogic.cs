@@ -140,7 +140,7 @@ namespace BoardPrg4.Biz
             int val = (int)(random.NextDouble() * (2 - 0) + 0);
             int resNumber = devConf.ResourcesMenu.getNumberOfLeaves();
             resNumber--;
-            int res = (int)(random.NextDouble() * (resNumber - 0) + 0);
+            int res = (int)(random.NextDouble() * (resNumber + 1 - 0) + 0);
             Res_Menu menu = (Res_Menu)devConf.ResourcesMenu.getLeave(res);
             locResource = menu.underlyingItem;
             locReverse = val != 0;
@@ -305,7 +305,7 @@ namespace BoardPrg4.Biz
                 Logger.LogError(ERR_OBJECT_CLOSED);
                 return "";
             }
-            return locResource.description() + " (" + (locReverse ? "1" : "0") + ")";
+            return (locResource == null ? "" : locResource.description()) + " (" + (locReverse ? "1" : "0") + ")";
         }
         #endregion // Public methods
 
@@ -856,7 +856,14 @@ namespace BoardPrg4.Biz
                         String resTag = items[index++];
                         IResource res = devConfig.findResourceByTag(resTag);
                         AndOrCondition item = new AndOrCondition(!items[index++].Trim().Equals("0"), res);
-                        addCondition(item);
+                        if (res == null)
+                        {
+                            Logger.LogError($"Wrong AndOrLogic operand '{resTag}'");
+                        }
+                        else
+                        {
+                            addCondition(item);
+                        }
                     }
                 }
             }
