@@ -109,7 +109,7 @@ namespace BoardPrg4.Biz
             uMax--;
             if (uLimit > uMax)
             {
-                if (force) { uLimit = uMax; }
+                if (force) { uLimit = uMax; value = uLimit; }
                 else { return false; }
             }
             return true;
@@ -421,7 +421,7 @@ namespace BoardPrg4.Biz
             double v = ModBusProtocol.fromRegs(registers, ref offset, numberOfModbusRegisters, false, Mswf);
             UInt64 u = (UInt64)v;
             v = getPCUInt64Value(u);
-            if (!checkLimits(ref v, true))
+            if (!checkLimits(ref v, false))
             {
                 if (errorMessages != null)
                 {
