@@ -249,7 +249,7 @@ namespace BoardPrg4.Biz
                     }
                     catch (Exception)
                     {
-                        if (errorMessages != null) errorMessages.Add(brdFileManager.formatError(languages,0, "DuplicatedSection").Replace("%1", brdFileSection.name));
+                        if (errorMessages != null) errorMessages.Add(brdFileManager.formatError(languages,row, "DuplicatedSection").Replace("%1", brdFileSection.name));
                         brdFileSection = null;
                     }
                     continue;
@@ -260,7 +260,7 @@ namespace BoardPrg4.Biz
                     string[] item = StringUtil.splitOnFirstEqual(rs);
                     if (item.Length < 2)
                     {
-                        if (errorMessages != null) errorMessages.Add(brdFileManager.formatError(languages,0, "WrongKeyValue").Replace("%1", item[0]).Replace("%2", brdFileSection != null ? brdFileSection.name : "").Replace("%3", rs));
+                        if (errorMessages != null) errorMessages.Add(brdFileManager.formatError(languages,row, "WrongKeyValue").Replace("%1", item[0]).Replace("%2", brdFileSection != null ? brdFileSection.name : "").Replace("%3", rs));
                         continue;
                     }
                     string key = item[0].Trim();
@@ -268,7 +268,7 @@ namespace BoardPrg4.Biz
 
                     if (brdFileSection == null)
                     {
-                        if (errorMessages != null) errorMessages.Add(brdFileManager.formatError(languages, 0, "KeyOutOfSection").Replace("%1", key));
+                        if (errorMessages != null) errorMessages.Add(brdFileManager.formatError(languages, row, "KeyOutOfSection").Replace("%1", key));
                         continue;
                     }
 
@@ -296,7 +296,7 @@ namespace BoardPrg4.Biz
                         }
                         else if (minSoftwareVersion >= 0 || maxSoftwareVersion >= 0 || validMask >= 0)
                         {
-                            if (errorMessages != null) errorMessages.Add(brdFileManager.formatError(languages, 0, "WrongKeyVersion").Replace("%1", key).Replace("%2", brdFileSection.name).Replace("%3", rs));
+                            if (errorMessages != null) errorMessages.Add(brdFileManager.formatError(languages, row, "WrongKeyVersion").Replace("%1", key).Replace("%2", brdFileSection.name).Replace("%3", rs));
                         }
 
                         if (!ignore)
@@ -322,7 +322,7 @@ namespace BoardPrg4.Biz
                         }
                         catch (Exception)
                         {
-                            if (errorMessages != null) errorMessages.Add(brdFileManager.formatError(languages, 0, "DuplicatedKey").Replace("%1", key).Replace("%2", brdFileSection.name));
+                            if (errorMessages != null) errorMessages.Add(brdFileManager.formatError(languages, row, "DuplicatedKey").Replace("%1", key).Replace("%2", brdFileSection.name));
                         }
                     }
                 }
