@@ -513,8 +513,8 @@ namespace BoardPrg4.Biz {
                 return;
             }
             if(locWeeklyMontlyParameter != null) {
-                string val = locWeeklyMontlyParameter.deviceValue;
-                if(locWeeklyMontlyParameter.getBit(locWeeklyMontlyBitIndex, locWeeklyMontlyParameter.editValue) == false) {
+                string val = locWeeklyMontlyParameter.editValue;
+                if(locWeeklyMontlyParameter.getBit(locWeeklyMontlyBitIndex, locWeeklyMontlyParameter.deviceValue) == false) {
                     locWeeklyMontlyParameter.resBit(locWeeklyMontlyBitIndex, ref val);
                 } else {
                     locWeeklyMontlyParameter.setBit(locWeeklyMontlyBitIndex, ref val);
