@@ -22,7 +22,7 @@ namespace BoardPrg4.Biz {
                 return;
             }
             locClosing = true;
-            locMenu.close(); locMenu = null;
+            if(locMenu != null) { locMenu.close(); } locMenu = null;
             foreach(Calendar item in this) {
                 item.close();
             }
