@@ -275,9 +275,12 @@ namespace BoardPrg4.Biz.Comm
                 locExecutionTimer.Enabled = false;
                 locExecutionTimer.Tick -= PeriodicManagement;
                 locExecutionTimer.Dispose();
-                locServerSocket.Shutdown(SocketShutdown.Both);
-                locServerSocket.Close();
-                locServerSocket.Dispose();
+                if (locServerSocket != null && locServerSocket.Connected)
+                {
+                    locServerSocket.Shutdown(SocketShutdown.Both);
+                }
+                locServerSocket?.Close();
+                locServerSocket?.Dispose();
                 locConnectForm.Close();
                 locMessagesToBeSent.Clear();
                 locMessagesWaitingAnswer.Clear();
@@ -312,6 +315,17 @@ namespace BoardPrg4.Biz.Comm
             if (locClientID != 0)
             {
                 Terminate();
+                locExecutionTimer = new Timer();
+                locExecutionTimer.Tick += PeriodicManagement;
+                locExecutionTimer.Interval = 10;
+                locExecutionTimer.Enabled = false;
+                locMessagesToBeSent = new List<ServerMessage>();
+                locMessagesWaitingAnswer = new List<ServerMessage>();
+                locAvailableResources = new List<CommResource>();
+                locUsedResources = new List<CommResource>();
+                locLockingObject = new object();
+                locPartialRxBuffer = new byte[2048];
+                locConnectForm = new ConnectStatusForm();
             }
             locOwnerForm = owner;
             locSettings = settings;
@@ -392,6 +406,7 @@ namespace BoardPrg4.Biz.Comm
                         connectingForm.lblMessage.Text = locLanguages.getMessage("ConnectingForm", "ContactingServer");
                         connectingForm.Refresh();
                         locServerSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                        locConnectDone?.Close();
                         locConnectDone = new ManualResetEvent(false);
                         try
                         {
@@ -475,8 +490,11 @@ namespace BoardPrg4.Biz.Comm
                         {
                             string text5 = array[num].Substring(num2);
                             int num3 = text5.IndexOf(".EXE");
-                            text5 = text5.Substring(0, num3 + ".EXE".Length);
-                            list.Add(text5);
+                            if (num3 >= 0)
+                            {
+                                text5 = text5.Substring(0, num3 + ".EXE".Length);
+                                list.Add(text5);
+                            }
                         }
                     }
                     if (list.Count > 0)
@@ -1093,6 +1111,7 @@ namespace BoardPrg4.Biz.Comm
                 }
                 else
                 {
+                    locExecutionTimer.Enabled = false;
                     OnServerClosed(null);
                 }
                 return;
