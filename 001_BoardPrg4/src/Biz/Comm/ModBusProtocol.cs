@@ -1454,6 +1454,7 @@ namespace BoardPrg4.Biz.Comm
             if (charSets == null)
             {
                 GenericBiz.Logger.LogError("No charsets");
+                offset += numregs;
                 return;
             }
 
@@ -1467,7 +1468,10 @@ namespace BoardPrg4.Biz.Comm
             sequence = charSets.convertToDevice(value, len, errorMessages, languages);
 
             if (sequence == null)
+            {
+                offset += numregs;
                 return;
+            }
 
             while (sequence.Count < (numregs * 2))
                 sequence.Add(0x00); //la stringa e' sempre lunga il doppio del numero di registri (un carattere occupa 8 bit)
