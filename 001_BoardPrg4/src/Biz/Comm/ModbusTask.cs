@@ -222,7 +222,7 @@ namespace BoardPrg4.Biz.Comm
             for (int i = 0; i < Count; i++)
             {
                 if ((task.firstRegister >= this[i].firstRegister) &&
-                    (task.firstRegister < (this[i].firstRegister + this[i].numberOfRegisters)))
+                    ((task.firstRegister + task.numberOfRegisters) <= (this[i].firstRegister + this[i].numberOfRegisters)))
                 {
                     //Item already contained in a bigger task, does not need to add it's modbus info, but item entries need to be preserved
                     this[i].items.AddRange(task.items);
@@ -301,7 +301,7 @@ namespace BoardPrg4.Biz.Comm
                     changed = false;
                     for (int i = 0; i < Count - 1; )
                     {
-                        int sz = ((this[i+1].firstRegister - this[i].firstRegister) + this[i + 1].numberOfRegisters);
+                        int sz = Math.Max(this[i].numberOfRegisters, ((this[i+1].firstRegister - this[i].firstRegister) + this[i + 1].numberOfRegisters));
                         if (sz <= locMaxNumberOfRegisters)
                         {
                             this[i].numberOfRegisters = sz;
