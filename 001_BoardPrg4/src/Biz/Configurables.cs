@@ -248,7 +248,7 @@ namespace BoardPrg4.Biz
                     if (errorMessages != null) errorMessages.Add(error);
                     return null;
                 }
-                SelectableUnit selectableUnit = new SelectableUnit(numericCode, values[4 + i * 2]);
+                SelectableUnit selectableUnit = new SelectableUnit(numericCode, values[4 + i * 2].Trim());
                 configurableUnit.locSelectableUnits.Add(selectableUnit);
             }
 
