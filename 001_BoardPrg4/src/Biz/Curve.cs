@@ -640,7 +640,7 @@ namespace BoardPrg4.Biz
             // calcolo asse x e y
             float tick_interval_x;
             int num_ticks_x;
-            gestXAxis(ref min_x, ref max_x, min_y, max_y, convertedUnitConverter, p, g, out locLeft, out locRight, out tick_interval_x, out num_ticks_x);
+            gestXAxis(ref min_x, ref max_x, min_y, max_y, null, p, g, out locLeft, out locRight, out tick_interval_x, out num_ticks_x);
             float tick_interval_y;
             int num_ticks_y;
             gestYAxis(ref min_y, ref max_y, min_x, originalUnitConverter, p, g, out locTop, out locBottom, out tick_interval_y, out num_ticks_y);
@@ -678,7 +678,7 @@ namespace BoardPrg4.Biz
             g.DrawLine(boldBlackPen, getx(min_x), gety(min_y), getx(min_x), gety(max_y));
             g.DrawLine(boldBlackPen, getx(min_x), gety(min_y), getx(max_x), gety(min_y));
 
-            String strX = locOriginalUnit;
+            String strX = originalUnit;
             if (originalUnitConverter != null)
             {
                 strX = originalUnitConverter.destUnit;
@@ -726,6 +726,10 @@ namespace BoardPrg4.Biz
                 Rectangle rect = new Rectangle(x_pixel - 2, y_pixel - 2, 5, 5);
                 g.FillRectangle(orangePen.Brush, rect);
             }
+            orangePen.Dispose();
+            blackPen.Dispose();
+            boldBlackPen.Dispose();
+            dottedBlackPen.Dispose();
         }
 
         private void updateFormats()
@@ -768,7 +772,7 @@ namespace BoardPrg4.Biz
             {
                 maxWidthOfNumbers = convertedMinWidth;
             }
-            float originalUnitWidth = g.MeasureString(locOriginalUnit, p.Font).Width;
+            float originalUnitWidth = g.MeasureString(originalUnit, p.Font).Width;
             float w = p.Width - 30 - 30 - maxWidthOfNumbers - originalUnitWidth;
             float deltaYUnit = originalMax - originalMin;
 
@@ -1637,7 +1641,7 @@ namespace BoardPrg4.Biz
                 decimals = locOriginalDecimals;
             }
             ifsN.addItem(KEY_NUMDECIMAL, decimals.ToString());
-            ifsN.addItem(KEY_UNITX, locOriginalUnit);
+            ifsN.addItem(KEY_UNITX, originalUnit);
             ifsN.addItem(KEY_UNITY, convertedUnit);
             ifsN.addItem(KEY_NUMPOINTS, locPoints.Count.ToString());
             for (int i = 0; i < locPoints.Count; i++)
