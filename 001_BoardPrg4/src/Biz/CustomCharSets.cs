@@ -219,7 +219,7 @@ namespace BoardPrg4.Biz
                         break;
                     }
                 }
-                if (matching)
+                if (matching && (n > 0))
                 {
                     //Found a match in this char
                     standardChar = cc.standardChar;
@@ -311,7 +311,7 @@ namespace BoardPrg4.Biz
                 for (int c = 0; c <= 229; c++)
                 {
                     char[] cc = { (char)c };
-                    CustomChar newCustomChar = new CustomChar(cc[0], ListOfByteUtil.fromByteArray(Encoding.ASCII.GetBytes(cc)));
+                    CustomChar newCustomChar = new CustomChar(cc[0], ListOfByteUtil.fromByteArray(new byte[] { (byte)cc[0] }));
                     set.Add(newCustomChar);
                 }
                 //Default CharSet = key as empty
@@ -368,7 +368,7 @@ namespace BoardPrg4.Biz
                         //Validate field[0]
                         if (readChar.Length >= 4)
                         {
-                            string language = readChar[0].Trim();
+                            string language = readChar[0].Trim().ToUpper();
                             //Get 'langSet'
                             CustomCharSet langSet = null;
                             if (ret.ContainsKey(language))
@@ -441,6 +441,11 @@ namespace BoardPrg4.Biz
                             badEntry = true;
                         }
                     }
+                    else
+                    {
+                        //Missing quoted character in entry
+                        badEntry = true;
+                    }
                     if (badEntry)
                     {
                         if ((entryError == null) || (errorMessages == null))
@@ -484,7 +489,7 @@ namespace BoardPrg4.Biz
             List<byte> ret = new List<byte>();
 
             //Get defaultChars and current language set
-            CustomCharSet defaultSet = this[""];
+            CustomCharSet defaultSet = ContainsKey("") ? this[""] : null;
             CustomCharSet currLangSet = null;
             if (ContainsKey(currentDeviceLanguage))
             {
@@ -553,7 +558,7 @@ namespace BoardPrg4.Biz
             StringBuilder ret = new StringBuilder();
 
             //Get defaultChars and current language set
-            CustomCharSet defaultSet = this[""];
+            CustomCharSet defaultSet = ContainsKey("") ? this[""] : null;
             CustomCharSet currLangSet = null;
             if (ContainsKey(locCurrentDeviceLanguage))
             {
@@ -633,7 +638,7 @@ namespace BoardPrg4.Biz
             }
 
             //Get defaultChars and current language set
-            CustomCharSet defaultSet = this[""];
+            CustomCharSet defaultSet = ContainsKey("") ? this[""] : null;
             CustomCharSet currLangSet = null;
             if (ContainsKey(locCurrentDeviceLanguage))
             {
