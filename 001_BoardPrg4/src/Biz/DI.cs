@@ -237,7 +237,6 @@ namespace BoardPrg4.Biz
 
             par = vals[curIndex++].Trim(); if (!par.Equals("")) { res.locFunctionParam = (GenericNumericParameter)parameters[par]; }
             if (res.locFunctionParam == null) { return null; }
-            res.locFunctionParam.onModified += res.funParameterModified;
 
             par = vals[curIndex++].Trim(); if (!par.Equals("")) { res.locDelayParam = (GenericNumericParameter)parameters[par]; if (res.locDelayParam == null) { return null; } }
             par = vals[curIndex++].Trim(); if (!par.Equals("")) { res.locMessageParam = parameters[par]; if (res.locMessageParam == null) { return null; } }
@@ -246,6 +245,8 @@ namespace BoardPrg4.Biz
             {
                 if (!NumberUtil.TryParse(vals[curIndex++], out res.locSupportsAndOrLogics)) { if (errorMessages != null) errorMessages.Add(error); return null; }
             }
+
+            res.locFunctionParam.onModified += res.funParameterModified;
 
             if (vals.Length >= 12)
             {
@@ -328,6 +329,8 @@ namespace BoardPrg4.Biz
         /// </summary>
         public Res_Menu updateResourceMenu()
         {
+            if (locClosing) { Logger.LogError(ERR_OBJECT_CLOSED); return null; }
+
             locResourceMenu.underlyingItem = this;
             locResourceMenu.localizedDescription = ((IResource)this).description();
             return locResourceMenu;
