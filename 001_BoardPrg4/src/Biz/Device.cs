@@ -249,7 +249,7 @@ namespace BoardPrg4.Biz
                         }
 
                         iIndex--;
-                        if (iIndex >= obj.Count)
+                        if (iIndex < 0 || iIndex >= obj.Count)
                         {
                             if (errorMessages != null)
                                 errorMessages.Add(errMsg);
