@@ -91,7 +91,8 @@ namespace BoardPrg4.Biz
 
             if (!Directory.Exists(folderName))
             {
-                Logger.LogError(languages.getMessage("MessageBrd", "FolderEmpty").Replace("%1", folderName));
+                if (languages != null)
+                    Logger.LogError(languages.getMessage("MessageBrd", "FolderEmpty").Replace("%1", folderName));
                 return obj;
             }
 
