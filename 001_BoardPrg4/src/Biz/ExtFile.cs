@@ -193,7 +193,8 @@ namespace BoardPrg4.Biz
 			}
 
 			string imageDeviceName = image.getMessage(fileType, 0);
-			if (image.driverLevel != minDriverLevel 
+			if (imageDeviceName == null
+				|| image.driverLevel != minDriverLevel 
 				|| image.fileLevel != fileLevel 
 				|| !imageDeviceName.ToUpper().Equals(deviceName.ToUpper()))
 			{
@@ -210,7 +211,7 @@ namespace BoardPrg4.Biz
 			ret.locFileSize = image.size;
 			ret.locSetpoints = ExtDevSetpoints.fromDevFileImage(fileType, image);
 			if (ret.locSetpoints == null)
-				ret.locSetpoints = null;
+				ret.locSetpoints = new ExtDevSetpoints();
 
 			image.close();
 			image = null;
@@ -251,6 +252,11 @@ namespace BoardPrg4.Biz
 		public static ExtFile fromImage(ExtFileType fileType, List<byte> image)
 		{
 			ExtFileImage extFileImage = ExtFileImage.fromImage(image);
+			if (extFileImage == null || extFileImage.getMessage(fileType, 0) == null)
+			{
+				Logger.LogError("Wrong image content");
+				return null;
+			}
 			ExtFile ret = new ExtFile()
 			{
 				locFileType = fileType,
