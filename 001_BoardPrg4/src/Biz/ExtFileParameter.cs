@@ -317,6 +317,7 @@ namespace BoardPrg4.Biz
                 }
 
                 // setpoints
+                split[6] = split[6].Trim();
                 if (!split[6].StartsWith("[") || !split[6].EndsWith("]"))
                 {
                     if (errorMessages != null) errorMessages.Add(errorMessage);
@@ -358,6 +359,7 @@ namespace BoardPrg4.Biz
                 }
 
                 // relatedEnableParam, relatedEnableParamValues
+                split[7] = split[7].Trim();
                 if (!split[7].StartsWith("[") || !split[7].EndsWith("]"))
                 {
                     if (errorMessages != null) errorMessages.Add(errorMessage);
@@ -368,7 +370,7 @@ namespace BoardPrg4.Biz
                 if (r1.Length > 0)
                 {
                     string[] rs = r1.Split(';');
-                    if (rs.Length != 3)
+                    if (rs.Length < 2)
                     {
                         if (errorMessages != null) errorMessages.Add(errorMessage);
                         return null;
