@@ -27,7 +27,7 @@ namespace BoardPrg4.Biz {
             }
             locClosing = true;
 
-            locResourceMenu.close();
+            locResourceMenu?.close();
             locResourceMenu = null;
 
             foreach (var item in this) {
