@@ -315,7 +315,7 @@ namespace BoardPrg4.Biz {
                 }
                 nOfItems = values.Length - 1;
             }
-            for (int i = fixedItemsPerRecord; i < nOfItems; i++) {
+            for (int i = fixedItemsPerRecord; i < nOfItems && this.locOnEdit.Count < this.locConfigurableItemsPerRecord; i++) {
                 int index = -1;
                 NumberUtil.TryParse(values[i + 1], out index);
                 if (index < 0) {
@@ -375,16 +375,19 @@ namespace BoardPrg4.Biz {
             int nOfItems = BinaryUtil.getUnsignedInt(data, curPos, bigEndian); curPos += 2;
             if (size < ((nOfItems + 1) << 1)) {
                 Logger.LogError("Wrong history descriptor size");
+                start += size;
                 size = 0;
                 return;
             }
             if (nOfItems > this.locMaxItemsPerRecord) {
                 Logger.LogError("Wrong history descriptor size");
+                start += size;
                 size = 0;
                 return;
             }
             if (nOfItems < this.locFixedItemsPerRecord) {
                 Logger.LogError("Missing elements in history descriptor");
+                start += size;
                 size = 0;
                 return;
             }
@@ -399,6 +402,7 @@ namespace BoardPrg4.Biz {
             }
             if (!sameElements) {
                 Logger.LogError("Wrong fixed elements in history descriptor");
+                start += size;
                 size = 0;
                 return;
             }
