@@ -114,7 +114,8 @@ namespace BoardPrg4.Biz
 			if (theKey.Length < 2) return null;
 			if (!int.TryParse(theKey[1], out anInstance.locInternalIndex)) return null;
 
-			anInstance.locLocalizedDescription = description.Trim();
+			description = description.Trim();
+			anInstance.locLocalizedDescription = description;
 
 			//devo togliere eventuali commenti
 			int index = description.IndexOf(' ');
