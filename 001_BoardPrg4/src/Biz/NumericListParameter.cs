@@ -148,7 +148,7 @@ namespace BoardPrg4.Biz
                 return false;
             }
             double doubleValue;
-            return parseNumeric(editValue, out doubleValue) && doubleValue == locLimits[0];
+            return locLimits != null && locLimits.Length > 0 && parseNumeric(editValue, out doubleValue) && doubleValue == locLimits[0];
         }
         public override void setToMinimunValue(DeviceConfiguration devConf)
         {
@@ -423,7 +423,7 @@ namespace BoardPrg4.Biz
             #region assign value
             long translatedNum = (long)value2;
             value2 = getPCNumericValue(translatedNum);
-            if (!checkLimits(ref value2, true))
+            if (!checkLimits(ref value2, locLimits == null || locLimits.Length < 1))
             {
                 if (errorMessages != null)
                 {
