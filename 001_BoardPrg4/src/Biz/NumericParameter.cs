@@ -125,13 +125,15 @@ namespace BoardPrg4.Biz
             {
                 return false;
             }
+            double[] parsedLimits = new double[2];
             for (int i = 0; i < 2; i++)
             {                
-                if (!NumberUtil.TryParse(splitLimits[i], out locLimits[i]))
+                if (!NumberUtil.TryParse(splitLimits[i], out parsedLimits[i]))
                 {
                     return false;
                 }                
             }                
+            Array.Copy(parsedLimits, locLimits, 2);
             return true;
         }
         
@@ -394,7 +396,7 @@ namespace BoardPrg4.Biz
             #region assign value
             long translatedNum = (long)value;
             value = getPCNumericValue(translatedNum);
-            if (!checkLimits(ref value, true))
+            if (!checkLimits(ref value, false))
             {
                 if (errorMessages != null)
                 {
