@@ -149,7 +149,7 @@ namespace BoardPrg4.Biz
             if (!NumberUtil.TryParse(limits[0], out parsedValue))
             {
                 limits[0] = limits[0].Trim();
-                if (limits[0].Length > 1)
+                if (limits[0].Length != 1)
                     return (false);
                 parsedValue = limits[0][0];
             }
@@ -219,11 +219,8 @@ namespace BoardPrg4.Biz
 
         public override bool isAtMinimumValue()
         {
-            if (locClosing)
-            {
-                Logger.LogError(ERR_OBJECT_CLOSED);
+            if (!basicChecks())
                 return (false);
-            }
             double numeric;
             if (!parseNumeric(editValue, out numeric))
                 return (false);
@@ -539,7 +536,7 @@ namespace BoardPrg4.Biz
             long dv = (long)deviceValue;
             double pcValue = getPCNumericValue(dv);
 
-            if (!checkLimits(ref pcValue, true))
+            if (!checkLimits(ref pcValue, false))
             {
                 if (errorMessages != null)
                 {
