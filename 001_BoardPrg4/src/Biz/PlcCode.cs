@@ -217,6 +217,7 @@ namespace BoardPrg4.Biz {
 
       BrdFileEntry tempEntry = sectionConfig["PlcRegForSeqAnswer"];
       if (tempEntry == null) {
+        if (errorMessages != null)
        errorMessages.Add(brdFileManager.formatError(languages,
               ErrorLevel.Error, "MissingKey").
               Replace("%1", "PlcRegForSeqAnswer").Replace("%2", "CONFIG"));
@@ -233,6 +234,7 @@ namespace BoardPrg4.Biz {
 
       tempEntry = sectionConfig["PlcRegForSeqStatus"];
       if (tempEntry == null) {
+        if (errorMessages != null)
         errorMessages.Add(brdFileManager.formatError(languages,
               ErrorLevel.Error, "MissingKey").
               Replace("%1", "PlcRegForSeqStatus").Replace("%2", "CONFIG"));
@@ -249,6 +251,7 @@ namespace BoardPrg4.Biz {
 
       tempEntry = sectionConfig["PlcRegForStatus"];
       if (tempEntry == null) {
+        if (errorMessages != null)
         errorMessages.Add(brdFileManager.formatError(languages,
               ErrorLevel.Error, "MissingKey").
               Replace("%1", "PlcRegForStatus").Replace("%2", "CONFIG"));
@@ -265,6 +268,7 @@ namespace BoardPrg4.Biz {
 
       tempEntry = sectionConfig["PlcRegForAddress"];
       if (tempEntry == null) {
+        if (errorMessages != null)
         errorMessages.Add(brdFileManager.formatError(languages,
               ErrorLevel.Error, "MissingKey").
               Replace("%1", "PlcRegForAddress").Replace("%2", "CONFIG"));
@@ -281,6 +285,7 @@ namespace BoardPrg4.Biz {
 
       tempEntry = sectionConfig["PlcRegForData"];
       if (tempEntry == null) {
+        if (errorMessages != null)
         errorMessages.Add(brdFileManager.formatError(languages,
               ErrorLevel.Error, "MissingKey").
               Replace("%1", "PlcRegForData").Replace("%2", "CONFIG"));
@@ -297,6 +302,7 @@ namespace BoardPrg4.Biz {
 
       tempEntry = sectionConfig["PlcRegForCmd"];
       if (tempEntry == null) {
+        if (errorMessages != null)
         errorMessages.Add(brdFileManager.formatError(languages,
               ErrorLevel.Error, "MissingKey").
               Replace("%1", "PlcRegForCmd").Replace("%2", "CONFIG"));
@@ -313,6 +319,7 @@ namespace BoardPrg4.Biz {
 
       tempEntry = sectionConfig["PlcMaxRegsForData"];
       if (tempEntry == null) {
+        if (errorMessages != null)
         errorMessages.Add(brdFileManager.formatError(languages,
               ErrorLevel.Error, "MissingKey").
               Replace("%1", "PlcMaxRegsForData").Replace("%2", "CONFIG"));
@@ -423,7 +430,7 @@ namespace BoardPrg4.Biz {
         return; }
 
       List<byte> data = Utility.MotFileUtility.fromFile(filename, errorMessages);
-      if (errorMessages.Count > 0) {
+      if (errorMessages != null && errorMessages.Count > 0) {
         data = null; }
 
       locOnEdit.setImage(data, errorMessages);
@@ -452,7 +459,7 @@ namespace BoardPrg4.Biz {
         return; }
 
       List<byte> data = Utility.MotFileUtility.fromStringArray(lines, errorMessages);
-      if (errorMessages.Count > 0) {
+      if (errorMessages != null && errorMessages.Count > 0) {
         data = null; }
 
       locOnEdit.setImage(data, errorMessages);
@@ -788,6 +795,7 @@ namespace BoardPrg4.Biz {
         progressCallback(UI.ProgressAction.show, messagekey, 0, 10, 0);
       if (progressCallback != null &&
           progressCallback(UI.ProgressAction.update, null, 0, 0, 1)) {
+        progressCallback(UI.ProgressAction.hide, null, 0, 0, 0);
         return IDataReadWriteResult.abort; }
 
       // read first 4 registers (header)
@@ -801,6 +809,8 @@ namespace BoardPrg4.Biz {
       if (commWrapper.readAndWriteHoldingRegistersWithLogin(devConf, passwordCallback,
             (UInt16)locAddressRegister, 2, writeData,
             (UInt16)locDataRegister, 4, readData0, 3) != 0) {
+        if (progressCallback != null)
+          progressCallback(UI.ProgressAction.hide, null, 0, 0, 0);
         return IDataReadWriteResult.error; }
 
       // copy data and check if the first 4 bytes are equal to 0xff (no plc code)
@@ -850,6 +860,7 @@ namespace BoardPrg4.Biz {
         if (progressCallback != null &&
             progressCallback(UI.ProgressAction.update, null, 0, 0,
                 (int)(totalProgressPart + readNow))) {
+          progressCallback(UI.ProgressAction.hide, null, 0, 0, 0);
           return IDataReadWriteResult.abort; }
         writeData = new List<UInt16>();
         writeData.Add((UInt16)(progressPart & 0x0000ffff));
