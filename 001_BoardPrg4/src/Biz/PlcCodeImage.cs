@@ -494,6 +494,10 @@ namespace BoardPrg4.Biz
                         try
                         {
                             protLevel = (ProtectionLevel)locImage[setpOffset + 1];
+                            if (!Enum.IsDefined(typeof(ProtectionLevel), protLevel))
+                            {
+                                throw new InvalidCastException();
+                            }
                         }
                         catch (Exception)
                         {
@@ -528,12 +532,13 @@ namespace BoardPrg4.Biz
 
                         int id = RES_SETP | setpIndex;
                         string mneumonic = "";
-                        for (; labelSize > 0; labelSize -= 8)
+                        int labelPos = labelOffset;
+                        for (int labelLeft = labelSize; labelLeft > 0; labelLeft -= 8)
                         {
-                            int msgSize = BinaryUtil.getUnsignedInt(locImage, labelOffset + 2, locBigEndian);
+                            int msgSize = BinaryUtil.getUnsignedInt(locImage, labelPos + 2, locBigEndian);
                             if (msgSize == id)
                             {
-                                messageOffset = (int)BinaryUtil.getUnsignedLong(locImage, labelOffset + 4, locBigEndian);
+                                messageOffset = (int)BinaryUtil.getUnsignedLong(locImage, labelPos + 4, locBigEndian);
                                 mneumonic = getMessage(messageOffset, errorMessages);
                                 if (mneumonic == null)
                                 {
@@ -558,7 +563,7 @@ namespace BoardPrg4.Biz
                                 mneumonic = mneumonic.Substring(delimiterIndex + 1);
                                 break;
                             }
-                            labelOffset += 8;
+                            labelPos += 8;
                         }
                         if (result == false)
                         {
