@@ -123,7 +123,7 @@ namespace BoardPrg4.Biz
 						done = true;
 						if (!NumberUtil.TryParse(e.value, out ret.locSizeForFiles)) {
 							try {
-								brdFileManager.formatError(languages, e.row, "WrongKeyValue").Replace("%1", e.key).Replace("%2", "FILES_101").Replace("%3", StringUtil.notNull(e.value));
+								errorMessages.Add(brdFileManager.formatError(languages, e.row, "WrongKeyValue").Replace("%1", e.key).Replace("%2", "FILES_101").Replace("%3", StringUtil.notNull(e.value)));
 							} catch (Exception) {
 							}
 						}
@@ -135,7 +135,7 @@ namespace BoardPrg4.Biz
 							ret.locMaxFileTableVersion = numberAux;
 						} else {
 							try {
-								brdFileManager.formatError(languages, e.row, "WrongKeyValue").Replace("%1", e.key).Replace("%2", "FILES_101").Replace("%3", StringUtil.notNull(e.value));
+								errorMessages.Add(brdFileManager.formatError(languages, e.row, "WrongKeyValue").Replace("%1", e.key).Replace("%2", "FILES_101").Replace("%3", StringUtil.notNull(e.value)));
 							} catch (Exception) {
 							}
 						}
@@ -242,6 +242,7 @@ namespace BoardPrg4.Biz
 				}
 				if (progressCallback != null) {
 					if (progressCallback.Invoke(ProgressAction.update, null, 0, 0, 1)) {
+						progressCallback.Invoke(ProgressAction.hide, null, 0, 0, 0);
 						return IDataReadWriteResult.abort;	//user has pressed the abort button
 					}
 				}
@@ -297,6 +298,7 @@ namespace BoardPrg4.Biz
 					}
 					if (progressCallback != null) {
 						if (progressCallback.Invoke(ProgressAction.update, null, 0, 0, (int)(saddr + read_length))) {
+							progressCallback.Invoke(ProgressAction.hide, null, 0, 0, 0);
 							return IDataReadWriteResult.abort;	//user has pressed the abort button
 						}
 					}
@@ -382,6 +384,7 @@ namespace BoardPrg4.Biz
 					}
 					if (progressCallback != null) {
 						if (progressCallback.Invoke(ProgressAction.update, null, 0, 0, (ix + 1))) {
+							progressCallback.Invoke(ProgressAction.hide, null, 0, 0, 0);
 							return IDataReadWriteResult.abort;	//user has pressed the abort button
 						}
 					}
@@ -450,6 +453,7 @@ namespace BoardPrg4.Biz
 									if (progressCallback != null) {
 										if (progressCallback.Invoke(ProgressAction.update, null, 0, 0, (int)(saddr + read_length))) {
 											tmpObj.fileList.Clear();
+											progressCallback.Invoke(ProgressAction.hide, null, 0, 0, 0);
 											return IDataReadWriteResult.abort;	//user has pressed the abort button
 										}
 									}
@@ -481,6 +485,13 @@ namespace BoardPrg4.Biz
 								}
 
 								fi = ExtFile.fromImage(fileType, imageLocal);
+								if (fi == null) {
+									if (progressCallback != null) {
+										progressCallback.Invoke(ProgressAction.hide, null, 0, 0, 0);
+									}
+									tmpObj.fileList.Clear();
+									return IDataReadWriteResult.error;
+								}
 	
 								//store the file
 								string fullNameStore = Path.Combine(locFilesFolder, fi.fileName);
@@ -792,6 +803,9 @@ namespace BoardPrg4.Biz
 				Parameters extSetpoints = new Parameters();
 				foreach (ExtFileParameter fp in this.fileParameters) {
 					ExtFile f = fp.getRelatedExtFile(fp.editValue);
+					if (f == null) {
+						continue;
+					}
 					for (int i = 0; i < fp.setpoints.Count; i++) {
 						bool found = false;
 						foreach (ExtDevSetpoint sp in f.setpoints) {
@@ -807,9 +821,13 @@ namespace BoardPrg4.Biz
 				}
 				if (extSetpoints.Count > 0) {
 					object aux = null;
-					((IDataReadWrite)extSetpoints).writeToDevice(onlyModified, messagekey, commWrapper, devConf, progressCallback, passwordCallback, null, languages, ref aux);
-					foreach (Parameter p in extSetpoints) {
-						p.setDeviceValue(p.editValue, devConf.charSets);
+					IDataReadWriteResult spResult = ((IDataReadWrite)extSetpoints).writeToDevice(onlyModified, messagekey, commWrapper, devConf, progressCallback, passwordCallback, null, languages, ref aux);
+					if (spResult == IDataReadWriteResult.ok) {
+						foreach (Parameter p in extSetpoints) {
+							p.setDeviceValue(p.editValue, devConf.charSets);
+						}
+					} else {
+						retResult = spResult;
 					}
 				}
 			}
@@ -824,7 +842,10 @@ namespace BoardPrg4.Biz
 				}
 				if (parsAux.Count > 0) {
 					object aux = null;
-					retResult = ((IDataReadWrite)parsAux).writeToDevice(onlyModified, messagekey, commWrapper, devConf, progressCallback, passwordCallback, errorMessages, languages, ref aux);
+					IDataReadWriteResult idxResult = ((IDataReadWrite)parsAux).writeToDevice(onlyModified, messagekey, commWrapper, devConf, progressCallback, passwordCallback, errorMessages, languages, ref aux);
+					if (retResult == IDataReadWriteResult.ok) {
+						retResult = idxResult;
+					}
 				}
 			}
 
