@@ -471,7 +471,7 @@ namespace BoardPrg4.Biz
 
             String tmp = ModBusProtocol.fromRegs(registers, ref offset, numberOfModbusRegisters, charSets, errorMessages, languages).Trim();
             String analyzed = tmp;
-            if (!checkLimits(ref analyzed, true, charSets)
+            if (!checkLimits(ref analyzed, false, charSets)
              && errorMessages != null)
             {
                 String errorMessage = null;
