@@ -325,7 +325,7 @@ namespace BoardPrg4.Biz
                 if (!checkLimits(ref timeValue, false))
                     ok = true;
             }
-            if (ok && errorMessages != null)
+            if (ok)
             {
                 string message = null;
                 if (languages != null)
@@ -334,7 +334,7 @@ namespace BoardPrg4.Biz
                     message = message.Replace("%1", stringValue);
                     message = message.Replace("%2", codeName);
                 }
-                if (message != null)
+                if (message != null && errorMessages != null)
                     errorMessages.Add(message);
                 return;
             }
@@ -364,7 +364,7 @@ namespace BoardPrg4.Biz
             // Da DeviceValue a PCValue
             TimeSpan timeValue = fromDevice((long)deviceValue);
 
-            if (!checkLimits(ref timeValue, true))
+            if (!checkLimits(ref timeValue, false))
             {
                 if (errorMessages != null)
                 {
