@@ -84,7 +84,7 @@ namespace BoardPrg4.Biz
                 return "";
             }
 
-            return locFormatParam.codeName + " " + locDelayParam.codeName;
+            return (locFormatParam == null ? "" : locFormatParam.codeName) + " " + (locDelayParam == null ? "" : locDelayParam.codeName);
         }
 
         //constant data
@@ -294,6 +294,8 @@ namespace BoardPrg4.Biz
             {
                 item.locFunctionParam = parameters[sCodeName];
             }
+            else if (errorMessages != null)
+                errorMessages.Add(errMsg);
             if (item.locFunctionParam == null)
                 return null;    //error already notified
 
