@@ -408,15 +408,19 @@ namespace BoardPrg4.Biz.Utility
                 Logger.LogError(ERR_FIELD_NULL.Replace("%1", "data"));
                 return new List<byte>();
             }
-            int loop = data.Length / 3;
+            int loop = (data.Length + 1) / 3;
             List<byte> resultData = new List<byte>();
             int position = 0;
             for (int loopIndex = 0; loopIndex < loop; loopIndex++)
             {
-                string subString = data.Substring(position, 3);
+                string subString = data.Substring(position, Math.Min(3, data.Length - position));
                 position += 3;
                 byte value;
-                byte.TryParse(subString, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out value);
+                if (!byte.TryParse(subString, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out value))
+                {
+                    Logger.LogError(ERR_FIELD_OUT_OF_RANGE.Replace("%1", "data"));
+                    return new List<byte>();
+                }
                 resultData.Add(value);
             }
             return resultData;
