@@ -69,7 +69,7 @@ namespace BoardPrg4.Biz.Utility
 
             for ( int i = 0; i < 4; i++ )
             {
-                bytes[ i ] = (byte)( value & 255 );
+                bytes[ 3 - i ] = (byte)( value & 255 );
                 value >>= 8;
             }
 
