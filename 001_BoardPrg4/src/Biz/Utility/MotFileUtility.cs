@@ -65,11 +65,16 @@ namespace BoardPrg4.Biz.Utility
             motFile = new List<byte>();
             foreach (string line in lines)
             {
+                if (line.Length < 2)
+                {
+                    continue;
+                }
                 int.TryParse(line.Substring(1, 1), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out cmd);
                 switch (cmd)
                 {
                     case 0: // S0 - Header
                     case 5: // S5 - Record count
+                    case 6: // S6 - Record count
                     case 7: // S7 - Termination record
                     case 8: // S8 - Termination record
                     case 9: // S9 - Termination record
