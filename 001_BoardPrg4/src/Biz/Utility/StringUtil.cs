@@ -38,7 +38,7 @@ namespace BoardPrg4.Biz.Utility
             StringBuilder b = new StringBuilder();
             for ( int i = 0; i < size; i++ )
             {
-                int    typeChar = randomTool.Next( 0, 2 );
+                int    typeChar = randomTool.Next( 0, 3 );
                 char   ch;
                 switch( typeChar )
                 {
