@@ -62,7 +62,7 @@ namespace BoardPrg4.GenericBiz {
       int i = 0;
 
       if (!int.TryParse(w, out i)) {
-        return;
+        i = locDefaultValue ? 1 : 0;
       }
 
       locFileValue = (i != 0);
