@@ -217,6 +217,17 @@ public class CheckForUpdates
 								}
 
 								bool fileDownloaded = getFile(ftpClient, subFolder.remoteFolder.Trim(), filename, locInfo.temporaryFolder).Result;
+								if (!fileDownloaded)
+								{
+									try
+									{
+										File.Delete(tempSourceFileName);
+									}
+									catch(Exception ex)
+									{
+										Logger.LogException(ex);
+									}
+								}
 								if (locUpdateThreadStopRequest)
 								{
 									break;
@@ -231,7 +242,10 @@ public class CheckForUpdates
 									case UpdateFileType.setupFiles:
 									needToDeleteFile = false;
 									locUpdateThreadStopRequest=true;
-									onNewProgramVersion(tempSourceFileName);
+									if (onNewProgramVersion != null)
+									{
+										onNewProgramVersion(tempSourceFileName);
+									}
 									break;
 									case UpdateFileType.filesWithoutVersion:
 									fileIsUpdated = true;
@@ -357,6 +371,7 @@ public class CheckForUpdates
 					onSomethingUpdated(updatedFiles);
 				}
 			}
+			ftpClient.Dispose();
 		}
 		locUpdateThreadStopStatus = true;
 					
@@ -433,7 +448,7 @@ public class CheckForUpdates
 		string extension = getMultiDottedExtension(filename);
 		string version = getFileNameWithoutMultiDottedExtension(filename);
 
-		int versionIndex = version.IndexOf("_");
+		int versionIndex = version.IndexOf("_", version.Length - Path.GetFileName(version).Length);
 		if (versionIndex >= 0)
 		{
 			version = version.Substring(0, versionIndex);
