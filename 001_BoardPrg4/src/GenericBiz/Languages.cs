@@ -411,7 +411,11 @@ namespace BoardPrg4.GenericBiz
 		{
 			try
 			{
-				control.Text = getMessage(control.Parent.Name, control.Name);
+				string text = getMessage(control.Parent.Name, control.Name);
+				if (!"".Equals(text))
+				{
+					control.Text = text;
+				}
 			}
 			catch (Exception e)
 			{
