@@ -68,19 +68,20 @@ namespace BoardPrg4.GenericBiz
 				// make output
 				if (category != 2)
 					theBuilder.Append("\r\n");
-				theBuilder.Append(DateTime.Now.ToShortDateString() + " ");
-				theBuilder.Append(DateTime.Now.ToLongTimeString() + " - ");
+				DateTime now = DateTime.Now;
+				theBuilder.Append(now.ToShortDateString() + " ");
+				theBuilder.Append(now.ToLongTimeString() + " - ");
 				if (category == 2)
-					theBuilder.Append(DateTime.Now.Millisecond + " - ");
+					theBuilder.Append(now.Millisecond + " - ");
 				theBuilder.Append(message);
 				if (category == 0)
 				{
 					// StackTrace
 					string theStackTrace = Environment.StackTrace;
-					int pos = theStackTrace.LastIndexOf("PrivenoSNManager.Logger.Log");
+					int pos = theStackTrace.LastIndexOf(typeof(Logger).FullName + ".Log");
 					if (pos >= 0)
 					{
-						pos = theStackTrace.IndexOf("\r\n", pos);
+						pos = theStackTrace.IndexOf(Environment.NewLine, pos);
 						if (pos >= 0)
 							theStackTrace = theStackTrace.Substring(pos);
 					}
@@ -136,7 +137,6 @@ namespace BoardPrg4.GenericBiz
 				}
 				finally
 				{
-					svFileWriter.Flush();
 					svFileWriter.Close();
 					svFileWriter = null;
 				}
