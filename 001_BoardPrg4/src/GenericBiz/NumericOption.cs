@@ -80,7 +80,9 @@ namespace BoardPrg4.GenericBiz {
       double result = locDefaultValue;
 
       // normalize value
-      NumberUtil.TryParse(value, out result);
+      if (!NumberUtil.TryParse(value, out result)) {
+        result = locDefaultValue;
+      }
       value = format(result);
       // interpret value
       NumberUtil.TryParse(value, out result);
@@ -211,7 +213,7 @@ namespace BoardPrg4.GenericBiz {
         locTextBox.Left   = MARGIN;
         locTextBox.Width  = panel.Width - (2 * MARGIN);
         locTextBox.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-        locLabel.TextAlign = ContentAlignment.TopLeft;
+        locTextBox.TextAlign = HorizontalAlignment.Left;
 
         if (locFileKey.Length == 0) {
           locTextBox.ForeColor = Color.Red;
