@@ -211,8 +211,8 @@ namespace BoardPrg4.GenericBiz
 		protected virtual void loadWindowsInfos(XmlNode baseNode, Form form)
 		{
 			//read parameters
-			int newWidth = 0;
-			int newHeight = 0;
+			int newWidth = form.Size.Width;
+			int newHeight = form.Size.Height;
 			int newXPos = 0;
 			int newYPos = 0;
 			string defaultSetting;
@@ -300,7 +300,7 @@ namespace BoardPrg4.GenericBiz
 		{
 			//read parameters
 			string storageKey; ;
-			int newSplitterDistance = 0;
+			int newSplitterDistance = splitContainer.SplitterDistance;
 			string defaultSetting;
 			string splitSetting;
 
