@@ -152,7 +152,7 @@ namespace BoardPrg4.GenericBiz {
         locTextBox.Left   = MARGIN;
         locTextBox.Width  = panel.Width - (2 * MARGIN);
         locTextBox.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-        locLabel.TextAlign = ContentAlignment.TopLeft;
+        locTextBox.TextAlign = HorizontalAlignment.Left;
 
         if (locFileKey.Length == 0) {
           locTextBox.ForeColor = Color.Red;
