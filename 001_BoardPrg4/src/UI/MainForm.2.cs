@@ -206,10 +206,16 @@ namespace BoardPrg4.UI
             locCommands = null;
 
             locSelectedDeviceConf = null;
-            locDevicesList.close( );
+            if( locDevicesList != null )
+            {
+                locDevicesList.close( );
+            }
             locDevicesList = null;
 
-            locCommonLanguages.close( );
+            if( locCommonLanguages != null )
+            {
+                locCommonLanguages.close( );
+            }
             locCommonLanguages = null;
 
             locAsyncTask.close( );
@@ -356,7 +362,7 @@ namespace BoardPrg4.UI
                         {
                             foreach (string c in s)
                             {
-                                if (c.Trim().ToUpper().StartsWith(pc))
+                                if (productCode.Length == 0 && c.Trim().ToUpper().StartsWith(pc))
                                 {
                                     productCode = c;
                                     break;
