@@ -107,7 +107,12 @@ namespace BoardPrg4.UI
             toolStripMenuFileSave.Visible = currentVis; toolStripMenuFileSave.Enabled = currentEn && currentVis; if (currentVis) menuTab2Count[0]++;
             toolStripButtonDataSave.Visible = currentVis; toolStripButtonDataSave.Enabled = currentEn && currentVis;
             toolStripButtonDataSave.Image = mDataChanged ? Resources.image_SaveRed : Resources.image_Save;
-            toolStripButtonDataSave.Font = new Font(toolStripButtonDataSave.Font, mDataChanged ? FontStyle.Bold : FontStyle.Regular);
+            if (toolStripButtonDataSave.Font.Bold != mDataChanged)
+            {
+                Font oldSaveFont = toolStripButtonDataSave.Font;
+                toolStripButtonDataSave.Font = new Font(oldSaveFont, mDataChanged ? FontStyle.Bold : FontStyle.Regular);
+                if ((toolStripButtonDataSave.Owner != null) && !ReferenceEquals(oldSaveFont, toolStripButtonDataSave.Owner.Font)) oldSaveFont.Dispose();
+            }
             if (currentVis) menuTab1Count[0]++;
 
             currentVis = false;
@@ -369,7 +374,7 @@ namespace BoardPrg4.UI
                         toolStripMenuDataJobInfo.Visible = subMenuActive; toolStripMenuDataJobInfo.Enabled = subMenuEn && subMenuActive; menuActive |= subMenuActive;
 
                         toolStripMenuData.Visible = menuActive;
-                        toolStripMenuData.Enabled = menuActive && menuActive;
+                        toolStripMenuData.Enabled = uiOn && menuActive;
 
                         {
                             bool menuCmds = false;
