@@ -203,7 +203,7 @@ namespace BoardPrg4.UI
                                 }
                                 else
                                 {
-                                    if (!locDisplayOptions[0])
+                                    if (!locDisplayOptions[0] || locSelectedDeviceConf == null)
                                     {
                                         selectDevice = true;
                                     }
@@ -249,7 +249,7 @@ namespace BoardPrg4.UI
                     }
                     else
                     {
-                        if (silent)
+                        if (silent || locSelectedDeviceConf == null)
                         {
                             read_block_file = true;
                         }
@@ -314,7 +314,7 @@ namespace BoardPrg4.UI
                 }
             }
 
-            if (read_block_file)
+            if (read_block_file && locSelectedDeviceConf != null)
             {
                 locStatusMessages.push("MessageStatus#LoadConfigFromFile");
                 error_code = locSelectedDeviceConf.loadFromFile(filename, blockConf, error);
