@@ -453,40 +453,41 @@ namespace BoardPrg4.UI
 			List<ushort> newValues = new List<ushort>();
 			for (int i = 0; i < numReg; i++)
 				newValues.Add(0);
+			DateTime now = DateTime.Now;
 			if (locSelectedDeviceConf.RTC_SecondsRegister > 0)
 			{
 				int index = locSelectedDeviceConf.RTC_SecondsRegister - minReg;
-				newValues[index] = (ushort) DateTime.Now.Second;
+				newValues[index] = (ushort) now.Second;
 			}
 			if (locSelectedDeviceConf.RTC_MinutesRegister > 0)
 			{
 				int index = locSelectedDeviceConf.RTC_MinutesRegister - minReg;
-				newValues[index] = (ushort) DateTime.Now.Minute;
+				newValues[index] = (ushort) now.Minute;
 			}
 			if (locSelectedDeviceConf.RTC_HoursRegister > 0)
 			{
 				int index = locSelectedDeviceConf.RTC_HoursRegister - minReg;
-				newValues[index] = (ushort) DateTime.Now.Hour;
+				newValues[index] = (ushort) now.Hour;
 			}
 			if (locSelectedDeviceConf.RTC_DayOfWeekRegister > 0)
 			{
 				int index = locSelectedDeviceConf.RTC_DayOfWeekRegister - minReg;
-				newValues[index] = (ushort) DateTime.Now.DayOfWeek;
+				newValues[index] = (ushort) now.DayOfWeek;
 			}
 			if (locSelectedDeviceConf.RTC_DayOfMonthRegister > 0)
 			{
 				int index = locSelectedDeviceConf.RTC_DayOfMonthRegister - minReg;
-				newValues[index] = (ushort) DateTime.Now.Day;
+				newValues[index] = (ushort) now.Day;
 			}
 			if (locSelectedDeviceConf.RTC_MonthRegister > 0)
 			{
 				int index = locSelectedDeviceConf.RTC_MonthRegister - minReg;
-				newValues[index] = (ushort) DateTime.Now.Month;
+				newValues[index] = (ushort) now.Month;
 			}
 			if (locSelectedDeviceConf.RTC_YearRegister > 0)
 			{
 				int index = locSelectedDeviceConf.RTC_YearRegister - minReg;
-				newValues[index] = (ushort)(DateTime.Now.Year % 100);
+				newValues[index] = (ushort)(now.Year % 100);
 			}
 
 			ModbusInformation regType;
@@ -510,6 +511,7 @@ namespace BoardPrg4.UI
 		private void uploadLanguage()
 		{
 			bool ok = true;
+			bool flashStarted = false;
 			string fileToUpload = "";
 			string languageName = "";
 			disableMenuButtons();
@@ -572,6 +574,7 @@ namespace BoardPrg4.UI
 			}
 			if (ok)
 			{
+				flashStarted = true;
 				if ((int)locCommWrapper.flashErase(locSelectedDeviceConf.flashDataTypeRegister,
 					locSelectedDeviceConf.flashDataTypeLanguage,
 					locSelectedDeviceConf.flashCommandRegister,
@@ -607,7 +610,7 @@ namespace BoardPrg4.UI
 					ok = false;
 				}
 			}
-			if ((int)locCommWrapper.flashExit(locSelectedDeviceConf.flashCommandRegister,
+			if (flashStarted && (int)locCommWrapper.flashExit(locSelectedDeviceConf.flashCommandRegister,
 					locSelectedDeviceConf.flashCommandExit,
 					locSelectedDeviceConf.flashStatusRegister,
 					locSelectedDeviceConf.flashSequenceAnswerRegister,
