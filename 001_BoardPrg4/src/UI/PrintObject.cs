@@ -183,15 +183,20 @@ namespace BoardPrg4.UI {
             }
             locLanguages = languages;
 
+            bool ownsBaseFont = false;
             if (baseFont == null) {
                 Logger.LogError("baseFont is null");
                 baseFont = new Font("Arial", 8);
+                ownsBaseFont = true;
             }
             // drawn on a page scaled by 72/100 (onBeginPage), the fonts are 100/72 larger to print at their size; in
             // world units, as Mono takes a size in points for 96-dpi pixels and prints those as points
             locBaseFont = new Font(baseFont.FontFamily, baseFont.SizeInPoints * 100 / 72, baseFont.Style, GraphicsUnit.World);
             locBoldFont = new Font(locBaseFont, System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Italic);
             locLineHeight = baseFont.GetHeight() + 3;
+            if (ownsBaseFont) {
+                baseFont.Dispose();
+            }
 
             // Category -1 means no category has started; newCategory sets a real one.
             locLinesPerPage = 0;
@@ -214,7 +219,9 @@ namespace BoardPrg4.UI {
             }
             locClosing = true;
             locLanguages = null;
+            locBaseFont.Dispose();
             locBaseFont = null;
+            locBoldFont.Dispose();
             locBoldFont = null;
             if (locCurrentMenu != null) {
                 locCurrentMenu.close();
