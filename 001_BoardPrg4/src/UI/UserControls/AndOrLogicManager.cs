@@ -348,7 +348,7 @@ namespace BoardPrg4.UI.UserControls
             {
                 return;
             }
-            settings.saveDataGridViewColWidths(dataGridViewLogic, tag);
+            locSettings.saveDataGridViewColWidths(dataGridViewLogic, tag);
         }
 
         /// <summary>
@@ -373,7 +373,7 @@ namespace BoardPrg4.UI.UserControls
             {
                 return;
             }
-            settings.loadDataGridViewColWidths(dataGridViewLogic, tag);
+            locSettings.loadDataGridViewColWidths(dataGridViewLogic, tag);
         }
 
         void IUiManager.setVisible(bool value)
@@ -525,10 +525,10 @@ namespace BoardPrg4.UI.UserControls
             locDevConf.accessLevel);
             toolStripButtonAnd.BackColor = backColor;
             toolStripButtonAnd.ForeColor = foreColor;
-            toolStripButtonAnd.Enabled = enabled;
+            toolStripButtonAnd.Enabled = enabled && locOnPc;
             toolStripButtonOr.BackColor  = backColor;
             toolStripButtonOr.ForeColor  = foreColor;
-            toolStripButtonOr.Enabled  = enabled;
+            toolStripButtonOr.Enabled  = enabled && locOnPc;
 
             // Suppression du contenu actuel
             int curRow;
