@@ -660,17 +660,17 @@ namespace BoardPrg4.UI.UserControls
                 locDevConf.accessLevel);
 
             // Both mode buttons receive the same two-item list in Tag, back color then fore color.
-            // The enabled value from getEditingInfos replaces the value that was set on these
-            // buttons above.
+            // The enabled value from getEditingInfos is combined with the read-only state of the
+            // old-style device view that was set on these buttons above.
             List<Color> colors = new List<Color>();
             colors.Add(backColor);
             colors.Add(foreColor);
             toolStripButtonMonthly.Tag = colors;
 
-            toolStripButtonMonthly.Enabled = enabled;
+            toolStripButtonMonthly.Enabled = enabled && (locOnPc || !locOpt_OldStyleUI);
 
             toolStripButtonWeekly.Tag = colors;
-            toolStripButtonWeekly.Enabled = enabled;
+            toolStripButtonWeekly.Enabled = enabled && (locOnPc || !locOpt_OldStyleUI);
 
             // Monthly mode shows the 31 day labels, and weekly mode shows the weekday and week
             // boxes instead. The day grid and the weekday box occupy the same position.
@@ -767,7 +767,7 @@ namespace BoardPrg4.UI.UserControls
             else
             {
                 // A selected day is shown in bold rather than as checked, and a new Font is built
-                // on each refresh. A label's Tag is its day minus one, so day 31 tests bit 30.
+                // only when the style changes. A label's Tag is its day minus one, so day 31 tests bit 30.
                 foreach (object item in groupBoxMonthDays.Controls)
                 {
                     Label tempLabel = (Label)item;
@@ -778,7 +778,12 @@ namespace BoardPrg4.UI.UserControls
                         continue;
                     }
                     bool isChecked2 = ((daysPc & (1 << bitIndex)) != 0);
-                    tempLabel.Font = new Font(Control.DefaultFont, isChecked2 ? System.Drawing.FontStyle.Bold : System.Drawing.FontStyle.Regular);
+                    if (tempLabel.Font.Bold != isChecked2)
+                    {
+                        Font oldFont = tempLabel.Font;
+                        tempLabel.Font = new Font(Control.DefaultFont, isChecked2 ? System.Drawing.FontStyle.Bold : System.Drawing.FontStyle.Regular);
+                        oldFont.Dispose();
+                    }
 
                     monthly = ((daysEdit & (1 << bitIndex)) != 0);
                     weekly = ((daysDevice & (1 << bitIndex)) != 0);
@@ -795,10 +800,10 @@ namespace BoardPrg4.UI.UserControls
                 }
             }
 
-            // Times are compared as strings without regard to the connection: unlike the bit
-            // masks, a time counts as different whenever the two texts differ. The tooltip names
+            // Times are compared as strings: like the bit masks, a time counts as different only
+            // when the two texts differ while the device is connected. The tooltip names
             // the device value only in the new UI.
-            diferent = string.Compare(beginTimeEdit, beginTimeDevice) != 0;
+            diferent = string.Compare(beginTimeEdit, beginTimeDevice) != 0 && locDevConf.connected;
             string infoText = "";
             if (diferent && !locOpt_OldStyleUI)
             {
@@ -819,7 +824,7 @@ namespace BoardPrg4.UI.UserControls
             enhancedTextBoxBegin.Text = beginTimePc;
             enhancedTextBoxBegin.ToolTipText = infoText;
 
-            diferent = string.Compare(endTimeEdit, endTimeDevice) != 0;
+            diferent = string.Compare(endTimeEdit, endTimeDevice) != 0 && locDevConf.connected;
             infoText = "";
             if (diferent && !locOpt_OldStyleUI)
             {
