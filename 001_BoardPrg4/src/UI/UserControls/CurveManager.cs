@@ -345,8 +345,8 @@ namespace BoardPrg4.UI.UserControls {
 			if(this.locSettings == null) {
 				return;
 			}
-			settings.saveSplitContainerPos(this.splitContainerCurve, tag);
-			settings.saveDataGridViewColWidths(this.dataGridViewCurve, tag);
+			this.locSettings.saveSplitContainerPos(this.splitContainerCurve, tag);
+			this.locSettings.saveDataGridViewColWidths(this.dataGridViewCurve, tag);
 		}
 
 		void IUiManager.loadSettings(SpecificSettings settings, String tag) {
@@ -362,8 +362,8 @@ namespace BoardPrg4.UI.UserControls {
 			if(this.locSettings == null) {
 				return;
 			}
-			settings.loadSplitContainerPos(this.splitContainerCurve, tag);
-			settings.loadDataGridViewColWidths(this.dataGridViewCurve, tag);
+			this.locSettings.loadSplitContainerPos(this.splitContainerCurve, tag);
+			this.locSettings.loadDataGridViewColWidths(this.dataGridViewCurve, tag);
 		}
 
 		void IUiManager.setVisible(bool value) {
@@ -895,9 +895,8 @@ namespace BoardPrg4.UI.UserControls {
 				this.locCurves.onEdit.toSnsFile(vFileName, vMessages, this.locLanguages);
 				if(vMessages.Count > 0) {
 					vMessages.showErrors();
-				} else {
-					vMessages.close();
 				}
+				vMessages.close();
 				vMessages = null;
 			}
 		}
