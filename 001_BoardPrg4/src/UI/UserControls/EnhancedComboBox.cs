@@ -92,6 +92,14 @@ namespace BoardPrg4.UI.UserControls
                 restartEditing();
             }
             locLastKeyTiming = DateTime.Now;
+            if (char.IsControl(e.KeyChar))
+            {
+                if (e.KeyChar == '\b' && locPattern.Length > 0)
+                {
+                    locPattern = locPattern.Substring(0, locPattern.Length - 1);
+                }
+                return;
+            }
             locPattern += e.KeyChar.ToString();
             // FindString does a case-insensitive prefix search from the first item. When nothing
             // matches, the selection stays put and the unmatched character remains in the pattern.
