@@ -22,9 +22,11 @@ namespace BoardPrg4.UI.UserControls
                     //задаем прямоугольник размером с кнопку
                     Rectangle shadow = new Rectangle(1, 1, e.Item.Width - 2, e.Item.Height - 2);
                     //создаем кисть для закраски
-                    Brush shadowBrush = new SolidBrush(colors[0]);
-                    //закрашиваем
-                    e.Graphics.FillRectangle(shadowBrush, shadow);
+                    using (Brush shadowBrush = new SolidBrush(colors[0]))
+                    {
+                        //закрашиваем
+                        e.Graphics.FillRectangle(shadowBrush, shadow);
+                    }
                 }
             }
         }
