@@ -206,7 +206,7 @@ namespace BoardPrg4.UI.UserControls
 			dataGridViewPlc.Columns[1].Visible = true;
 			// Column 1 is forced visible just before the widths are stored under tag. This undoes
 			// the hiding that updateUI applies in new-style mode, until the next updateUI.
-			settings.saveDataGridViewColWidths(dataGridViewPlc, tag);
+			locSettings.saveDataGridViewColWidths(dataGridViewPlc, tag);
 		}
 
 		/// <summary>
@@ -228,7 +228,7 @@ namespace BoardPrg4.UI.UserControls
 			// -----------
 			if (locSettings == null) return;
 			// -----------
-			settings.loadDataGridViewColWidths(dataGridViewPlc, tag);
+			locSettings.loadDataGridViewColWidths(dataGridViewPlc, tag);
 		}
 
 		void IUiManager.setVisible(bool value)
