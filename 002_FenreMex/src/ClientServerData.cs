@@ -17,7 +17,7 @@ namespace FenreMex
         {
             type = ClientServerDataType.UnicodeString;
             textValue = value;
-            dataSize = (UInt16)(3 + textValue.Length * 2);
+            dataSize = checked((UInt16)(3 + textValue.Length * 2));
         }
 
         public ClientServerData(byte value)
@@ -87,6 +87,9 @@ namespace FenreMex
                     EnsureAvailable(buffer, offset, dataSize);
                     textValue = Encoding.Unicode.GetString(buffer, offset + 3, dataSize - 3);
                     break;
+
+                default:
+                    throw new ArgumentException("Unknown encoded data type.", "buffer");
             }
         }
 

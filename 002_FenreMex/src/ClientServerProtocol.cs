@@ -240,7 +240,16 @@ namespace FenreMex
 
             while (dataIndex < readFrameLength - 2)
             {
-                ClientServerData theData = new ClientServerData(clientServermessage.theReceivedData, dataIndex);
+                ClientServerData theData;
+                try
+                {
+                    theData = new ClientServerData(clientServermessage.theReceivedData, dataIndex);
+                }
+                catch (ArgumentException)
+                {
+                    clientServermessage.theResponseData = Encoding.ASCII.GetBytes("Message from client " + client.getFullName() + ": wrong data (" + BitConverter.ToString(clientServermessage.theReceivedData) + ")");
+                    return ClientServerManagementResult.WrongMessage;
+                }
                 data.Add(theData);
                 dataIndex += theData.getDataSize();
                 theData = null;
