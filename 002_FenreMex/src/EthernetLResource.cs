@@ -152,10 +152,12 @@ namespace FenreMex
                 return;
             }
             int bytesReceived;
+            IPEndPoint sender = new IPEndPoint(IPAddress.Any, 0);
             try {
-                // EndReceive also overwrites theRemoteEndPoint with the sender, so after several
-                // datagrams it holds only the last sender, which Manage reports.
-                theSL.PartialRxBuffer = listener.EndReceive(ar, ref theSL.theRemoteEndPoint);
+                // EndReceive fills sender with the datagram's source; it is stored in
+                // theRemoteEndPoint with the buffered bytes when the datagram holds the marker, so
+                // Manage reports the last sender that announced itself.
+                theSL.PartialRxBuffer = listener.EndReceive(ar, ref sender);
                 bytesReceived = theSL.PartialRxBuffer.Length;
             } catch (Exception) {
                 // A failed receive counts as zero bytes: nothing is buffered, but the receive is
@@ -166,6 +168,8 @@ namespace FenreMex
                 theSL.LastRxTime = DateTime.Now;
                 lock (theSL.LockingObject) {
                     try {
+                        if (Encoding.ASCII.GetString(theSL.PartialRxBuffer, 0, bytesReceived).IndexOf("PRIVENO-MUDP-") >= 0)
+                            theSL.theRemoteEndPoint = sender;
                         if (theSL.RxBuffer == null) {
                             theSL.RxBuffer = new byte[bytesReceived];
                             Array.Copy(theSL.PartialRxBuffer, 0, theSL.RxBuffer, 0, bytesReceived);
@@ -337,9 +341,13 @@ namespace FenreMex
                         return;
                     }
                     byte[] rxbytearray;
+                    IPEndPoint rxEndPoint;
                     // Draining empties RxBuffer, so received text is examined once; data without
                     // the marker is discarded.
-                    rxbytearray = this.ResourceReceive();
+                    lock (LockingObject) {
+                        rxbytearray = this.ResourceReceive();
+                        rxEndPoint = theRemoteEndPoint;
+                    }
                     if (rxbytearray != null) if (rxbytearray.Length > 0)
                         {
                             string rxString;
@@ -347,10 +355,10 @@ namespace FenreMex
                             // The marker may appear anywhere in the drained ASCII text.
                             // theRemoteCallerInfo joins address, port and the whole text as
                             // connection fields.
-                            if (rxString.IndexOf("PRIVENO-MUDP-") >= 0) if (theRemoteEndPoint != null)
+                            if (rxString.IndexOf("PRIVENO-MUDP-") >= 0) if (rxEndPoint != null)
                                 {
-                                    hwl.theRemoteCallerInfo = EthernetCResource.GetConnectionField(theRemoteEndPoint.Address.ToString())
-                                        + EthernetCResource.GetConnectionField(theRemoteEndPoint.Port.ToString())
+                                    hwl.theRemoteCallerInfo = EthernetCResource.GetConnectionField(rxEndPoint.Address.ToString())
+                                        + EthernetCResource.GetConnectionField(rxEndPoint.Port.ToString())
                                         + EthernetCResource.GetConnectionField(rxString);
                                     Status = ResourceStatus.RemoteConnected;
                                     return;
