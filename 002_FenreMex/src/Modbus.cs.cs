@@ -476,7 +476,7 @@ namespace FenreMex
                         answerlength = (UInt16)(answerlength << 8);
                         answerlength |= responceData[27];
 
-                        if (responceData.Length != answerlength)
+                        if (responceData.Length != (answerlength + 28))
                         {
                             return -1;
                         }
