@@ -50,7 +50,7 @@ namespace FenreMex
             if (offset > 0)
             {
                 byte[] temp = new byte[data.Length - offset];
-                System.Array.Copy(data, 0, temp, 0, temp.Length);
+                System.Array.Copy(data, offset, temp, 0, temp.Length);
                 data = temp;
             }
 
@@ -64,7 +64,7 @@ namespace FenreMex
             if (offset > 0)
             {
                 byte[] temp = new byte[data.Length - offset];
-                System.Array.Copy(data, 0, temp, 0, temp.Length);
+                System.Array.Copy(data, offset, temp, 0, temp.Length);
                 data = temp;
             }
 
