@@ -4,7 +4,7 @@
  * empty strings, so the owning list fills instances while other code only reads them. Once
  * disposed, every getter returns empty or false, the setters and copyTo do nothing, and Equals
  * reports false. Two instances count as equal when their ToString texts, which join all four
- * fields, give the same hash.
+ * fields, match exactly.
  */
 using System;
 
@@ -86,9 +86,9 @@ namespace FenreMex
                 return false;
 
             SerialPortOSInfo toAdd = (SerialPortOSInfo)obj;
-            // Equality rests on the hash of the ToString text, so all four fields take part and no
+            // Equality rests on the ToString text, so all four fields take part and no
             // field is compared on its own.
-            if (this.GetHashCode() != toAdd.GetHashCode())
+            if (!string.Equals(this.ToString(), toAdd.ToString(), StringComparison.Ordinal))
                 return false;
 
             return true;
