@@ -69,6 +69,10 @@ namespace FenreMex
         /// Guards RxBuffer between the read callback thread and the thread running Manage.
         /// </summary>
         private object LockingObject = new object();
+        /// <summary>
+        /// True while a chain of asynchronous reads started from Manage is still issuing reads.
+        /// </summary>
+        private volatile bool readChainRunning = false;
 
         /// <summary>
         /// Fills a COMMCONFIG with the driver's default settings for the named port; a nonzero
@@ -272,12 +276,14 @@ namespace FenreMex
 
             SerialPort theSerialPort = theResourceToManage.thePort;
             if (theSerialPort == null) {
+                theResourceToManage.readChainRunning = false;
                 return;
             }
 
             // A closed port ends the read chain here; Manage starts a new chain with BeginRead
             // after the port is reopened and connected.
             if (!theSerialPort.IsOpen) {
+                theResourceToManage.readChainRunning = false;
                 return;
             }
 
@@ -322,8 +328,11 @@ namespace FenreMex
                     theSerialPort.BaseStream.BeginRead(theResourceToManage.PartialRxBuffer, 0,
                                         RXBUFFERSIZE, ReadCallback, theResourceToManage);
                 } catch (Exception e) {
+                    theResourceToManage.readChainRunning = false;
                     Logger.LogError(e.Message);
                 }
+            } else {
+                theResourceToManage.readChainRunning = false;
             }
         }
 
@@ -491,6 +500,7 @@ namespace FenreMex
                             if (this.ResourceIsConnected()) {
                                 // Starts the callback chain that fills RxBuffer; data management
                                 // reads only RxBuffer, so without this no reply would ever arrive.
+                                this.readChainRunning = true;
                                 this.thePort.BaseStream.BeginRead(this.PartialRxBuffer, 0,
                                                     RXBUFFERSIZE, ReadCallback, this);
                                 this.Status = ResourceStatus.Connected;
@@ -590,8 +600,11 @@ namespace FenreMex
                             break;
                         }
                         if (this.ResourceIsConnected()) {
-                            this.thePort.BaseStream.BeginRead(this.PartialRxBuffer, 0,
-                                                RXBUFFERSIZE, ReadCallback, this);
+                            if (!this.readChainRunning) {
+                                this.readChainRunning = true;
+                                this.thePort.BaseStream.BeginRead(this.PartialRxBuffer, 0,
+                                                    RXBUFFERSIZE, ReadCallback, this);
+                            }
                             this.Status = ResourceStatus.Connected;
                         } else {
                             // not connected: disconnect
@@ -654,8 +667,11 @@ namespace FenreMex
                                 // A port found closed here is reopened with the first link's
                                 // settings, and the read chain is restarted for it; data
                                 // management resumes on a later call once the port is owned.
-                                this.thePort.BaseStream.BeginRead(this.PartialRxBuffer, 0,
-                                                    RXBUFFERSIZE, ReadCallback, this);
+                                if (!this.readChainRunning) {
+                                    this.readChainRunning = true;
+                                    this.thePort.BaseStream.BeginRead(this.PartialRxBuffer, 0,
+                                                        RXBUFFERSIZE, ReadCallback, this);
+                                }
                             }
 
                         } else {
