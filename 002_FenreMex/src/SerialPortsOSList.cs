@@ -87,7 +87,7 @@ namespace FenreMex
                 return false;
 
             SerialPortsOSList toAdd = (SerialPortsOSList)obj;
-            if (this.GetHashCode() != toAdd.GetHashCode())
+            if (!this.ToString().Equals(toAdd.ToString()))
                 return false;
 
             return true;
@@ -143,8 +143,9 @@ namespace FenreMex
             ManagementObjectSearcher search;
             // Ports that the OS lists as serial ports come first, with their fields taken straight
             // from WMI.
-            search = new ManagementObjectSearcher("SELECT * FROM Win32_SerialPort");
-            foreach (ManagementObject MO in search.Get())
+            using (search = new ManagementObjectSearcher("SELECT * FROM Win32_SerialPort"))
+            using (ManagementObjectCollection results = search.Get())
+            foreach (ManagementObject MO in results)
             {
                 SerialPortOSInfo toAdd = new SerialPortOSInfo();
                 toAdd.deviceID = (string)MO["DeviceID"];
@@ -154,10 +155,11 @@ namespace FenreMex
             }
 
             //Again to get the COMs of Free USB-to-Serial (Priveno Controller Direct)
-            search = new ManagementObjectSearcher("SELECT * FROM Win32_PnPEntity WHERE Name LIKE '%(COM%'");
+            using (search = new ManagementObjectSearcher("SELECT * FROM Win32_PnPEntity WHERE Name LIKE '%(COM%'"))
             // The second query catches devices whose name contains "(COM" but which the first
             // query did not report. Any device whose PnP id is already in the snapshot is skipped.
-            foreach (ManagementObject MO in search.Get())
+            using (ManagementObjectCollection results = search.Get())
+            foreach (ManagementObject MO in results)
             {
                 string pnpDeviceID = (string)MO["PNPDeviceID"];
 
@@ -175,6 +177,8 @@ namespace FenreMex
 
                 //Read info from registry
                 RegistryKey keyDeviceParameters = Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Enum\\" + pnpDeviceID + "\\Device Parameters");
+                if (keyDeviceParameters == null)
+                    continue;
                 // These devices carry their COM name only in the registry, under the device's
                 // Device Parameters key in the Enum tree. The PortName value found there becomes
                 // the port id.

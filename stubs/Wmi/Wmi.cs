@@ -30,7 +30,14 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectCollection : List<ManagementObject>, IDisposable
+    {
+        internal ManagementObjectCollection(IEnumerable<ManagementObject> found) : base(found) { }
+
+        public void Dispose() { }
+    }
+
+    public class ManagementObjectSearcher : IDisposable
     {
         private static readonly Regex Wql = new Regex(@"^\s*SELECT\s+\*\s+FROM\s+(\w+)(?:\s+WHERE\s+(\w+)\s+LIKE\s+'([^']*)')?\s*$", RegexOptions.IgnoreCase);
         private readonly string query;
@@ -40,7 +47,7 @@ namespace System.Management
             query = queryString;
         }
 
-        public IEnumerable<ManagementObject> Get()
+        public ManagementObjectCollection Get()
         {
             Match match = Wql.Match(query);
             if (!match.Success)
@@ -57,8 +64,10 @@ namespace System.Management
                 string property = match.Groups[2].Value;
                 found = found.Where(mo => like.IsMatch(Convert.ToString(mo[property])));
             }
-            return found.ToList();
+            return new ManagementObjectCollection(found);
         }
+
+        public void Dispose() { }
 
         internal static string[] PortNames()
         {
