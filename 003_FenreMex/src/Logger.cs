@@ -37,10 +37,11 @@ namespace FenreMex
 			string filename;
 			try
 			{
-				s.Append(DateTime.Now.ToShortDateString() + " ");
-				s.Append(DateTime.Now.ToLongTimeString() + ".");
+				DateTime now = DateTime.Now;
+				s.Append(now.ToShortDateString() + " ");
+				s.Append(now.ToLongTimeString() + ".");
 				// The milliseconds are padded to three digits, so 7 becomes "007".
-				s.Append(DateTime.Now.Millisecond.ToString("000") + " - ");
+				s.Append(now.Millisecond.ToString("000") + " - ");
 				s.Append(message);
 				if (category == 0)
 				{ // Only for error logging, for status logging the post mortem info isn't interesting.
@@ -80,17 +81,23 @@ namespace FenreMex
 				try
 				{
 					f.WriteLine(msg);
+					f.Flush();
 				}
 				catch (Exception)
 				{
 					// Any write failure is replaced by an exception that names the file. The
-					// finally block still flushes and closes the writer.
+					// finally block still closes the writer.
 					throw new ApplicationException("Cannot write to error file '" + filename + "'");
 				}
 				finally
 				{
-					f.Flush();
-					f.Close();
+					try
+					{
+						f.Close();
+					}
+					catch (Exception)
+					{
+					}
 					f = null;
 				}
 			}
