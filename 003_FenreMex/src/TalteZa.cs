@@ -509,9 +509,18 @@ namespace FenreMex
                 this.ExecutionTimer.Enabled = false;
                 this.ExecutionTimer.Tick -= new EventHandler(this.PeriodicManagement);
                 this.ExecutionTimer.Dispose();
-                this.ServerSocket.Shutdown(SocketShutdown.Both);
-                this.ServerSocket.Close();
-                this.ServerSocket.Dispose();
+                try
+                {
+                    this.ServerSocket.Shutdown(SocketShutdown.Both);
+                }
+                catch (Exception)
+                {
+                }
+                if ((this.ServerSocket != null))
+                {
+                    this.ServerSocket.Close();
+                    this.ServerSocket.Dispose();
+                }
                 this.ConnectForm.Close();
                 this.MessagesToBeSent.Clear();
                 this.MessagesWaitingAnswer.Clear();
@@ -542,6 +551,7 @@ namespace FenreMex
             if ((this.ClientID != 0))
             {
                 this.Terminate();
+                this.Constructor();
             }
             this.SettingsObject = new StringSettings();
             this.SettingsObject.Load(Application.LocalUserAppDataPath);
@@ -617,6 +627,10 @@ namespace FenreMex
                         ShowStatusForm.lblMessage.Text = this.GetLocalizedText(LOCALIZED_MESSAGES.START_CONTACT_SERVER);
                         ShowStatusForm.Refresh();
                         this.ServerSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                        if ((this.ConnectDone != null))
+                        {
+                            this.ConnectDone.Close();
+                        }
                         this.ConnectDone = new ManualResetEvent(false);
                         try
                         {
@@ -696,8 +710,11 @@ namespace FenreMex
                         {
                             string Setup = Lines[i].Substring(IndxFound);
                             int Indx = Setup.IndexOf(SETUPFILEEXT);
-                            Setup = Setup.Substring(0, Indx + SETUPFILEEXT.Length);
-                            Matches.Add(Setup);
+                            if (Indx >= 0)
+                            {
+                                Setup = Setup.Substring(0, Indx + SETUPFILEEXT.Length);
+                                Matches.Add(Setup);
+                            }
                         }
                     }
                     if (Matches.Count > 0)
@@ -1462,6 +1479,10 @@ namespace FenreMex
                     this.MessagesWaitingAnswer.Clear();
                     return;
                 }
+                if ((this.ExecutionTimer != null))
+                {
+                    this.ExecutionTimer.Enabled = false;
+                }
                 this.OnServerClosed(null);
                 return;
             }
@@ -1615,7 +1636,7 @@ namespace FenreMex
                         {
                             result = ResultCondition.ServerClosed;
                         }
-                        else if ((message.ReceivedData.Length != 0))
+                        else if ((message.ReceiveDataSize > 0))
                         {
                             result = ResultCondition.Ok;
                         }
