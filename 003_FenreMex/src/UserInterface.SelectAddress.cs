@@ -118,6 +118,13 @@ namespace FenreMex
 
 			// Modem shows the phone field and Ethernet shows the IP group, address and port; any
 			// other type shows only timeout, delay and bus address.
+			lblPhoneNumber.Visible		= false;
+			txtPhoneNumber.Visible		= false;
+			grpEthernet.Visible			= false;
+			lblIpAddressOrName.Visible	= false;
+			txtIpAddressOrName.Visible	= false;
+			lblTcpPort.Visible			= false;
+			txtTcpPort.Visible			= false;
 			if( resource.TypeOfRes == CommResource.ResourceType.Modem )
 			{
 				lblPhoneNumber.Visible		= true;
@@ -141,9 +148,13 @@ namespace FenreMex
 			{
 				try
 				{
-					timeoutMs		= Convert.ToUInt16(txtTimeout.Text);
-					delayMs			= Convert.ToUInt16(txtDelay.Text);
-					busAddress		= Convert.ToByte(txtModbusAddress.Text);
+					ushort	newTimeout	= Convert.ToUInt16(txtTimeout.Text);
+					ushort	newDelay	= Convert.ToUInt16(txtDelay.Text);
+					byte	newBus		= Convert.ToByte(txtModbusAddress.Text);
+					ushort	newPort		= Convert.ToUInt16(txtTcpPort.Text);
+					timeoutMs		= newTimeout;
+					delayMs			= newDelay;
+					busAddress		= newBus;
 					phoneNumber		= txtPhoneNumber.Text.Trim();
 
 					// Tunnel is tested before Simone, and with neither checked the type becomes
@@ -162,10 +173,11 @@ namespace FenreMex
 					}
 
 					ipAddress			= txtIpAddressOrName.Text.Trim();
-					tcpPort				= Convert.ToUInt16(txtTcpPort.Text);
+					tcpPort				= newPort;
 				}
 				catch( Exception )
 				{
+					ResultValue		= TalteZa.ResultCondition.Error;
 				}
 			}
 
