@@ -137,14 +137,14 @@ namespace BoardPrg4.Biz {
                 } else if (key.ToUpper().StartsWith("VER_")) {
                     if (!NumberUtil.TryParse(key.Substring(4).Trim(), out int VER)) {
                         if (errorMessages != null)
-                            errorMessages.Add(brdFileManager.formatError(languages, 0, "WrongKeyValue").Replace("%1", key).Replace("%2", "EXT_LANG").Replace("%3", entry.value));
+                            errorMessages.Add(brdFileManager.formatError(languages, entry.row, "WrongKeyValue").Replace("%1", key).Replace("%2", "EXT_LANG").Replace("%3", entry.value));
                         continue;
                     }
 
                     if (returnValue.locVersion < 0)
                         returnValue.locVersion = VER;
                     else if (errorMessages != null)
-                        errorMessages.Add(brdFileManager.formatError(languages, 0, "WrongKeyVersion").Replace("%1", key).Replace("%2", "EXT_LANG").Replace("%3", entry.value));
+                        errorMessages.Add(brdFileManager.formatError(languages, entry.row, "WrongKeyVersion").Replace("%1", key).Replace("%2", "EXT_LANG").Replace("%3", entry.value));
                 }
             }
 
