@@ -66,9 +66,10 @@ namespace FenreMex
 
             try {
                 // make a string like this: DATE TIME - MESSAGE CALLSTACK
-                sB1.Append(DateTime.Now.ToString("dd/MM/yyyy") + " ");
-                sB1.Append(DateTime.Now.ToString("HH:mm:ss") + ".");
-                sB1.Append(DateTime.Now.Millisecond.ToString("000") + " - ");
+                DateTime now = DateTime.Now;
+                sB1.Append(now.ToString("dd/MM/yyyy") + " ");
+                sB1.Append(now.ToString("HH:mm:ss") + ".");
+                sB1.Append(now.Millisecond.ToString("000") + " - ");
 
                 sB1.Append(Message);
 
@@ -78,7 +79,7 @@ namespace FenreMex
                     const string callReference = "FenreMex.Logger.Log";
                     int ii = T.LastIndexOf(callReference);
                     if (ii >= 0) {
-                        ii = T.IndexOf("\r\n", ii);
+                        ii = T.IndexOf(Environment.NewLine, ii);
                         if (ii >= 0) {
                             T = T.Substring(ii);
                         }
@@ -117,7 +118,6 @@ namespace FenreMex
                 finally
                 {
                     try {
-                        log_file.Flush();
                         log_file.Close();
                         log_file = null;
                     }
