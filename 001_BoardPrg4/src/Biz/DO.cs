@@ -307,7 +307,6 @@ public class DO : Ilocalized, IValue, IEditableItem, IIOItem, IResource{
       if (ret.locFunctionParam == null){
          return null;
       }
-      ret.locFunctionParam.onModified += ret.funParameterModified;
       int mappingParametersCount = 0;
       if (NumberUtil.TryParse (values [k++],out mappingParametersCount) == false){
          if (errorMessages != null){
@@ -340,6 +339,7 @@ public class DO : Ilocalized, IValue, IEditableItem, IIOItem, IResource{
             ret.locMappingParams.Add (curParm);
          }
       }
+      ret.locFunctionParam.onModified += ret.funParameterModified;
       k = 5 + mappingParametersCount + 3;
       if (values.Length > k){
          ret.locAlias = values [k++].Trim ();
