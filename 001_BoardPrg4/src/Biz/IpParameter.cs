@@ -534,7 +534,7 @@ namespace BoardPrg4.Biz
 
             Double tmp = ModBusProtocol.fromRegs(registers, ref offset, numberOfModbusRegisters, false, Mswf);
             IPAddress analyzed = fromDevice((Int64)tmp);
-            if (!checkLimits(ref analyzed, true)
+            if (!checkLimits(ref analyzed, false)
              && errorMessages != null)
             {
                 String errorMessage = null;
