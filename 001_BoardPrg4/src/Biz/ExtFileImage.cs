@@ -302,10 +302,13 @@ namespace BoardPrg4.Biz
 			try
 			{
 				protectionLevel = (ProtectionLevel)locImage[pos++];
+				if (!Enum.IsDefined(typeof(ProtectionLevel), protectionLevel))
+					throw new InvalidCastException();
 			}
 			catch (Exception)
 			{
 				Logger.LogError("wronc protection level");
+				protectionLevel = ProtectionLevel.None;
 			}
 
 			Double defaultValue = BinaryUtil.getSignedLong(locImage, pos);
