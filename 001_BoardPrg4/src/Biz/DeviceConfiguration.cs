@@ -1832,7 +1832,10 @@ namespace BoardPrg4.Biz
 			devConf.locSpecificDevice = specificDevice;
 			devConf.locFirmwareLevel = firmwareLevel;
 			devConf.locDataFoldersPath = dataFolderPath;
-			devConf.locPrintObject = new PrintObject(languages, new Font("Arial", 8));
+			using (Font printFont = new Font("Arial", 8))
+			{
+				devConf.locPrintObject = new PrintObject(languages, printFont);
+			}
 			devConf.disableAutoUpdate();
 			//				
 			devConf.locJobInfos = new JobInformation();
