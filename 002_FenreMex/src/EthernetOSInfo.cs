@@ -58,7 +58,7 @@ namespace FenreMex
             if (obj == null) return false;
             if (obj.GetType() != GetType()) return false;
             EthernetOSInfo theObj = (EthernetOSInfo)obj;
-            return GetHashCode() == theObj.GetHashCode();
+            return ToString().Equals(theObj.ToString());
         }
 
         public String deviceID

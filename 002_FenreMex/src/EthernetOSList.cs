@@ -63,7 +63,7 @@ namespace FenreMex
             if (obj == null) return false;
             if (obj.GetType() != this.GetType()) return false;
             EthernetOSList theObj = (EthernetOSList)obj;
-            return GetHashCode() == theObj.GetHashCode();
+            return ToString().Equals(theObj.ToString());
         }
 
         private new void Clear()
