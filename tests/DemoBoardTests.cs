@@ -633,6 +633,7 @@ namespace Tests
             Assert.Equal(new[] { "True", "4", "5" }, result.Take(3));
             string[] saved = File.ReadAllLines(Path.Combine(Work, "edited.sns"));
             Assert.Contains("NumberOfPoints=4", saved);
+            Assert.Contains("Unit_X=V", saved);
             Assert.Contains("Point01=0.000;0.000", saved);
             Assert.DoesNotContain(saved, l => l.Contains("0.500;"));
         }
@@ -739,6 +740,38 @@ namespace Tests
             Assert.Equal(new[] { "20", "CONFIG" }, Run(nameof(ValueShown), "/TYPE=DemoBoard", "/CODE=DB100", "/RELEASE=100", file));
         }
 
+        private static string[] LoadAFileWithoutItsDevice(MainForm form)
+        {
+            string result = null;
+            WhenShown("ConfirmForm", dialog => Press(dialog, "buttonYes"));
+            WhenShown("MessageBoxForm", box => { result = Get<string>(box, "msgbox_text"); Press(box, "OK"); });
+            WhenFileDialogShown(Path.Combine(Work, "nodevice.par"));
+            Click(form, "toolStripMenuFileLoad");
+            return new[] { result, (Device(form) == null).ToString() };
+        }
+
+        [Fact]
+        public void AParFileWithoutItsDeviceIsNotLoadedWhenNoDeviceIsSelected()
+        {
+            File.WriteAllLines(Path.Combine(Work, "nodevice.par"), new[] { "P.0001=20" });
+            Assert.Equal(new[] { "The command was not carried out.", "True" }, Run(nameof(LoadAFileWithoutItsDevice), "/LANGUAGE=English"));
+        }
+
+        private static string[] SaveTheLoadedFile(MainForm form)
+        {
+            WhenFileDialogShown(Path.Combine(Work, "saved.par"));
+            Click(form, "toolStripMenuFileSave");
+            return File.ReadAllLines(Path.Combine(Work, "saved.par")).Where(l => l.StartsWith("P.0001=") || l.StartsWith("DI_VIRTUAL_01=")).ToArray();
+        }
+
+        [Fact]
+        public void ALogicConditionOnAnUnknownResourceIsLeftOutOfTheLoadedFile()
+        {
+            string file = Path.Combine(Work, "unknown.par");
+            File.WriteAllLines(file, new[] { "@SCHEDA=DemoBoard DB100 (1.00)", "P.0001=20", "DI_VIRTUAL_01=AND;01;NO_SUCH_RESOURCE;0" });
+            Assert.Equal(new[] { "P.0001=20" }, Run(nameof(SaveTheLoadedFile), "/TYPE=DemoBoard", "/CODE=DB100", "/RELEASE=100", file));
+        }
+
         [Fact]
         public void CopyParametersPutsTheDeviceValuesOverTheLoadedFile()
         {
@@ -788,6 +821,9 @@ namespace Tests
             errors = new ErrorUtil();
             Assert.Null(LoadDemoBoard("DB100", 100, errors, brd.Replace("[STORES]", "P.0099=0,X,0xFFFF,40019,1,0,2,1,0,%,0,80,0,[0;100]\n[STORES]")));
             Assert.Contains("wrong version prefix", errors.Single());
+            errors = new ErrorUtil();
+            Assert.Null(LoadDemoBoard("DB100", 100, errors, brd.Replace("SWDescr_1=", "SWDescr_0=")));
+            Assert.Contains("SWDescr_0", errors.Single());
         }
     }
 }

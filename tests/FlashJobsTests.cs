@@ -240,6 +240,7 @@ namespace Tests
             string[] lines = { "S00600004844521B", "S1060000010203F3", "S207000003040506E6", "S309000000060708090ACE", "S5030003F9", "S9030000FC" };
 
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 }, MotFileUtility.fromStringArray(lines, null));
+            Assert.Equal(new byte[] { 1, 2, 3 }, MotFileUtility.fromStringArray(new[] { "S1060000010203F3", "", "S604000001FA", "S9030000FC" }, null));
             List<byte> image = Enumerable.Range(0, 40).Select(i => (byte)i).ToList();
             Assert.Equal(image, MotFileUtility.fromStringArray(MotFileUtility.toStringArray(image, "x"), null));
         }

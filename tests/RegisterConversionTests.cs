@@ -93,6 +93,8 @@ namespace Tests
         {
             Assert.Equal("Boiler 3", Read("P.0004", false, 0x6F42, 0x6C69, 0x7265, 0x3320, 0, 0, 0, 0));
             Assert.Equal(new ushort[] { 0x6F42, 0x6C69, 0x7265, 0x3320, 0, 0, 0, 0 }, Write("P.0004", "Boiler 3", false));
+            Assert.Equal("Boiler \u00E0", Read("P.0004", false, 0x6F42, 0x6C69, 0x7265, 0xE020, 0, 0, 0, 0));
+            Assert.Equal(new ushort[] { 0x6F42, 0x6C69, 0x7265, 0xE020, 0, 0, 0, 0 }, Write("P.0004", "Boiler \u00E0", false));
         }
 
         [Fact]

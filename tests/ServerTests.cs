@@ -224,5 +224,13 @@ namespace Tests
             Thread.Sleep(200);
             Assert.Equal(3, client.Request(WriteId, "Tests.exe").Opcode);
         }
+
+        [Fact]
+        public void SkipsAFrameWithAnItemOfUnknownType()
+        {
+            client.SendRaw(ClientServerProtocol.CreateClientServerMessage(7, WriteId, new byte[] { 7, 0 }));
+            Thread.Sleep(200);
+            Assert.Equal(3, client.Request(WriteId, "Tests.exe").Opcode);
+        }
     }
 }
