@@ -7,27 +7,10 @@ using System.Windows.Forms;
 using System.IO;
 using System.Threading;
 
-using mGenericBizLogger = BoardPrg4.GenericBiz.Logger;
-using mCommandLineParametersArray = BoardPrg4.GenericBiz.CommandLineParameters;
-using mCommandLineParameterInfo = BoardPrg4.GenericBiz.CommandLineParameter;
-using mEntryPoint = BoardPrg4.GenericBiz.EntryPoint;
-using mCommonLanguages = BoardPrg4.Biz.CommonLanguages;
-using mErrorUtil = BoardPrg4.Biz.Utility.ErrorUtil;
-using mCheckForUpdatesInfos = BoardPrg4.GenericBiz.CheckForUpdatesInfos;
-using mCheckForUpdatesFolder = BoardPrg4.GenericBiz.CheckForUpdatesFolder;
-using mUpdateFileType = BoardPrg4.GenericBiz.UpdateFileType;
-using mCheckForUpdates = BoardPrg4.GenericBiz.CheckForUpdates;
-using mIUiManager = BoardPrg4.Biz.IUiManager;
-using mSpecialFolders = BoardPrg4.GenericBiz.SpecialFolders;
-using mSpecificSettings = BoardPrg4.GenericBiz.SpecificSettings;
-using mDevice = BoardPrg4.Biz.Device;
-using mSoftwareCode = BoardPrg4.Biz.SofwareCode;
-using mSpecificDevice = BoardPrg4.Biz.SpecificDevice;
-using mNumberUtil = BoardPrg4.Biz.Utility.NumberUtil;
-using mCommWrapper = BoardPrg4.Biz.Comm.CommWrapper;
-using mIpAddressType = BoardPrg4.Biz.Comm.IpAddressType;
-using mFormsUtil = BoardPrg4.Biz.Utility.FormsUtil;
-using mLanguages = BoardPrg4.GenericBiz.Languages;
+using BoardPrg4.Biz;
+using BoardPrg4.Biz.Comm;
+using BoardPrg4.Biz.Utility;
+using BoardPrg4.GenericBiz;
 
 #endregion
 
@@ -49,10 +32,10 @@ namespace BoardPrg4.UI
             locSelectedDeviceConf = null;
 
             // common folders at program level
-            locDataFoldersPath = new mSpecialFolders( "Priveno", "BoardPrg3" ).commonFolder;
+            locDataFoldersPath = new SpecialFolders( "Priveno", "BoardPrg3" ).commonFolder;
 
             // configuration file
-            locSettings = new mSpecificSettings( Application.ProductName );
+            locSettings = new SpecificSettings( Application.ProductName );
 
 #if !RESTRICTED
             programOptions.readFromFile( locSettings );
@@ -60,11 +43,11 @@ namespace BoardPrg4.UI
             manageOptions( );
 
             locSettings.loadWindowInfos( this );
-            mFormsUtil.checkOnScreen( this );
+            FormsUtil.checkOnScreen( this );
 
             locEnhancedFeatures = new EnhancedFeatures( locSettings );
 
-            locLanguages = new mLanguages( Application.ProductName );
+            locLanguages = new Languages( Application.ProductName );
             int numLang = locLanguages.getNumberOfLanguages();
             ToolStripMenuItem[ ] lingue = new ToolStripMenuItem[ numLang ];
             for( int i = 0; i < numLang; i++ )
@@ -101,7 +84,7 @@ namespace BoardPrg4.UI
 
             // comandi
             locCommands = new UICommands( );
-            locCommWrapper = new mCommWrapper( );
+            locCommWrapper = new CommWrapper( );
             locCommWrapper.onServerClosed += onServerClosed;
             locCommWrapper.onCurrentResourceListChanged += onCurrentResourceListChanged;
             locCommWrapper.onCurrentResourceStatusChanged += onCurrentResourceStatusChanged;
@@ -157,7 +140,7 @@ namespace BoardPrg4.UI
             if( locClosing )
             {
                 // (errore già visualizzato)
-                mGenericBizLogger.LogError( ERR_OBJECT_CLOSED );
+                Logger.LogError( ERR_OBJECT_CLOSED );
                 return;
             }
 
@@ -188,7 +171,7 @@ namespace BoardPrg4.UI
             plcManager.onStartEdit -= onStartEdit;
             plcManager.onStopEdit -= onStopEdit;
 
-            locSettings.setSetting( mSpecificSettings.BaseElements.UserData, "LastSearch", toolStripTextBoxSearch.Text );
+            locSettings.setSetting( SpecificSettings.BaseElements.UserData, "LastSearch", toolStripTextBoxSearch.Text );
 
             onNewDisplayCategory( -1 );
 
@@ -275,7 +258,7 @@ namespace BoardPrg4.UI
             if (locClosing)
             {
                 // (errore già visualizzato)
-                mGenericBizLogger.LogError(ERR_OBJECT_CLOSED);
+                Logger.LogError(ERR_OBJECT_CLOSED);
                 return false;
             }
 
@@ -283,12 +266,12 @@ namespace BoardPrg4.UI
             Thread.CurrentThread.Name = "UI thread";
 
             // lettura della riga di comando
-            mCommandLineParametersArray cmdLine = mCommandLineParametersArray.fromArguments(mEntryPoint.commandLineArguments);
+            CommandLineParameters cmdLine = CommandLineParameters.fromArguments(EntryPoint.commandLineArguments);
 
             bool executed = false;
 
             // lingua
-            mCommandLineParameterInfo cmdLangu = cmdLine[CLP_LANGUAGE];
+            CommandLineParameter cmdLangu = cmdLine[CLP_LANGUAGE];
             if (cmdLangu != null)
             {
                 executed = executeCommands(new UICommand(UICommandType.SELECT_LANGUAGE, cmdLangu.value, true));
@@ -300,9 +283,9 @@ namespace BoardPrg4.UI
             }
 
 #if !RESTRICTED
-            mErrorUtil errUtil = new mErrorUtil();
+            ErrorUtil errUtil = new ErrorUtil();
             string commonLanguagesFolderPath = Path.Combine(locDataFoldersPath, COMMON_LANGUAGES_FOLDER);
-            locCommonLanguages = mCommonLanguages.fromFolder(commonLanguagesFolderPath, errUtil, locLanguages);
+            locCommonLanguages = CommonLanguages.fromFolder(commonLanguagesFolderPath, errUtil, locLanguages);
             if (errUtil.Count > 0)
             {
                 errUtil.showErrors();
@@ -334,14 +317,14 @@ namespace BoardPrg4.UI
                 return false;
             }
 
-            toolStripTextBoxSearch.Text = locSettings.getSetting(mSpecificSettings.BaseElements.UserData, "LastSearch", "");
+            toolStripTextBoxSearch.Text = locSettings.getSetting(SpecificSettings.BaseElements.UserData, "LastSearch", "");
 
             // device
             executed = false;
-            mCommandLineParameterInfo cmdDevice = cmdLine[CLP_DEVICE_NAME];
+            CommandLineParameter cmdDevice = cmdLine[CLP_DEVICE_NAME];
             if (cmdDevice != null)
             {
-                mDevice device = null;
+                Device device = null;
                 for (int i = 0; i < locDevicesList.Count; i++)
                 {
                     if (string.Compare(cmdDevice.value, locDevicesList[i].name, true) == 0)
@@ -354,11 +337,11 @@ namespace BoardPrg4.UI
                 if (device != null)
                 {
                     string productCode = "";
-                    mCommandLineParameterInfo p = cmdLine[CLP_DEVICE_CODE];
+                    CommandLineParameter p = cmdLine[CLP_DEVICE_CODE];
                     if (p != null)
                     {
                         string pc = p.value.ToUpper().Trim();
-                        foreach (mSoftwareCode s in device)
+                        foreach (SofwareCode s in device)
                         {
                             foreach (string c in s)
                             {
@@ -380,7 +363,7 @@ namespace BoardPrg4.UI
                     p = cmdLine[CLP_DEVICE_FW];
                     if (p != null)
                     {
-                        mNumberUtil.TryParse(p.value, out fwVersion);
+                        NumberUtil.TryParse(p.value, out fwVersion);
                     }
 
                     executed = executeCommands(new UICommand(UICommandType.SELECT_DEVICE, new string[] { device.name, productCode, fwVersion.ToString() }, true));
@@ -389,7 +372,7 @@ namespace BoardPrg4.UI
 
             if (!executed)
             {
-                mSpecificDevice device;
+                SpecificDevice device;
                 int fwVersion;
                 loadSelectedDeviceInfos(out device, out fwVersion);
                 if (device != null)
@@ -399,11 +382,11 @@ namespace BoardPrg4.UI
             }
 
             // risorsa comunicazione
-            mCommandLineParameterInfo cmdComResName = cmdLine[CLP_COMM_RES_NAME];
+            CommandLineParameter cmdComResName = cmdLine[CLP_COMM_RES_NAME];
             if (cmdComResName != null)
             {
                 string commCfgStr = "";
-                mCommandLineParameterInfo p = cmdLine[CLP_COMM_RES_CFG];
+                CommandLineParameter p = cmdLine[CLP_COMM_RES_CFG];
                 if (p != null)
                 {
                     commCfgStr = p.value;
@@ -414,11 +397,11 @@ namespace BoardPrg4.UI
 
             // numero di bus
             byte busAddress;
-            mCommandLineParameterInfo p2 = cmdLine[CLP_COMM_MB_ADDR];
+            CommandLineParameter p2 = cmdLine[CLP_COMM_MB_ADDR];
             if (p2 != null)
             {
                 busAddress = 1;
-                if (mNumberUtil.TryParse(p2.value, out busAddress))
+                if (NumberUtil.TryParse(p2.value, out busAddress))
                 {
                     locCommWrapper.configuredBusAddress = busAddress;
                 }
@@ -436,9 +419,9 @@ namespace BoardPrg4.UI
             if (p2 != null)
             {
                 int ipMode = 0;
-                if (mNumberUtil.TryParse(p2.value, out ipMode))
+                if (NumberUtil.TryParse(p2.value, out ipMode))
                 {
-                    locCommWrapper.configuredIpType = (mIpAddressType)ipMode;
+                    locCommWrapper.configuredIpType = (IpAddressType)ipMode;
                 }
             }
 
@@ -454,7 +437,7 @@ namespace BoardPrg4.UI
             if (p2 != null)
             {
                 ushort tcpPort = 0;
-                if (mNumberUtil.TryParse(p2.value, out tcpPort))
+                if (NumberUtil.TryParse(p2.value, out tcpPort))
                 {
                     locCommWrapper.configuredTcpPort = tcpPort;
                 }
@@ -472,7 +455,7 @@ namespace BoardPrg4.UI
             if (p2 != null)
             {
                 ushort port = 0;
-                if (mNumberUtil.TryParse(p2.value, out port))
+                if (NumberUtil.TryParse(p2.value, out port))
                 {
                     locCommWrapper.configuredSimonePort = port;
                 }
@@ -497,7 +480,7 @@ namespace BoardPrg4.UI
                 executeCommands(new UICommand(UICommandType.CONNECT, null, true));
             }
 
-            mCommandLineParameterInfo p7 = cmdLine[""];
+            CommandLineParameter p7 = cmdLine[""];
             if (p7 != null)
             {
                 executeCommands(new UICommand(UICommandType.LOAD_FILE, new object[] { p7.value, false }, true));
@@ -525,37 +508,37 @@ namespace BoardPrg4.UI
             }
 
 #if !RESTRICTED
-            string site = locSettings.getSetting( mSpecificSettings.BaseElements.Configuration, "UpdateSite", "update.priveno.example" );
-            locSettings.setSetting( mSpecificSettings.BaseElements.Configuration, "UpdateSite", site );
-            string prodMode = locSettings.getSetting( mSpecificSettings.BaseElements.Configuration, "PrivenoMode", "0" );
+            string site = locSettings.getSetting( SpecificSettings.BaseElements.Configuration, "UpdateSite", "update.priveno.example" );
+            locSettings.setSetting( SpecificSettings.BaseElements.Configuration, "UpdateSite", site );
+            string prodMode = locSettings.getSetting( SpecificSettings.BaseElements.Configuration, "PrivenoMode", "0" );
             int m = 0;
             Int32.TryParse( prodMode, out m );
             // storicamente questo numero à un bit, quindi con altri valori derrivati andiamo a cion di problemi,
             // con questa patch, quindi settiamo un valore intero un solo bit come era nel setting dalla 1.10.02
             // (anno e mese di aggiuta della configurazione)
             prodMode = m.ToString( "0" );
-            locSettings.setSetting( mSpecificSettings.BaseElements.Configuration, "PrivenoMode", prodMode );
+            locSettings.setSetting( SpecificSettings.BaseElements.Configuration, "PrivenoMode", prodMode );
             string pathToTemp = Path.Combine( locDataFoldersPath, "temp" );
-            mCheckForUpdatesInfos info = new mCheckForUpdatesInfos(
+            CheckForUpdatesInfos info = new CheckForUpdatesInfos(
                 site,
                 "ftp-update",
                 "<FTP_PASSWORD>",
                 pathToTemp,
                 locDataFoldersPath,
                 ( ( m != 0 ) ),
-                new mCheckForUpdatesFolder[] { 
-                    new mCheckForUpdatesFolder( "boardprg4/CommonLanguageFiles", COMMON_LANGUAGES_FOLDER, mUpdateFileType.filesWithVersionInside, new string[] { "ini" }, false ),
-                    new mCheckForUpdatesFolder( "boardprg3/brdu", DEVICE_FOLDER, mUpdateFileType.filesWithVersionInside, new string[] { "brd" }, false ),
-                    new mCheckForUpdatesFolder( "boardprg3/sicesbrdu", DEVICE_FOLDER, mUpdateFileType.filesWithVersionInside, new string[] { "brd" }, true ),
-                    new mCheckForUpdatesFolder( "boardprg3/sensorsu", SENSOR_FOLDER, mUpdateFileType.filesWithVersionInside, new string[] { "sns" }, false ),
-                    new mCheckForUpdatesFolder( "boardprg3/plc", "plc", mUpdateFileType.filesWithVersionInside, new string[] { "plc.xml" }, false ),
-                    new mCheckForUpdatesFolder( "boardprg3/files", FILES_FOLDER, mUpdateFileType.filesWithoutVersion, new string[] { "mot" }, false ),
-                    new mCheckForUpdatesFolder( "boardprg3/languages", LANGUAGE_FOLDER, mUpdateFileType.filesWithoutVersion, new string[] { "mot" }, false ),
-                    new mCheckForUpdatesFolder( "boardprg4", @"..\BoardPrg4", mUpdateFileType.setupFiles, new string[] { "msi", "exe" }, false ),
-                    new mCheckForUpdatesFolder( "boardprg4/Language", @"..\..\PRIVENO\BoardPrg4", mUpdateFileType.filesWithCurrentVersionInTheName, new string[] { "lang.xml" }, false ),
+                new CheckForUpdatesFolder[] { 
+                    new CheckForUpdatesFolder( "boardprg4/CommonLanguageFiles", COMMON_LANGUAGES_FOLDER, UpdateFileType.filesWithVersionInside, new string[] { "ini" }, false ),
+                    new CheckForUpdatesFolder( "boardprg3/brdu", DEVICE_FOLDER, UpdateFileType.filesWithVersionInside, new string[] { "brd" }, false ),
+                    new CheckForUpdatesFolder( "boardprg3/sicesbrdu", DEVICE_FOLDER, UpdateFileType.filesWithVersionInside, new string[] { "brd" }, true ),
+                    new CheckForUpdatesFolder( "boardprg3/sensorsu", SENSOR_FOLDER, UpdateFileType.filesWithVersionInside, new string[] { "sns" }, false ),
+                    new CheckForUpdatesFolder( "boardprg3/plc", "plc", UpdateFileType.filesWithVersionInside, new string[] { "plc.xml" }, false ),
+                    new CheckForUpdatesFolder( "boardprg3/files", FILES_FOLDER, UpdateFileType.filesWithoutVersion, new string[] { "mot" }, false ),
+                    new CheckForUpdatesFolder( "boardprg3/languages", LANGUAGE_FOLDER, UpdateFileType.filesWithoutVersion, new string[] { "mot" }, false ),
+                    new CheckForUpdatesFolder( "boardprg4", @"..\BoardPrg4", UpdateFileType.setupFiles, new string[] { "msi", "exe" }, false ),
+                    new CheckForUpdatesFolder( "boardprg4/Language", @"..\..\PRIVENO\BoardPrg4", UpdateFileType.filesWithCurrentVersionInTheName, new string[] { "lang.xml" }, false ),
                 }
             );
-            locUpdateTask = new mCheckForUpdates( info );
+            locUpdateTask = new CheckForUpdates( info );
             locUpdateTask.onCheckingFile += onCheckingFile;
             locUpdateTask.onSomethingUpdated += onSomethingUpdated;
             locUpdateTask.onNewProgramVersion += onNewProgramVersion;
@@ -578,8 +561,8 @@ namespace BoardPrg4.UI
             locDisableUi++;
             if( locDisableUi == 1 )
             {
-                ( (mIUiManager) menuGridManager ).enableUi( false );
-                ( (mIUiManager )plcManager ).enableUi( false );
+                ( (IUiManager) menuGridManager ).enableUi( false );
+                ( (IUiManager )plcManager ).enableUi( false );
                 updateUI();
             }
         }
@@ -592,8 +575,8 @@ namespace BoardPrg4.UI
             }
             if( locDisableUi == 0 )
             {
-                ( (mIUiManager) menuGridManager ).enableUi( true );
-                ( (mIUiManager )plcManager ).enableUi( true );
+                ( (IUiManager) menuGridManager ).enableUi( true );
+                ( (IUiManager )plcManager ).enableUi( true );
                 locProgressBar.clear();
                 if( update )
                 {
@@ -617,7 +600,7 @@ namespace BoardPrg4.UI
             if( locClosing )
             {
                 // (errore già visualizzato)
-                mGenericBizLogger.LogError(ERR_OBJECT_CLOSED);
+                Logger.LogError(ERR_OBJECT_CLOSED);
                 return false;
             }
 
@@ -668,21 +651,21 @@ namespace BoardPrg4.UI
                         string[ ] parameters = (string[])command.parameters;
                         if( parameters.Length < 3 )
                         {
-                            mGenericBizLogger.LogError("Few parameters in SELECT_DEVICE command");
+                            Logger.LogError("Few parameters in SELECT_DEVICE command");
                             break;
                         }
 
-                        mSpecificDevice device = locDevicesList.createSpecificDevice(parameters[0], parameters[1]);
+                        SpecificDevice device = locDevicesList.createSpecificDevice(parameters[0], parameters[1]);
                         if (device == null)
                         {
-                            mGenericBizLogger.LogError("Error in device name or product code in SELECT_DEVICE command");
+                            Logger.LogError("Error in device name or product code in SELECT_DEVICE command");
                             break;
                         }
 
                         int fwVersion = 0;
-                        if (!mNumberUtil.TryParse(parameters[2], out fwVersion))
+                        if (!NumberUtil.TryParse(parameters[2], out fwVersion))
                         {
-                            mGenericBizLogger.LogError("Error in firmware version in SELECT_DEVICE command");
+                            Logger.LogError("Error in firmware version in SELECT_DEVICE command");
                             break;
                         }
 
@@ -898,7 +881,7 @@ namespace BoardPrg4.UI
             if (locClosing)
             {
                 // (errore già visualizzato)
-                mGenericBizLogger.LogError(ERR_OBJECT_CLOSED);
+                Logger.LogError(ERR_OBJECT_CLOSED);
                 return false;
             }
 
@@ -909,7 +892,7 @@ namespace BoardPrg4.UI
                 {
                     // seleziona come lingua di default
                     langFound = true;
-                    locSettings.setSetting(mSpecificSettings.BaseElements.UserData, "Language", i.ToString());
+                    locSettings.setSetting(SpecificSettings.BaseElements.UserData, "Language", i.ToString());
 
                     onNewSelectedLanguage();
                     break;
