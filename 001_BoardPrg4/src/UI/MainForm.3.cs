@@ -439,7 +439,7 @@ namespace BoardPrg4.UI
 
       if (categoryType == DisplayCategoryType.NONE)
       {
-        if (!locDisplayOptions[0])
+        if (!locDisplayOptions[(int)AllDisplayOptions.PROJECT])
         {
           if (!checkModifiedAndSave())
           {

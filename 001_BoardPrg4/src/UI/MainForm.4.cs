@@ -54,7 +54,7 @@ namespace BoardPrg4.UI
             bool currentVis = false;
             bool currentEn = false;
 
-            if (!locDisplayOptions[0])
+            if (!locDisplayOptions[(int)AllDisplayOptions.PROJECT])
             {
                 currentVis = true;
                 currentEn = uiOn;
@@ -66,7 +66,7 @@ namespace BoardPrg4.UI
             currentVis = false;
             currentEn = false;
 
-            if (locDisplayOptions[0])
+            if (locDisplayOptions[(int)AllDisplayOptions.PROJECT])
             {
                 if (mDataButton)
                 {
@@ -87,7 +87,7 @@ namespace BoardPrg4.UI
             currentVis = false;
             currentEn = false;
 
-            if (!locDisplayOptions[0])
+            if (!locDisplayOptions[(int)AllDisplayOptions.PROJECT])
             {
                 if (mDataButton)
                 {
@@ -102,7 +102,7 @@ namespace BoardPrg4.UI
             currentVis = true;
             currentEn = uiOn && mDataButton;
 
-            if (locDisplayOptions[0] && !mDataButton) currentVis = false;
+            if (locDisplayOptions[(int)AllDisplayOptions.PROJECT] && !mDataButton) currentVis = false;
 
             toolStripMenuFileSave.Visible = currentVis; toolStripMenuFileSave.Enabled = currentEn && currentVis; if (currentVis) menuTab2Count[0]++;
             toolStripButtonDataSave.Visible = currentVis; toolStripButtonDataSave.Enabled = currentEn && currentVis;
@@ -145,14 +145,14 @@ namespace BoardPrg4.UI
             currentVis = true;
             currentEn = uiOn && mDataButton;
 
-            if (locDisplayOptions[0] && !mDataButton) currentVis = false;
+            if (locDisplayOptions[(int)AllDisplayOptions.PROJECT] && !mDataButton) currentVis = false;
 
             toolStripMenuFilePrintSetup.Visible = currentEn && currentVis; toolStripMenuFilePrintSetup.Enabled = currentEn && currentVis; if (currentEn && currentVis) menuTab2Count[1]++;
 
             currentVis = true;
             currentEn = uiOn && mDataButton;
 
-            if (locDisplayOptions[0] && !mDataButton) currentVis = false;
+            if (locDisplayOptions[(int)AllDisplayOptions.PROJECT] && !mDataButton) currentVis = false;
 
             toolStripMenuFilePrint.Visible = currentEn && currentVis; toolStripMenuFilePrint.Enabled = currentEn && currentVis; if (currentEn && currentVis) menuTab2Count[1]++;
             toolStripButtonDataPrint.Visible = currentVis; toolStripButtonDataPrint.Enabled = currentEn && currentVis; if (currentVis) menuTab1Count[0]++;
@@ -162,7 +162,7 @@ namespace BoardPrg4.UI
             currentVis = false;
             currentEn = uiOn;
 
-            if (locDisplayOptions[0])
+            if (locDisplayOptions[(int)AllDisplayOptions.PROJECT])
             {
                 currentVis = true;
                 if (!locCommWrapper.isIdle) currentEn = false;
@@ -203,7 +203,7 @@ namespace BoardPrg4.UI
             bool isParamsAv = mDataButton || mCntButton;
             bool isCountersAv = mDataButton || mCntButton;
 
-            if (locDisplayOptions[0])
+            if (locDisplayOptions[(int)AllDisplayOptions.PROJECT])
             {
                 isParamsAv = false;
                 isCountersAv = false;
@@ -241,21 +241,21 @@ namespace BoardPrg4.UI
 
             byte[] toolBarItemsCount = new byte[3];
 
-            if ((locCommWrapper.settings != null) && locDisplayOptions[0])
+            if ((locCommWrapper.settings != null) && locDisplayOptions[(int)AllDisplayOptions.PROJECT])
             {
                 showResource = locCommWrapper.isIdle; currentEn = uiOn;
             }
 
             toolStripMenuCommSelectResource.Visible = showResource; toolStripMenuCommSelectResource.Enabled = currentEn && showResource; if (showResource) toolBarItemsCount[0]++;
 
-            if ((locCommWrapper.settings != null) && locDisplayOptions[0])
+            if ((locCommWrapper.settings != null) && locDisplayOptions[(int)AllDisplayOptions.PROJECT])
             {
                 showAddress = locCommWrapper.isIdle; currentEn = uiOn;
             }
 
             toolStripMenuCommSelectAddress.Visible = showAddress; toolStripMenuCommSelectAddress.Enabled = currentEn && showAddress; if (showAddress) toolBarItemsCount[0]++;
 
-            if ((locCommWrapper.settings != null) && !locDisplayOptions[0])
+            if ((locCommWrapper.settings != null) && !locDisplayOptions[(int)AllDisplayOptions.PROJECT])
             {
                 showResChangeCb = true; currentEn = uiOn && locCommWrapper.isIdle;
 
@@ -274,7 +274,7 @@ namespace BoardPrg4.UI
 
             toolStripComboBoxCommRes.Visible = showResChangeCb; toolStripComboBoxCommRes.Enabled = currentEn && showResChangeCb; if (showResChangeCb) menuTab1Count[2]++;
 
-            if ((locCommWrapper.settings != null) && !locDisplayOptions[0])
+            if ((locCommWrapper.settings != null) && !locDisplayOptions[(int)AllDisplayOptions.PROJECT])
             {
                 showSettings = true;
                 currentEn = uiOn;
@@ -289,7 +289,7 @@ namespace BoardPrg4.UI
             if (locCommWrapper.settings != null)
             {
                 showConnect = locCommWrapper.isIdle;
-                if (!locDisplayOptions[0] && (locCurrentOnDisplay == DisplayCategoryType.NONE)) showConnect = false;
+                if (!locDisplayOptions[(int)AllDisplayOptions.PROJECT] && (locCurrentOnDisplay == DisplayCategoryType.NONE)) showConnect = false;
                 currentEn = uiOn;
                 if (locCommWrapper.currentResourceName.Length == 0) currentEn = false;
             }
@@ -318,7 +318,7 @@ namespace BoardPrg4.UI
             {
                 currentEn = uiOn;
 
-                if (locDisplayOptions[0])
+                if (locDisplayOptions[(int)AllDisplayOptions.PROJECT])
                 {
                     showRead = locCommWrapper.isRealConnected;
                 }
@@ -339,7 +339,7 @@ namespace BoardPrg4.UI
                 showWrite = true;
                 if (locCurrentOnDisplay != DisplayCategoryType.NONE)
                 {
-                    if (locDisplayOptions[0])
+                    if (locDisplayOptions[(int)AllDisplayOptions.PROJECT])
                     {
                         if (locCommWrapper.isRealConnected) currentEn = uiOn;
                     }

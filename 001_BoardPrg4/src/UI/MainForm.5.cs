@@ -203,7 +203,7 @@ namespace BoardPrg4.UI
                                 }
                                 else
                                 {
-                                    if (!locDisplayOptions[0] || locSelectedDeviceConf == null)
+                                    if (!locDisplayOptions[(int)AllDisplayOptions.PROJECT] || locSelectedDeviceConf == null)
                                     {
                                         selectDevice = true;
                                     }
@@ -321,7 +321,7 @@ namespace BoardPrg4.UI
                 locStatusMessages.pop();
                 if (error_code == DeviceConfErrorCodes.none)
                 {
-                    if (!locDisplayOptions[0])
+                    if (!locDisplayOptions[(int)AllDisplayOptions.PROJECT])
                     {
                         if (!toolStripMenuViewConfiguration.Checked)
                         {

@@ -403,7 +403,7 @@ namespace BoardPrg4.UI.UserControls
             if ((locDisplayOptions != null)
             && (locDisplayOptions.Length > 0))
             {
-                locOpt_OldStyleUI = locDisplayOptions[0];
+                locOpt_OldStyleUI = locDisplayOptions[(int)AllDisplayOptions.PROJECT];
             }
             // A hidden control is not rebuilt; the stored options are applied on the next call
             // once it is visible.

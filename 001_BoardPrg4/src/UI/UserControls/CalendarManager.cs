@@ -512,9 +512,9 @@ namespace BoardPrg4.UI.UserControls
             // Only option 0 is read; a null or empty array keeps the current style.
             if (locDisplayOptions != null && locDisplayOptions.Length > 0)
             {
-                if (locOpt_OldStyleUI != locDisplayOptions[0])
+                if (locOpt_OldStyleUI != locDisplayOptions[(int)AllDisplayOptions.PROJECT])
                 {
-                    locOpt_OldStyleUI = locDisplayOptions[0];
+                    locOpt_OldStyleUI = locDisplayOptions[(int)AllDisplayOptions.PROJECT];
                 }
             }
 

@@ -390,8 +390,8 @@ namespace BoardPrg4.UI.UserControls {
 			// uses them.
 			this.locDisplayOptions = displayOptions;
 			if((this.locDisplayOptions != null) && (this.locDisplayOptions.Length > 0)) {
-				if(this.locOpt_OldStyleUI != this.locDisplayOptions[0]) {
-					this.locOpt_OldStyleUI = this.locDisplayOptions[0];
+				if(this.locOpt_OldStyleUI != this.locDisplayOptions[(int)AllDisplayOptions.PROJECT]) {
+					this.locOpt_OldStyleUI = this.locDisplayOptions[(int)AllDisplayOptions.PROJECT];
 				}
 			}
 			if(!this.Visible) {

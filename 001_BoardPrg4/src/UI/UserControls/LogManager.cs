@@ -437,9 +437,9 @@ namespace BoardPrg4.UI.UserControls
 
             if (locDisplayOptions != null && locDisplayOptions.Length > 0)
             {
-                if (locOpt_OldStyleUI != locDisplayOptions[0])
+                if (locOpt_OldStyleUI != locDisplayOptions[(int)AllDisplayOptions.PROJECT])
                 {
-                    locOpt_OldStyleUI = locDisplayOptions[0];
+                    locOpt_OldStyleUI = locDisplayOptions[(int)AllDisplayOptions.PROJECT];
                 }
             }
 

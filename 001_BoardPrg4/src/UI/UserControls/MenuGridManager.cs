@@ -522,9 +522,9 @@ namespace BoardPrg4.UI.UserControls
 					// Headers are rebuilt only when option 0 changes. For example, {true, true}
 					// arriving after {false} switches to the old style, rewrites the header and
 					// turns on hex display for bit parameters.
-					if (locOpt_OldStyleUI != locDisplayOptions[0])
+					if (locOpt_OldStyleUI != locDisplayOptions[(int)AllDisplayOptions.PROJECT])
 					{
-						locOpt_OldStyleUI = locDisplayOptions[0];
+						locOpt_OldStyleUI = locDisplayOptions[(int)AllDisplayOptions.PROJECT];
 						updateColumnHeaders();
 					}
 				}

@@ -255,9 +255,9 @@ namespace BoardPrg4.UI.UserControls
             // while the control is hidden or not yet assigned.
             if (locDisplayOptions != null && locDisplayOptions.Length > 0)
             {
-                if (locOpt_OldStyleUI != locDisplayOptions[0]) // For IUiManager
+                if (locOpt_OldStyleUI != locDisplayOptions[(int)AllDisplayOptions.PROJECT]) // For IUiManager
                 {
-                    locOpt_OldStyleUI = locDisplayOptions[0]; 
+                    locOpt_OldStyleUI = locDisplayOptions[(int)AllDisplayOptions.PROJECT]; 
                     updateColumnHeaders();
                 }
             }
