@@ -345,19 +345,19 @@ namespace BoardPrg4.Biz
                 {
                     sValNew = "";
                 }
-                if (((int)e.KeyCode >= (int)Keys.NumPad0) && ((int)e.KeyCode <= (int)Keys.NumPad9))
+                if ((e.KeyCode >= Keys.NumPad0) && (e.KeyCode <= Keys.NumPad9))
                 {
                     int num = (int)e.KeyCode;
                     num -= (int)Keys.NumPad0;
                     sValNew = "{" + num + "}";
                 }
-                if (((int)e.KeyCode >= (int)Keys.D0) && ((int)e.KeyCode <= (int)Keys.D9))
+                if ((e.KeyCode >= Keys.D0) && (e.KeyCode <= Keys.D9))
                 {
                     int num = (int)e.KeyCode;
                     num -= (int)Keys.D0;
                     sValNew = "{" + num + "}";
                 }
-                if (((int)e.KeyCode >= (int)Keys.A) && ((int)e.KeyCode <= (int)Keys.F))
+                if ((e.KeyCode >= Keys.A) && (e.KeyCode <= Keys.F))
                 {
                     int num = (int)e.KeyCode;
                     num -= (int)Keys.A;

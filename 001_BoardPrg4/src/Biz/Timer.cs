@@ -268,7 +268,7 @@ namespace BoardPrg4.Biz
             item.locCodeName = key;
 
             //correct format?
-            if (!key.StartsWith("TIM_"))
+            if (!key.StartsWith(BrdFileManager.KEY_TIMER))
             {
                 //sanity checks
                 if (errorMessages != null)
@@ -277,7 +277,7 @@ namespace BoardPrg4.Biz
             }
             //3.2) internal index
             Int32 value2 = 0;
-            if (!NumberUtil.TryParse(key.Substring((("TIM_")).Length), out value2))
+            if (!NumberUtil.TryParse(key.Substring(BrdFileManager.KEY_TIMER.Length), out value2))
             {
                 //sanity checks
                 if (errorMessages != null)
