@@ -744,14 +744,14 @@ namespace FenreMex
         {
             if (hwLinkList == null) { return false; }
 
-            foreach (HardwareLink aHwLinkLink in hwLinkList)
+            foreach (HardwareLink aHwLink in hwLinkList)
             {
-                if (aHwLinkLink.client == theClient && aHwLinkLink.theSoftwareLinks != null)
+                if (aHwLink.client == theClient && aHwLink.theSoftwareLinks != null)
                 {
-                    foreach (SoftwareLink aSwLinkLink in aHwLinkLink.theSoftwareLinks)
+                    foreach (SoftwareLink aSwLink in aHwLink.theSoftwareLinks)
                     {
-                        aSwLinkLink.toBeRemoved = true;
-                        RemoveAllMyMessagesOnSoftwareLink(theClient, aSwLinkLink.ID);
+                        aSwLink.toBeRemoved = true;
+                        RemoveAllMyMessagesOnSoftwareLink(theClient, aSwLink.ID);
                     }
                 }
             }
@@ -766,14 +766,14 @@ namespace FenreMex
         {
             if (hwLinkList == null) { return false; }
 
-            foreach (HardwareLink aHwLinkLink in hwLinkList)
+            foreach (HardwareLink aHwLink in hwLinkList)
             {
-                if (aHwLinkLink.theSoftwareLinks != null)
+                if (aHwLink.theSoftwareLinks != null)
                 {
-                    foreach (SoftwareLink aSwLinkLink in aHwLinkLink.theSoftwareLinks)
+                    foreach (SoftwareLink aSwLink in aHwLink.theSoftwareLinks)
                     {
-                        aSwLinkLink.toBeRemoved = true;
-                        RemoveAllMyMessagesOnSoftwareLink(aHwLinkLink.client, aSwLinkLink.ID);
+                        aSwLink.toBeRemoved = true;
+                        RemoveAllMyMessagesOnSoftwareLink(aHwLink.client, aSwLink.ID);
                     }
                 }
             }
@@ -793,9 +793,9 @@ namespace FenreMex
 
             if (theHardwareLink.theSoftwareLinks != null)
             {
-                foreach (SoftwareLink aSwLinkLink in theHardwareLink.theSoftwareLinks)
+                foreach (SoftwareLink aSwLink in theHardwareLink.theSoftwareLinks)
                 {
-                    CloseSoftwareLink(theClient, aSwLinkLink.ID);
+                    CloseSoftwareLink(theClient, aSwLink.ID);
                 }
             }
 

@@ -501,17 +501,17 @@ namespace BoardPrg4.Biz
         // **************************************************
         public List<BrdFileEntry> getEntries(string section, string startsWith, ErrorUtil errorMessages, Languages languages)
         {
-            List<BrdFileEntry> newbrdbrdBS = new List<BrdFileEntry>();
-            if (locClosing) { Logger.LogError(ERR_OBJECT_CLOSED); return newbrdbrdBS; }
+            List<BrdFileEntry> entries = new List<BrdFileEntry>();
+            if (locClosing) { Logger.LogError(ERR_OBJECT_CLOSED); return entries; }
 
             BrdFileSection bs = getSection(section, true, errorMessages, languages);
-            if (bs == null) return newbrdbrdBS;
+            if (bs == null) return entries;
             foreach (BrdFileEntry entry in bs.Values)
             {
                 if (!entry.key.StartsWith(startsWith)) continue;
-                newbrdbrdBS.Add(entry);
+                entries.Add(entry);
             }
-            return newbrdbrdBS;
+            return entries;
         }
 
         // **************************************************
