@@ -195,16 +195,16 @@ namespace BoardPrg4.Biz.Comm
             {
                 return;
             }
-            int num;
+            int bytesReceived;
             try
             {
-                num = socket.EndReceive(ar);
+                bytesReceived = socket.EndReceive(ar);
             }
             catch (Exception)
             {
-                num = 0;
+                bytesReceived = 0;
             }
-            if (num > 0)
+            if (bytesReceived > 0)
             {
                 commClient.locLastRxTime = DateTime.Now;
                 lock (commClient.locLockingObject)
@@ -213,15 +213,15 @@ namespace BoardPrg4.Biz.Comm
                     {
                         if (commClient.locRxBuffer == null)
                         {
-                            commClient.locRxBuffer = new byte[num];
-                            Array.Copy(commClient.locPartialRxBuffer, 0, commClient.locRxBuffer, 0, num);
+                            commClient.locRxBuffer = new byte[bytesReceived];
+                            Array.Copy(commClient.locPartialRxBuffer, 0, commClient.locRxBuffer, 0, bytesReceived);
                         }
                         else
                         {
-                            byte[] array = new byte[commClient.locRxBuffer.Length + num];
-                            Array.Copy(commClient.locRxBuffer, 0, array, 0, commClient.locRxBuffer.Length);
-                            Array.Copy(commClient.locPartialRxBuffer, 0, array, commClient.locRxBuffer.Length, num);
-                            commClient.locRxBuffer = array;
+                            byte[] newBuffer = new byte[commClient.locRxBuffer.Length + bytesReceived];
+                            Array.Copy(commClient.locRxBuffer, 0, newBuffer, 0, commClient.locRxBuffer.Length);
+                            Array.Copy(commClient.locPartialRxBuffer, 0, newBuffer, commClient.locRxBuffer.Length, bytesReceived);
+                            commClient.locRxBuffer = newBuffer;
                         }
                     }
                     catch (Exception ex)
@@ -351,16 +351,16 @@ namespace BoardPrg4.Biz.Comm
             connectingForm.Refresh();
             connectingForm.lblMessage.Text = locLanguages.getMessage("ConnectingForm", "ContactingServer");
             connectingForm.Refresh();
-            int num = 1117;
+            int tcpPort = 1117;
             if (locSettings != null)
             {
-                num = Convert.ToInt32(locSettings.getSetting(SpecificSettings.BaseElements.Configuration, "Comm_ServerPort", num.ToString()));
+                tcpPort = Convert.ToInt32(locSettings.getSetting(SpecificSettings.BaseElements.Configuration, KEY_SERVER_PORT, tcpPort.ToString()));
             }
             locServerSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             locConnectDone = new ManualResetEvent(false);
             try
             {
-                locServerSocket.BeginConnect("localhost", num, ConnectCallback, locServerSocket);
+                locServerSocket.BeginConnect("localhost", tcpPort, ConnectCallback, locServerSocket);
                 locConnectDone.WaitOne();
             }
             catch (Exception)
@@ -369,36 +369,36 @@ namespace BoardPrg4.Biz.Comm
             if (!locServerSocket.Connected)
             {
                 locServerSocket.Close();
-                string text = "";
+                string serverPath = "";
                 try
                 {
-                    text = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
-                    text += "\\Priveno\\Shared\\FenreMex\\";
-                    text += "1.0";
-                    text += "\\FenreMex.exe";
+                    serverPath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
+                    serverPath += "\\Priveno\\Shared\\FenreMex\\";
+                    serverPath += REQUIREDCOMMSERVERVERSION;
+                    serverPath += "\\FenreMex.exe";
                 }
                 catch (Exception)
                 {
                 }
-                if (!File.Exists(text) && MessageBox.Show(locLanguages.getMessage("ConnectingForm", "QueryDownloadServer").Replace("%1", "1.0"), "TalteZa", MessageBoxButtons.YesNo) == DialogResult.Yes)
+                if (!File.Exists(serverPath) && MessageBox.Show(locLanguages.getMessage("ConnectingForm", "QueryDownloadServer").Replace("%1", REQUIREDCOMMSERVERVERSION), "TalteZa", MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
                     DownloadCommServer(connectingForm);
                 }
-                if (File.Exists(text))
+                if (File.Exists(serverPath))
                 {
                     connectingForm.lblMessage.Text = locLanguages.getMessage("ConnectingForm", "StartingServer");
                     connectingForm.Refresh();
                     try
                     {
-                        Process.Start(text);
+                        Process.Start(serverPath);
                         Thread.Sleep(500);
                     }
                     catch (Exception)
                     {
                     }
-                    DateTime now = DateTime.Now;
+                    DateTime startTime = DateTime.Now;
                     
-                    DateTime now2;
+                    DateTime now;
                     TimeSpan delta;
                     
                     do
@@ -410,7 +410,7 @@ namespace BoardPrg4.Biz.Comm
                         locConnectDone = new ManualResetEvent(false);
                         try
                         {
-                            locServerSocket.BeginConnect("localhost", num, ConnectCallback, locServerSocket);
+                            locServerSocket.BeginConnect("localhost", tcpPort, ConnectCallback, locServerSocket);
                             locConnectDone.WaitOne();
                         }
                         catch (Exception)
@@ -421,8 +421,8 @@ namespace BoardPrg4.Biz.Comm
                             break;
                         }
                         locServerSocket.Close();
-                        now2 = DateTime.Now;
-                        delta = now2.Subtract(now);
+                        now = DateTime.Now;
+                        delta = now.Subtract(startTime);
                     } while (!(delta.TotalMilliseconds > 10000.0));
                 }
             }
@@ -446,16 +446,16 @@ namespace BoardPrg4.Biz.Comm
         private string GetInstallFileName()
         {
             string result = "";
-            string text = "";
-            string text2 = ("http://update.example/FenreMex/");
+            string response = "";
+            string updateUrl = ("http://update.example/FenreMex/");
             if (locSettings != null)
             {
-                text2 = locSettings.getSetting(SpecificSettings.BaseElements.Configuration, "Comm_UpdateSite", text2);
+                updateUrl = locSettings.getSetting(SpecificSettings.BaseElements.Configuration, KEY_UPDATE_SITE, updateUrl);
             }
-            text2 += "1.0";
+            updateUrl += REQUIREDCOMMSERVERVERSION;
             try
             {
-                HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(text2);
+                HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(updateUrl);
                 httpWebRequest.UserAgent = "Priveno Update";
                 httpWebRequest.KeepAlive = false;
                 httpWebRequest.Timeout = 15000;
@@ -465,7 +465,7 @@ namespace BoardPrg4.Biz.Comm
                 {
                     StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream());
                     System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(streamReader.ReadToEnd());
-                    text = stringBuilder.ToString().ToUpper();
+                    response = stringBuilder.ToString().ToUpper();
                     stringBuilder.Clear();
                     streamReader.Close();
                     streamReader.Dispose();
@@ -476,31 +476,31 @@ namespace BoardPrg4.Biz.Comm
             catch (Exception)
             {
             }
-            if (text.Contains("HREF"))
+            if (response.Contains("HREF"))
             {
-                string[] array = text.Split(new string[1] { "HREF" }, StringSplitOptions.RemoveEmptyEntries);
-                if (array.Length != 0)
+                string[] lines = response.Split(new string[1] { "HREF" }, StringSplitOptions.RemoveEmptyEntries);
+                if (lines.Length != 0)
                 {
-                    string text4 = "SETUP_1.0";
-                    List<string> list = new List<string>();
-                    for (ushort num = 0; num < array.Length; num++)
+                    string searchPattern = SETUPFILE + REQUIREDCOMMSERVERVERSION;
+                    List<string> matches = new List<string>();
+                    for (ushort i = 0; i < lines.Length; i++)
                     {
-                        int num2 = array[num].IndexOf(text4);
-                        if (num2 >= 0 && num2 < 10)
+                        int indexFound = lines[i].IndexOf(searchPattern);
+                        if (indexFound >= 0 && indexFound < 10)
                         {
-                            string text5 = array[num].Substring(num2);
-                            int num3 = text5.IndexOf(".EXE");
-                            if (num3 >= 0)
+                            string setup = lines[i].Substring(indexFound);
+                            int indexOfExt = setup.IndexOf(SETUPFILEEXT);
+                            if (indexOfExt >= 0)
                             {
-                                text5 = text5.Substring(0, num3 + ".EXE".Length);
-                                list.Add(text5);
+                                setup = setup.Substring(0, indexOfExt + SETUPFILEEXT.Length);
+                                matches.Add(setup);
                             }
                         }
                     }
-                    if (list.Count > 0)
+                    if (matches.Count > 0)
                     {
-                        list.Sort();
-                        result = list[list.Count - 1];
+                        matches.Sort();
+                        result = matches[matches.Count - 1];
                     }
                 }
             }
@@ -513,26 +513,26 @@ namespace BoardPrg4.Biz.Comm
             ConnectForm.Refresh();
             Cursor.Current = Cursors.WaitCursor;
             string installFileName = GetInstallFileName();
-            string text = ("http://update.example/FenreMex/");
+            string remoteFilePath = ("http://update.example/FenreMex/");
             if (locSettings != null)
             {
-                text = locSettings.getSetting(SpecificSettings.BaseElements.Configuration, "Comm_UpdateSite", text);
+                remoteFilePath = locSettings.getSetting(SpecificSettings.BaseElements.Configuration, KEY_UPDATE_SITE, remoteFilePath);
             }
-            text = text + "1.0" + "/" + installFileName;
-            string text2 = new SpecialFolders("Priveno", "BoardPrg4").commonFolder;
-            text2 += "\\Temp";
-            string text3 = text2;
-            text3 = text3 + "\\" + installFileName;
+            remoteFilePath = remoteFilePath + REQUIREDCOMMSERVERVERSION + "/" + installFileName;
+            string folder = new SpecialFolders("Priveno", "BoardPrg4").commonFolder;
+            folder += "\\Temp";
+            string localFileName = folder;
+            localFileName = localFileName + "\\" + installFileName;
             try
             {
-                Directory.Delete(text2, recursive: true);
+                Directory.Delete(folder, recursive: true);
             }
             catch (Exception)
             {
             }
             try
             {
-                Directory.CreateDirectory(text2);
+                Directory.CreateDirectory(folder);
             }
             catch (Exception)
             {
@@ -541,20 +541,20 @@ namespace BoardPrg4.Biz.Comm
             {
                 WebClient webClient = new WebClient();
                 webClient.Proxy = null;
-                string empty = "";
-                string empty2 = "";
-                webClient.Credentials = new NetworkCredential(empty, empty2);
-                webClient.DownloadFile(text, text3);
+                string proxyUserName = "";
+                string proxyPassword = "";
+                webClient.Credentials = new NetworkCredential(proxyUserName, proxyPassword);
+                webClient.DownloadFile(remoteFilePath, localFileName);
                 ConnectForm.lblMessage.Text = locLanguages.getMessage("ConnectingForm", "InstallingServer");
                 ConnectForm.Refresh();
-                Process.Start(text3).WaitForExit();
+                Process.Start(localFileName).WaitForExit();
             }
             catch (Exception)
             {
             }
             try
             {
-                Directory.Delete(text2, recursive: true);
+                Directory.Delete(folder, recursive: true);
             }
             catch (Exception)
             {
@@ -683,15 +683,15 @@ namespace BoardPrg4.Biz.Comm
             {
                 return resultCondition;
             }
-            string text = "";
+            string selectedResource = "";
             if (locSettings != null)
             {
-                text = locSettings.getSetting(SpecificSettings.BaseElements.UserData, "Comm_SelectedResource", text);
+                selectedResource = locSettings.getSetting(SpecificSettings.BaseElements.UserData, KEY_SELECTED_RESOURCE, selectedResource);
             }
-            resultCondition = SelectCommResourceForm.execute(locSettings, locLanguages, this, windowHandle, locAvailableResources, ref text);
+            resultCondition = SelectCommResourceForm.execute(locSettings, locLanguages, this, windowHandle, locAvailableResources, ref selectedResource);
             if (resultCondition == ResultCondition.Ok && locSettings != null)
             {
-                locSettings.setSetting(SpecificSettings.BaseElements.UserData, "Comm_SelectedResource", text);
+                locSettings.setSetting(SpecificSettings.BaseElements.UserData, KEY_SELECTED_RESOURCE, selectedResource);
             }
             return resultCondition;
         }
@@ -703,16 +703,16 @@ namespace BoardPrg4.Biz.Comm
             {
                 return result;
             }
-            string text = "";
+            string selectedResource = "";
             if (locSettings != null)
             {
-                text = locSettings.getSetting(SpecificSettings.BaseElements.UserData, "Comm_SelectedResource", text);
+                selectedResource = locSettings.getSetting(SpecificSettings.BaseElements.UserData, KEY_SELECTED_RESOURCE, selectedResource);
             }
             if (locAvailableResources != null)
             {
                 foreach (CommResource locAvailableResource in locAvailableResources)
                 {
-                    if (locAvailableResource.Name == text)
+                    if (locAvailableResource.Name == selectedResource)
                     {
                         result = locAvailableResource;
                         break;
@@ -733,27 +733,27 @@ namespace BoardPrg4.Biz.Comm
             {
                 if (selectedResource != null)
                 {
-                    locSettings.setSetting(SpecificSettings.BaseElements.UserData, "Comm_SelectedResource", selectedResource.Name);
+                    locSettings.setSetting(SpecificSettings.BaseElements.UserData, KEY_SELECTED_RESOURCE, selectedResource.Name);
                 }
                 else
                 {
-                    locSettings.setSetting(SpecificSettings.BaseElements.UserData, "Comm_SelectedResource", "");
+                    locSettings.setSetting(SpecificSettings.BaseElements.UserData, KEY_SELECTED_RESOURCE, "");
                 }
             }
         }
 
         public string GetCommResourceConfig(ResourceType resourceType, string resourceName)
         {
-            string text = "";
+            string resourceConfig = "";
             if (resourceType == ResourceType.SerialPort)
             {
-                text = "9600,8,N,1";
+                resourceConfig = "9600,8,N,1";
             }
             if (locSettings != null)
             {
-                text = locSettings.getSetting(SpecificSettings.BaseElements.UserData, KEY_RES_CONFIG + System.Xml.XmlConvert.EncodeLocalName(resourceName), text); // the name as a settings element: a modem's name has blanks, a port's slashes
+                resourceConfig = locSettings.getSetting(SpecificSettings.BaseElements.UserData, KEY_RES_CONFIG + System.Xml.XmlConvert.EncodeLocalName(resourceName), resourceConfig); // the name as a settings element: a modem's name has blanks, a port's slashes
             }
-            return text;
+            return resourceConfig;
         }
 
         public void SetCommResourceConfig(ResourceType resourceType, string resourceName, string resourceConfig)
@@ -1066,26 +1066,26 @@ namespace BoardPrg4.Biz.Comm
 
         private void PeriodicManagement(object sender, System.EventArgs e)
         {
-            bool flag = false;
+            bool serverIsAlive = false;
             if (locServerSocket != null && locServerSocket.Connected)
             {
-                flag = true;
+                serverIsAlive = true;
                 DateTime now = DateTime.Now;
-                TimeSpan val = now.Subtract(locLastRxTime);
-                if (val.TotalMilliseconds > 1000.0)
+                TimeSpan sinceLastRx = now.Subtract(locLastRxTime);
+                if (sinceLastRx.TotalMilliseconds > 1000.0)
                 {
                     locLastRxTime = DateTime.Now;
                     try
                     {
                         // closed only if still readable with nothing to read: the pending BeginReceive may take the bytes between Poll and Available
-                        flag = !locServerSocket.Poll(1, SelectMode.SelectRead) || locServerSocket.Available != 0 || !locServerSocket.Poll(1, SelectMode.SelectRead);
+                        serverIsAlive = !locServerSocket.Poll(1, SelectMode.SelectRead) || locServerSocket.Available != 0 || !locServerSocket.Poll(1, SelectMode.SelectRead);
                     }
                     catch (SocketException)
                     {
                     }
                 }
             }
-            if (!flag)
+            if (!serverIsAlive)
             {
                 if (locMessagesToBeSent != null)
                 {
@@ -1101,11 +1101,11 @@ namespace BoardPrg4.Biz.Comm
                 }
                 if (locMessagesWaitingAnswer != null && locMessagesWaitingAnswer.Count > 0)
                 {
-                    ServerMessage serverMessage2 = ServerProtocol.CreateMessage(ProtocolOpcodes.OP_C_WRITE_ID, null);
-                    foreach (ServerMessage item in locMessagesWaitingAnswer)
+                    ServerMessage serverClosedAnswer = ServerProtocol.CreateMessage(ProtocolOpcodes.OP_C_WRITE_ID, null);
+                    foreach (ServerMessage waitingMessage in locMessagesWaitingAnswer)
                     {
-                        Array.Copy(serverMessage2.SentData, 0, item.ReceivedData, 0, serverMessage2.SentData.Length);
-                        item.ReceiveDataSize = serverMessage2.SentDataSize;
+                        Array.Copy(serverClosedAnswer.SentData, 0, waitingMessage.ReceivedData, 0, serverClosedAnswer.SentData.Length);
+                        waitingMessage.ReceiveDataSize = serverClosedAnswer.SentDataSize;
                     }
                     locMessagesWaitingAnswer.Clear();
                 }
@@ -1124,24 +1124,24 @@ namespace BoardPrg4.Biz.Comm
                     {
                         if (locRxBuffer != null && locRxBuffer.Length >= 2)
                         {
-                            ushort num = (ushort)(locRxBuffer[1] * 256 + locRxBuffer[0]);
-                            if (locRxBuffer.Length >= num)
+                            ushort protocolMsgSize = (ushort)(locRxBuffer[1] * 256 + locRxBuffer[0]);
+                            if (locRxBuffer.Length >= protocolMsgSize)
                             {
-                                ushort num2 = (ushort)(locRxBuffer[num - 1] * 256 + locRxBuffer[num - 2]);
-                                ushort num3 = ServerProtocol.CalcCksum(locRxBuffer, (ushort)(num - 2));
-                                if (num2 != num3)
+                                ushort protocolCksum = (ushort)(locRxBuffer[protocolMsgSize - 1] * 256 + locRxBuffer[protocolMsgSize - 2]);
+                                ushort calculatedCksum = ServerProtocol.CalcCksum(locRxBuffer, (ushort)(protocolMsgSize - 2));
+                                if (protocolCksum != calculatedCksum)
                                 {
                                     locRxBuffer = null;
                                 }
                                 else
                                 {
-                                    byte[] array = new byte[2048];
-                                    Array.Copy(locRxBuffer, 0, array, 0, num);
-                                    byte[] array2 = new byte[locRxBuffer.Length - num];
-                                    Array.Copy(locRxBuffer, num, array2, 0, locRxBuffer.Length - num);
-                                    locRxBuffer = array2;
-                                    ushort num4 = (ushort)(array[3] * 256 + array[2]);
-                                    ProtocolOpcodes opcode = (ProtocolOpcodes)array[4];
+                                    byte[] messageBuffer = new byte[2048];
+                                    Array.Copy(locRxBuffer, 0, messageBuffer, 0, protocolMsgSize);
+                                    byte[] workingBuffer = new byte[locRxBuffer.Length - protocolMsgSize];
+                                    Array.Copy(locRxBuffer, protocolMsgSize, workingBuffer, 0, locRxBuffer.Length - protocolMsgSize);
+                                    locRxBuffer = workingBuffer;
+                                    ushort messageID = (ushort)(messageBuffer[3] * 256 + messageBuffer[2]);
+                                    ProtocolOpcodes opcode = (ProtocolOpcodes)messageBuffer[4];
                                     switch (opcode)
                                     {
                                     case ProtocolOpcodes.OP_S_ACK:
@@ -1156,41 +1156,41 @@ namespace BoardPrg4.Biz.Comm
                                         {
                                             if (opcode == ProtocolOpcodes.OP_C_GET_MY_RES_STATUS)
                                             {
-                                                ServerMessage serverMessage3 = new ServerMessage();
-                                                Array.Copy(array, 0, serverMessage3.ReceivedData, 0, num);
-                                                serverMessage3.ReceiveDataSize = num;
-                                                UpdateResourcesStatus(serverMessage3, CanRaiseEvent: true);
+                                                ServerMessage resStatusMessage = new ServerMessage();
+                                                Array.Copy(messageBuffer, 0, resStatusMessage.ReceivedData, 0, protocolMsgSize);
+                                                resStatusMessage.ReceiveDataSize = protocolMsgSize;
+                                                UpdateResourcesStatus(resStatusMessage, CanRaiseEvent: true);
                                             }
                                             if (opcode == ProtocolOpcodes.OP_C_GET_RES_LIST)
                                             {
-                                                ServerMessage serverMessage4 = new ServerMessage();
-                                                Array.Copy(array, 0, serverMessage4.ReceivedData, 0, num);
-                                                serverMessage4.ReceiveDataSize = num;
-                                                UpdateResourcesList(serverMessage4, CanRaiseEvent: true);
+                                                ServerMessage resListMessage = new ServerMessage();
+                                                Array.Copy(messageBuffer, 0, resListMessage.ReceivedData, 0, protocolMsgSize);
+                                                resListMessage.ReceiveDataSize = protocolMsgSize;
+                                                UpdateResourcesList(resListMessage, CanRaiseEvent: true);
                                             }
-                                            if (num4 != ushort.MaxValue)
+                                            if (messageID != ushort.MaxValue)
                                             {
-                                                bool flag2 = false;
+                                                bool messageFound = false;
                                                 if (locMessagesWaitingAnswer != null)
                                                 {
-                                                    foreach (ServerMessage item2 in locMessagesWaitingAnswer)
+                                                    foreach (ServerMessage waitingMessage in locMessagesWaitingAnswer)
                                                     {
-                                                        if (item2.MessageID == num4)
+                                                        if (waitingMessage.MessageID == messageID)
                                                         {
-                                                            Array.Copy(array, 0, item2.ReceivedData, 0, num);
-                                                            item2.ReceiveDataSize = num;
-                                                            locMessagesWaitingAnswer.Remove(item2);
-                                                            flag2 = true;
+                                                            Array.Copy(messageBuffer, 0, waitingMessage.ReceivedData, 0, protocolMsgSize);
+                                                            waitingMessage.ReceiveDataSize = protocolMsgSize;
+                                                            locMessagesWaitingAnswer.Remove(waitingMessage);
+                                                            messageFound = true;
                                                             break;
                                                         }
                                                     }
                                                 }
-                                                if (!flag2 && opcode == ProtocolOpcodes.OP_C_REMOVE_MESSAGE)
+                                                if (!messageFound && opcode == ProtocolOpcodes.OP_C_REMOVE_MESSAGE)
                                                 {
-                                                    ServerMessage serverMessage5 = new ServerMessage();
-                                                    Array.Copy(array, 0, serverMessage5.ReceivedData, 0, num);
-                                                    serverMessage5.ReceiveDataSize = num;
-                                                    MessageAnswer answer = ServerProtocol.Elab_S_MESSAGE(serverMessage5);
+                                                    ServerMessage backgroundMessage = new ServerMessage();
+                                                    Array.Copy(messageBuffer, 0, backgroundMessage.ReceivedData, 0, protocolMsgSize);
+                                                    backgroundMessage.ReceiveDataSize = protocolMsgSize;
+                                                    MessageAnswer answer = ServerProtocol.Elab_S_MESSAGE(backgroundMessage);
                                                     OnBackGroundMessageReceived(answer);
                                                 }
                                             }
@@ -1210,17 +1210,17 @@ namespace BoardPrg4.Biz.Comm
             {
                 return;
             }
-            ServerMessage serverMessage6 = locMessagesToBeSent[0];
+            ServerMessage messageToSend = locMessagesToBeSent[0];
             locMessagesToBeSent.RemoveAt(0);
-            if (serverMessage6.NeedImmediateAnswer && locMessagesWaitingAnswer != null)
+            if (messageToSend.NeedImmediateAnswer && locMessagesWaitingAnswer != null)
             {
-                locMessagesWaitingAnswer.Add(serverMessage6);
+                locMessagesWaitingAnswer.Add(messageToSend);
             }
             if (locServerSocket != null)
             {
                 try
                 {
-                    locServerSocket.Send(serverMessage6.SentData, serverMessage6.SentDataSize, SocketFlags.None);
+                    locServerSocket.Send(messageToSend.SentData, messageToSend.SentDataSize, SocketFlags.None);
                 }
                 catch (Exception)
                 {
@@ -1271,82 +1271,82 @@ namespace BoardPrg4.Biz.Comm
 
         private void UpdateResourcesStatus(ServerMessage message, bool CanRaiseEvent)
         {
-            bool flag = false;
-            List<CommResource> list;
+            bool hasBeenModified = false;
+            List<CommResource> newRes;
             if (message == null)
             {
-                list = new List<CommResource>();
+                newRes = new List<CommResource>();
             }
             else
             {
-                list = ServerProtocol.Elab_S_MY_RES_STATUS(message);
+                newRes = ServerProtocol.Elab_S_MY_RES_STATUS(message);
             }
-            foreach (CommResource item in list)
+            foreach (CommResource newResource in newRes)
             {
-                string uniqueName = item.GetUniqueName();
-                bool flag2 = false;
+                string uniqueName = newResource.GetUniqueName();
+                bool alreadyPresent = false;
                 if (locUsedResources != null)
                 {
                     foreach (CommResource locUsedResource in locUsedResources)
                     {
                         if (locUsedResource.GetUniqueName() == uniqueName)
                         {
-                            if (locUsedResource.Status != item.Status)
+                            if (locUsedResource.Status != newResource.Status)
                             {
-                                flag = true;
+                                hasBeenModified = true;
                             }
-                            locUsedResource.Status = item.Status;
-                            locUsedResource.LastError = item.LastError;
-                            locUsedResource.CallerHardwareID = item.CallerHardwareID;
-                            locUsedResource.CallerConfig = item.CallerConfig;
-                            locUsedResource.CallerParameters = item.CallerParameters;
-                            locUsedResource.ListenerHardwareID = item.ListenerHardwareID;
-                            locUsedResource.ListenerConfig = item.ListenerConfig;
-                            locUsedResource.ListenerParameters = item.ListenerParameters;
-                            locUsedResource.RemoteCaller = item.RemoteCaller;
-                            flag2 = true;
+                            locUsedResource.Status = newResource.Status;
+                            locUsedResource.LastError = newResource.LastError;
+                            locUsedResource.CallerHardwareID = newResource.CallerHardwareID;
+                            locUsedResource.CallerConfig = newResource.CallerConfig;
+                            locUsedResource.CallerParameters = newResource.CallerParameters;
+                            locUsedResource.ListenerHardwareID = newResource.ListenerHardwareID;
+                            locUsedResource.ListenerConfig = newResource.ListenerConfig;
+                            locUsedResource.ListenerParameters = newResource.ListenerParameters;
+                            locUsedResource.RemoteCaller = newResource.RemoteCaller;
+                            alreadyPresent = true;
                             break;
                         }
                     }
                 }
-                if (!flag2 && locUsedResources != null)
+                if (!alreadyPresent && locUsedResources != null)
                 {
-                    locUsedResources.Add(item);
-                    flag = true;
+                    locUsedResources.Add(newResource);
+                    hasBeenModified = true;
                 }
             }
-            bool flag3 = true;
-            while (flag3)
+            bool retryRemoving = true;
+            while (retryRemoving)
             {
-                flag3 = false;
+                retryRemoving = false;
                 if (locUsedResources == null)
                 {
                     continue;
                 }
-                foreach (CommResource locUsedResource2 in locUsedResources)
+                foreach (CommResource usedResource in locUsedResources)
                 {
-                    string uniqueName2 = locUsedResource2.GetUniqueName();
-                    bool flag4 = false;
-                    foreach (CommResource item2 in list)
+                    string usedResUniqueName = usedResource.GetUniqueName();
+                    bool stillListed = false;
+                    foreach (CommResource newResource in newRes)
                     {
-                        string uniqueName3 = item2.GetUniqueName();
-                        if (uniqueName2 == uniqueName3)
+                        string newResUniqueName = newResource.GetUniqueName();
+                        if (usedResUniqueName == newResUniqueName)
                         {
-                            flag4 = true;
+                            stillListed = true;
                             break;
                         }
                     }
-                    if (flag4)
+                    if (stillListed)
                     {
                         continue;
                     }
-                    locUsedResources.Remove(locUsedResource2);
-                    flag = true;
-                    flag3 = true;
+                    locUsedResources.Remove(usedResource);
+                    hasBeenModified = true;
+                    retryRemoving = true;
                     break;
                 }
             }
-            if (!(flag & CanRaiseEvent))
+            if (!(hasBeenModified & CanRaiseEvent))
             {
                 return;
             }
@@ -1355,97 +1355,97 @@ namespace BoardPrg4.Biz.Comm
             {
                 return;
             }
-            foreach (CommResource locUsedResource3 in locUsedResources)
+            foreach (CommResource usedResource in locUsedResources)
             {
-                if (locUsedResource3.Status == ResourceStatus.RemoteDisconnected)
+                if (usedResource.Status == ResourceStatus.RemoteDisconnected)
                 {
-                    OnRemoteDisconnected(locUsedResource3);
+                    OnRemoteDisconnected(usedResource);
                 }
-                if (locUsedResource3.Status == ResourceStatus.RemoteConnected)
+                if (usedResource.Status == ResourceStatus.RemoteConnected)
                 {
-                    OnIncomingCall(locUsedResource3);
+                    OnIncomingCall(usedResource);
                 }
             }
         }
 
         private void UpdateResourcesList(ServerMessage message, bool CanRaiseEvent)
         {
-            bool flag = false;
-            List<CommResource> list;
+            bool hasBeenModified = false;
+            List<CommResource> newRes;
             if (message == null)
             {
-                list = new List<CommResource>();
+                newRes = new List<CommResource>();
             }
             else
             {
-                list = ServerProtocol.Elab_S_RES_LIST(message, locServerVersion);
+                newRes = ServerProtocol.Elab_S_RES_LIST(message, locServerVersion);
             }
             if (locAvailableResources != null)
             {
-                foreach (CommResource item in list)
+                foreach (CommResource newResource in newRes)
                 {
-                    string uniqueName = item.GetUniqueName();
-                    bool flag2 = false;
+                    string uniqueName = newResource.GetUniqueName();
+                    bool alreadyPresent = false;
                     foreach (CommResource locAvailableResource in locAvailableResources)
                     {
                         if (locAvailableResource.GetUniqueName() == uniqueName)
                         {
-                            if (!locAvailableResource.Description.Equals(item.Description))
+                            if (!locAvailableResource.Description.Equals(newResource.Description))
                             {
-                                locAvailableResource.Description = item.Description;
-                                flag = true;
+                                locAvailableResource.Description = newResource.Description;
+                                hasBeenModified = true;
                             }
-                            flag2 = true;
+                            alreadyPresent = true;
                             break;
                         }
                     }
-                    if (!flag2)
+                    if (!alreadyPresent)
                     {
-                        locAvailableResources.Add(item);
-                        flag = true;
+                        locAvailableResources.Add(newResource);
+                        hasBeenModified = true;
                     }
                 }
-                bool flag3 = true;
-                while (flag3)
+                bool retryRemoving = true;
+                while (retryRemoving)
                 {
-                    flag3 = false;
-                    foreach (CommResource locAvailableResource2 in locAvailableResources)
+                    retryRemoving = false;
+                    foreach (CommResource availableResource in locAvailableResources)
                     {
-                        string uniqueName2 = locAvailableResource2.GetUniqueName();
-                        bool flag4 = false;
-                        foreach (CommResource item2 in list)
+                        string availableResUniqueName = availableResource.GetUniqueName();
+                        bool stillNeeded = false;
+                        foreach (CommResource newResource in newRes)
                         {
-                            string uniqueName3 = item2.GetUniqueName();
-                            if (uniqueName2 == uniqueName3)
+                            string newResUniqueName = newResource.GetUniqueName();
+                            if (availableResUniqueName == newResUniqueName)
                             {
-                                flag4 = true;
+                                stillNeeded = true;
                                 break;
                             }
                         }
-                        if (!flag4 && locUsedResources != null)
+                        if (!stillNeeded && locUsedResources != null)
                         {
                             foreach (CommResource locUsedResource in locUsedResources)
                             {
-                                string uniqueName4 = locUsedResource.GetUniqueName();
-                                if (uniqueName2 == uniqueName4)
+                                string usedResUniqueName = locUsedResource.GetUniqueName();
+                                if (availableResUniqueName == usedResUniqueName)
                                 {
-                                    flag4 = true;
+                                    stillNeeded = true;
                                     break;
                                 }
                             }
                         }
-                        if (flag4)
+                        if (stillNeeded)
                         {
                             continue;
                         }
-                        locAvailableResources.Remove(locAvailableResource2);
-                        flag = true;
-                        flag3 = true;
+                        locAvailableResources.Remove(availableResource);
+                        hasBeenModified = true;
+                        retryRemoving = true;
                         break;
                     }
                 }
             }
-            if (!(flag & CanRaiseEvent))
+            if (!(hasBeenModified & CanRaiseEvent))
             {
                 return;
             }
@@ -1455,44 +1455,44 @@ namespace BoardPrg4.Biz.Comm
 
         private string FormattedMsg(bool fromserver, byte[] message, int messageSize)
         {
-            string text = "";
+            string line = "";
             try
             {
-                text = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString() + " - ";
+                line = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString() + " - ";
                 ProtocolOpcodes opcode = (ProtocolOpcodes)message[4];
                 if (fromserver)
                 {
                     switch (opcode)
                     {
                     case ProtocolOpcodes.OP_C_WRITE_ID:
-                        text += "OP_S_CLOSED";
+                        line += "OP_S_CLOSED";
                         break;
                     case ProtocolOpcodes.OP_S_ACK:
-                        text += "OP_S_ACK";
+                        line += "OP_S_ACK";
                         break;
                     case ProtocolOpcodes.OP_S_NACK:
-                        text += "OP_S_NACK";
+                        line += "OP_S_NACK";
                         break;
                     case ProtocolOpcodes.OP_S_CLIENT_ID:
-                        text += "OP_S_CLIENT_ID";
+                        line += "OP_S_CLIENT_ID";
                         break;
                     case ProtocolOpcodes.OP_C_GET_RES_LIST:
-                        text += "OP_S_RES_LIST";
+                        line += "OP_S_RES_LIST";
                         break;
                     case ProtocolOpcodes.OP_C_SHOW_RES_CONFIG:
-                        text += "OP_S_RES_CONFIG";
+                        line += "OP_S_RES_CONFIG";
                         break;
                     case ProtocolOpcodes.OP_C_GET_MY_RES_STATUS:
-                        text += "OP_S_MY_RES_STATUS";
+                        line += "OP_S_MY_RES_STATUS";
                         break;
                     case ProtocolOpcodes.OP_C_OPEN_LINK:
-                        text += "OP_S_LINK_OPENED";
+                        line += "OP_S_LINK_OPENED";
                         break;
                     case ProtocolOpcodes.OP_C_ADD_MESSAGE:
-                        text += "OP_S_MESSAGE_ADDED";
+                        line += "OP_S_MESSAGE_ADDED";
                         break;
                     case ProtocolOpcodes.OP_C_REMOVE_MESSAGE:
-                        text += "OP_S_MESSAGE";
+                        line += "OP_S_MESSAGE";
                         break;
                     }
                 }
@@ -1501,106 +1501,106 @@ namespace BoardPrg4.Biz.Comm
                     switch (opcode)
                     {
                     case ProtocolOpcodes.OP_C_WRITE_ID:
-                        text += "OP_C_WRITE_ID";
+                        line += "OP_C_WRITE_ID";
                         break;
                     case ProtocolOpcodes.OP_C_GET_RES_LIST:
-                        text += "OP_C_GET_RES_LIST";
+                        line += "OP_C_GET_RES_LIST";
                         break;
                     case ProtocolOpcodes.OP_C_SHOW_RES_CONFIG:
-                        text += "OP_C_SHOW_RES_CONFIG";
+                        line += "OP_C_SHOW_RES_CONFIG";
                         break;
                     case ProtocolOpcodes.OP_C_GET_MY_RES_STATUS:
-                        text += "OP_C_GET_MY_RES_STATUS";
+                        line += "OP_C_GET_MY_RES_STATUS";
                         break;
                     case ProtocolOpcodes.OP_C_CONNECT:
-                        text += "OP_C_CONNECT";
+                        line += "OP_C_CONNECT";
                         break;
                     case ProtocolOpcodes.OP_C_DISCONNECT:
-                        text += "OP_C_DISCONNECT";
+                        line += "OP_C_DISCONNECT";
                         break;
                     case ProtocolOpcodes.OP_C_OPEN_LINK:
-                        text += "OP_C_OPEN_LINK";
+                        line += "OP_C_OPEN_LINK";
                         break;
                     case ProtocolOpcodes.OP_C_CLOSE_LINK:
-                        text += "OP_C_CLOSE_LINK";
+                        line += "OP_C_CLOSE_LINK";
                         break;
                     case ProtocolOpcodes.OP_C_OPEN_LISTEN:
-                        text += "OP_C_OPEN_LISTEN";
+                        line += "OP_C_OPEN_LISTEN";
                         break;
                     case ProtocolOpcodes.OP_C_CLOSE_LISTEN:
-                        text += "OP_C_CLOSE_LISTEN";
+                        line += "OP_C_CLOSE_LISTEN";
                         break;
                     case ProtocolOpcodes.OP_C_ADD_MESSAGE:
-                        text += "OP_C_ADD_MESSAGE";
+                        line += "OP_C_ADD_MESSAGE";
                         break;
                     case ProtocolOpcodes.OP_C_REMOVE_MESSAGE:
-                        text += "OP_C_REMOVE_MESSAGE";
+                        line += "OP_C_REMOVE_MESSAGE";
                         break;
                     case ProtocolOpcodes.OP_C_SUSPEND_BACKGROUND_MESSAGES:
-                        text += "OP_C_SUSPEND_BACKGROUND_MESSAGES";
+                        line += "OP_C_SUSPEND_BACKGROUND_MESSAGES";
                         break;
                     case ProtocolOpcodes.OP_C_RESTORE_BACKGROUND_MESSAGES:
-                        text += "OP_C_RESTORE_BACKGROUND_MESSAGES";
+                        line += "OP_C_RESTORE_BACKGROUND_MESSAGES";
                         break;
                     }
                 }
-                text += new string(' ', 60 - text.Length);
-                text += "-";
-                text += message[0].ToString("X2");
-                text += message[1].ToString("X2");
-                text += " ";
-                text += message[2].ToString("X2");
-                text += message[3].ToString("X2");
-                text += " ";
-                text += message[4].ToString("X2");
-                int num = 5;
-                while (num < messageSize - 2)
+                line += new string(' ', 60 - line.Length);
+                line += "-";
+                line += message[0].ToString("X2");
+                line += message[1].ToString("X2");
+                line += " ";
+                line += message[2].ToString("X2");
+                line += message[3].ToString("X2");
+                line += " ";
+                line += message[4].ToString("X2");
+                int index = 5;
+                while (index < messageSize - 2)
                 {
-                    int num2 = message[num];
-                    text += " |";
-                    text += num2.ToString("X2");
-                    text += " ";
-                    num++;
-                    int num3 = 0;
-                    switch (num2)
+                    int dataType = message[index];
+                    line += " |";
+                    line += dataType.ToString("X2");
+                    line += " ";
+                    index++;
+                    int dataSize = 0;
+                    switch (dataType)
                     {
                     case 0:
-                        num3 = 1;
+                        dataSize = 1;
                         break;
                     case 1:
                     case 3:
                         break;
                     case 2:
-                        num3 = 2;
+                        dataSize = 2;
                         break;
                     case 4:
-                        num3 = 4;
+                        dataSize = 4;
                         break;
                     case 10:
-                        text += message[num].ToString("X2");
-                        text += message[num + 1].ToString("X2");
-                        text += " ";
-                        num3 = message[num + 1];
-                        num3 *= 256;
-                        num3 += message[num];
-                        num3 -= 3;
-                        num += 2;
+                        line += message[index].ToString("X2");
+                        line += message[index + 1].ToString("X2");
+                        line += " ";
+                        dataSize = message[index + 1];
+                        dataSize *= 256;
+                        dataSize += message[index];
+                        dataSize -= 3;
+                        index += 2;
                         break;
                     }
-                    for (int i = 0; i < num3; i++)
+                    for (int i = 0; i < dataSize; i++)
                     {
-                        text += message[num].ToString("X2");
-                        num++;
+                        line += message[index].ToString("X2");
+                        index++;
                     }
                 }
-                text += " //";
-                text += message[num].ToString("X2");
-                text += message[num + 1].ToString("X2");
+                line += " //";
+                line += message[index].ToString("X2");
+                line += message[index + 1].ToString("X2");
             }
             catch (Exception)
             {
             }
-            return text;
+            return line;
         }
     }
 }
