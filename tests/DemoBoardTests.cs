@@ -16,7 +16,7 @@ using static Tests.CommJobs;
 namespace Tests
 {
     /// <summary>
-    /// The jobs that need no connection, on the demo board shipped in 001_BoardPrg4/data: BoardPrg4 is started from
+    /// The jobs that need no connection, on the demo board shipped in BoardPrg4/data: BoardPrg4 is started from
     /// its entry point with the demo data installed, and each script drives the main form as a user does (menu items,
     /// the commands they give, the dialogs they open).
     /// </summary>
