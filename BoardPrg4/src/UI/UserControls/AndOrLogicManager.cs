@@ -513,7 +513,8 @@ namespace BoardPrg4.UI.UserControls
                 }
             }
             // The operator buttons get the colors and enabled state returned for the operator
-            // comparison, starting from the normal control colors.
+            // comparison, starting from the normal control colors; in the device view they stay
+            // disabled.
             backColor = SystemColors.Control;
             foreColor = SystemColors.ControlText;
             MainForm.getEditingInfos(ref backColor, ref foreColor, out enabled,
