@@ -106,7 +106,7 @@ namespace BoardPrg4.Biz.Comm
 
         private void commClientServerClosed(object sender, EventArgs e)
         {
-            // the client reports it at each turn of its timer while the server is down
+            // passed on once only (the client reports it, then stops its timer until it initializes again)
             if (locServerClosedReported)
                 return;
             locServerClosedReported = true;
