@@ -12,7 +12,7 @@ namespace FenreMex
         {
             WaitingComplete,        // Message is under reception, must wait for the end of the message.
 
-            WrongMessage,           // Wrong message: the checksum is wrong, almost.
+            WrongMessage,           // Wrong message: the checksum is wrong or an item cannot be read.
 
             AnswerAvailable,        // The message is correctly received and there are some reply to send.
 

@@ -84,7 +84,7 @@ namespace FenreMex
             supportListenAndCall = false;
             theUDPClient = null;
             theEndPoint = null;
-            // Any address with port 0 lets EndReceive fill in the actual sender of each datagram.
+            // Any address with port 0 until a datagram with the marker names its sender.
             theRemoteEndPoint = new IPEndPoint(IPAddress.Any, 0);
             LockingObject = new object();
             // EndReceive later replaces this array with one sized to each datagram.

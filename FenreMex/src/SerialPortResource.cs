@@ -561,7 +561,7 @@ namespace FenreMex
                 break;
 
                 // Finishes the handshake started in Owned. It moves to Connected and starts the
-                // read once ResourceIsConnected holds. It moves to Disconnecting when no hardware
+                // read, unless a read chain still runs, once ResourceIsConnected holds. It moves to Disconnecting when no hardware
                 // link is found, when links have been gone past 1000 ms, or when the connection
                 // did not come up.
                 case ResourceStatus.Connecting:
@@ -665,7 +665,7 @@ namespace FenreMex
                             // if ownered, to the next step
                             if (this.ResourceIsOwned()) {
                                 // A port found closed here is reopened with the first link's
-                                // settings, and the read chain is restarted for it; data
+                                // settings, and the read chain is restarted if it has ended; data
                                 // management resumes on a later call once the port is owned.
                                 if (!this.readChainRunning) {
                                     this.readChainRunning = true;

@@ -853,7 +853,7 @@ namespace BoardPrg4.UI.UserControls
             // Un-check toolStripButtonOr
             toolStripButtonOr.Checked = false;
             enableUpdate();
-            // Always changes onEdit, never the device list, whichever view is shown.
+            // Changes onEdit; the button is enabled only in the PC view.
             locLogics.onEdit.orOperation = false;
             if (onModified != null)
             {
