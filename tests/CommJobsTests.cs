@@ -189,6 +189,11 @@ namespace Tests
                     CommJobs.Note("difference " + row.Cells[0].Value + ": " + row.Cells[1].Value + " -> " + row.Cells[2].Value);
                 CommJobs.Press(dialog, "buttonYes");
             });
+            CommJobs.Answer("PasswordForm", dialog =>
+            {
+                CommJobs.Note("asked " + CommJobs.Find<Label>(dialog, "labelTitle").Text);
+                CommJobs.Press(dialog, "buttonIgnore");
+            });
             CommJobs.Click(form, "toolStripButtonCommWrite");
             CommJobs.NoteParameters(form, "P.0001");
         }
@@ -201,6 +206,8 @@ namespace Tests
             string[] log = CommJobs.Run(ChangeAndWrite, jobs.Connected("/READPARAMETERS"));
 
             Assert.Contains("difference P.0001 - Display contrast: 42 -> 75", log);
+            // the board's logics, curves and logs ask for the installer level
+            Assert.Contains("asked Enter the access code for the Installer level:", log);
             Assert.Equal(75, board.HoldingRegisters[0]);
             Assert.Contains("P.0001 device 75 PC 75", log);
         }

@@ -825,5 +825,37 @@ namespace Tests
             Assert.Null(LoadDemoBoard("DB100", 100, errors, brd.Replace("SWDescr_1=", "SWDescr_0=")));
             Assert.Contains("SWDescr_0", errors.Single());
         }
+
+        [Fact]
+        public void TheExpansionsSectionNamesEachModuleCount()
+        {
+            string brd = File.ReadAllText(Path.Combine(Bin, "BoardPrg3", "Brdu", "DemoBoard.brd"));
+            ErrorUtil errors = new ErrorUtil();
+            Assert.NotNull(LoadDemoBoard("DB100", 100, errors, brd.Replace("[DI]", "[EXPANSIONS]\nNumberOfDitels=P.0001\nNumberOfDipro=P.0002\n[DI]")));
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void ALoadedFileKeepsItsNameForTheNextLoadOrSave()
+        {
+            ErrorUtil errors = new ErrorUtil();
+            DeviceConfiguration device = LoadDemoBoard("DB100", 100, errors);
+            string file = Path.Combine(Work, "loaded.par");
+            File.WriteAllLines(file, new[] { "@SCHEDA=DemoBoard DB100 (1.00)", "P.0001=20" });
+            Assert.Equal(DeviceConfErrorCodes.none, device.loadFromFile(file, null, errors));
+            // no name: the file loaded last
+            Assert.Equal(DeviceConfErrorCodes.none, device.loadFromFile("", null, errors));
+        }
+
+        [Fact]
+        public void AFileOfTheSameDeviceAndLevelIsOfferedOnce()
+        {
+            string files = Path.Combine(Work, "Files"), demo = Path.Combine(Bin, "BoardPrg3", "Files", "01#0100#DEMOECU#0001.mot");
+            Directory.CreateDirectory(files);
+            File.Copy(demo, Path.Combine(files, "01#0100#DEMOECU#0001.mot"));
+            File.Copy(demo, Path.Combine(files, "01#100#DEMOECU#0001.mot"));
+            ExtFiles offered = ExtFiles.fromDeviceInfo(ExtFiles.fromFolder(files), (ExtFileType)1, 0, 1000);
+            Assert.Single(offered.Where(file => file.deviceName == "DEMOECU"));
+        }
     }
 }

@@ -158,6 +158,25 @@ namespace Tests
             Assert.Contains("events on the device 3,2", log);
         }
 
+        private static void Read(MainForm form)
+        {
+            CommJobs.Click(form, "toolStripMenuCommRead");
+        }
+
+        [Fact]
+        public void AConfigurationImageWithAWrongTrailerIsAReadError()
+        {
+            // a header with its size and checksum, then 00 00 00 00 for 00 FF AA 55
+            byte[] image = new byte[132];
+            image[0] = 132;
+            BitConverter.GetBytes(132 ^ 0xFFFF).CopyTo(image, 124);
+            Memory(Configuration, 0).AddRange(image);
+
+            string[] log = CommJobs.Run(Read, jobs.Connected());
+
+            Assert.Contains("dialog MessageBox: The command was not carried out.", log);
+        }
+
         // ---- Write and Read of the PLC program ----
 
         private static void LoadAndWritePlc(MainForm form)

@@ -95,6 +95,7 @@ namespace Tests
             DeviceConfiguration device = Configuration(form);
             device.parameters.Cast<Parameter>().First(p => p.codeName == "P.0001").setEditValue("75", device.charSets);
             Answer("DifferencesForm", dialog => Press(dialog, "buttonYes"));
+            Answer("PasswordForm", dialog => Press(dialog, "buttonIgnore"));
             Click(form, "toolStripButtonCommWrite");
             NoteParameters(form, "P.0001");
             Click(form, "toolStripMenuCommDisconnect");

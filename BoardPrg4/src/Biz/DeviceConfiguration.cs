@@ -4098,6 +4098,7 @@ namespace BoardPrg4.Biz
 						}
 					}
 					this.initDefault(DisplayCategoryType.CONFIG);
+					this.locCurrentFilename = fileName;
 					this.locJobInfos.fromParFile(lines);
 					//
 					//	Read PLC
@@ -5630,17 +5631,17 @@ namespace BoardPrg4.Biz
 			if (areAndOrLogicsSupported())
 			{
 				if (level < ProtectionLevel.Installer)
-					level = ProtectionLevel.None;
+					level = ProtectionLevel.Installer;
 			}
 			if (this.areCurveSupported())
 			{
 				if (level < ProtectionLevel.Installer)
-					level = ProtectionLevel.None;
+					level = ProtectionLevel.Installer;
 			}
 			if (areArchivesSupported())
 			{
 				if (level < ProtectionLevel.Installer)
-					level = ProtectionLevel.None;
+					level = ProtectionLevel.Installer;
 			}
 		}
 		/// <summary>
@@ -5991,6 +5992,7 @@ namespace BoardPrg4.Biz
 				if (curTot < (UInt32)(CONF_HEADER_SIZE + 4) || curTot > (UInt32)Int32.MaxValue)
 				{
 					// error
+					retVal = IDataReadWriteResult.error;
 					break;
 				}
 				UInt32 curSizeIndx = curTot - sizeIndx;
@@ -6000,8 +6002,8 @@ namespace BoardPrg4.Biz
 				{
 					UInt32 curSize;
 					bool exitByte = false;
-					if (curSizeIndx > this.locFlashNumberOfDataBytes)
-						curSize = (UInt32)this.locFlashNumberOfDataBytes;
+					if (curSizeIndx > this.locFlashConfNumberOfDataBytes)
+						curSize = (UInt32)this.locFlashConfNumberOfDataBytes;
 					else
 					{
 						curSize = curSizeIndx;
@@ -6051,13 +6053,25 @@ namespace BoardPrg4.Biz
 				{
 					// Check trailer
 					if (image[(int)curTot - 4] != 0x00)
+					{
+						retVal = IDataReadWriteResult.error;
 						break;
+					}
 					if (image[(int)curTot - 3] != 0xFF)
+					{
+						retVal = IDataReadWriteResult.error;
 						break;
+					}
 					if (image[(int)curTot - 2] != 0xAA)
+					{
+						retVal = IDataReadWriteResult.error;
 						break;
+					}
 					if (image[(int)curTot - 1] != 0x55)
+					{
+						retVal = IDataReadWriteResult.error;
 						break;
+					}
 					//
 					int curVal = (int)BinaryUtil.getUnsignedLong(image, CONF_OFF_CURVE_PNT, this.locFlashBigEndian);
 					int curSz = (int)BinaryUtil.getUnsignedLong(image, CONF_OFF_CURVE_SIZE, this.locFlashBigEndian);
@@ -6184,6 +6198,9 @@ namespace BoardPrg4.Biz
 					}
 				}
 			}
+			// every attempt failed
+			if (proceed)
+				retVal = IDataReadWriteResult.error;
 			if (progressCallback != null)
 				progressCallback(ProgressAction.hide, null, 0, 0, 0);
 			return retVal;

@@ -146,6 +146,7 @@ namespace BoardPrg4.Biz {
                             res.locNumberOfDanouts = parameter;
                             break;
                         case "NumberOfDpro":
+                        case "NumberOfDipro":
                             res.locNumberOfDipros = parameter;
                             break;
                         default:

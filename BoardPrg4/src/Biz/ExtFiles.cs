@@ -132,12 +132,12 @@ namespace BoardPrg4.Biz
 					for (int i = 0; i < ret.Count; i++)
 					{
 						if (extFile.deviceName.Equals(ret[i].deviceName))
+						{
 							if (extFile.fileLevel > ret[i].fileLevel)
-							{
 								ret[i] = extFile;
-								alreadyAdded = true;
-								break;
-							}
+							alreadyAdded = true;
+							break;
+						}
 					}
 					if (!alreadyAdded)
 						ret.Add(extFile);

@@ -312,9 +312,9 @@ namespace BoardPrg4.Biz
                 Logger.LogError(ERR_OBJECT_CLOSED);
                 return;
             }
-            locClosing = true;
-
             Clear();
+
+            locClosing = true;
         }
 
         new public LogItem this[int index]
