@@ -223,6 +223,21 @@ namespace Tests
             client.SendRaw(frame);
             Thread.Sleep(200);
             Assert.Equal(3, client.Request(WriteId, "Tests.exe").Opcode);
+            // a length field shorter than the header
+            client.SendRaw(new byte[] { 1, 0 });
+            Thread.Sleep(200);
+            Assert.Equal(3, client.Request(WriteId, "Tests.exe").Opcode);
+        }
+
+        [Fact]
+        public void AnswersTheMessagesThatFollowOneWaitingForTheBoardInTheSameChunk()
+        {
+            uint[] link = ConnectedLink();
+            byte[] items = new object[] { link[0], link[1], (byte)0, (ushort)0, (ushort)1, (ushort)1000, (byte)Protocols.Modbus, Tcp, (byte)1, (byte)1, (byte)ModbusOpcode.ReadHoldingRegisters, (ushort)100, (ushort)1 }
+                .SelectMany(item => ServerConnection.Item(item).getDataBuffer()).ToArray();
+            client.SendRaw(ClientServerProtocol.CreateClientServerMessage(500, AddMessage, items).Concat(ClientServerProtocol.CreateClientServerMessage(501, AddMessage, items)).ToArray());
+            ushort[] answered = { client.WaitFor(r => r.Opcode == MessageAnswer).Id, client.WaitFor(r => r.Opcode == MessageAnswer).Id };
+            Assert.Equal(new ushort[] { 500, 501 }, answered.OrderBy(id => id));
         }
 
         [Fact]

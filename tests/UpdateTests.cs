@@ -311,8 +311,8 @@ namespace Tests
             }
             try
             {
-                Assert.Equal("FenreMex communication server: The version 1.0.0.1 is available for \"FenreMex\". Do you want to download it now ?", offer);
-                Assert.Equal(File.ReadAllText(Path.Combine(UpdateSite.Stubs, "FenreMex", "1.0", "Setup_1.0.0.1.exe")), File.ReadAllText(Path.Combine(temp, "Setup_1.0.0.1.exe")));
+                Assert.Equal("FenreMex communication server: The version 1.0.0.10 is available for \"FenreMex\". Do you want to download it now ?", offer);
+                Assert.Equal(File.ReadAllText(Path.Combine(UpdateSite.Stubs, "FenreMex", "1.0", "Setup_1.0.0.10.exe")), File.ReadAllText(Path.Combine(temp, "Setup_1.0.0.10.exe")));
             }
             finally
             {

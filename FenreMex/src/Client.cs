@@ -87,8 +87,9 @@ namespace FenreMex
             }
             catch (Exception e)
             {
+                // a peer without a host name is still served
                 Logger.LogError(e.Message);
-                return;
+                theHost = new IPHostEntry();
             }
             pendingMessages = new List<ClientServerMessage>();
 
@@ -169,9 +170,9 @@ namespace FenreMex
                 }
             }
 
-            //and see if we should read more bytes !
+            //and see if we should read more bytes ! (a read of nothing is the client's close)
             Socket theSocket = state.theSocket;
-            if ((!state.disposed) && (theSocket != null) && (theSocket.Connected))
+            if ((bytesRead > 0) && (!state.disposed) && (theSocket != null) && (theSocket.Connected))
             {
                 try
                 {
@@ -300,7 +301,12 @@ namespace FenreMex
 
                             case ClientServerProtocol.ClientServerManagementResult.Pending:
                                 pendingMessages.Add(cm);
-                                theReceivedData = null;
+
+                                //the messages after it are kept
+                                byte[] rest = new byte[theReceivedData.Length - cm.theReceivedSize];
+                                Array.Copy(theReceivedData, cm.theReceivedSize, rest, 0, rest.Length);
+                                theReceivedData = rest.Length > 0 ? rest : null;
+                                theNotFinished = theReceivedData != null;
                                 break;
 
                             case ClientServerProtocol.ClientServerManagementResult.WaitingComplete:

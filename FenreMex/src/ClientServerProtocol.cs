@@ -209,6 +209,13 @@ namespace FenreMex
             ushort readFrameLength = clientServermessage.theReceivedData[1]; readFrameLength <<= 8;
             readFrameLength |= clientServermessage.theReceivedData[0];
 
+            // Length, ID, opcode and checksum at least
+            if (readFrameLength < 7)
+            {
+                clientServermessage.theResponseData = Encoding.ASCII.GetBytes("Message from client " + client.getFullName() + ": wrong length (" + BitConverter.ToString(clientServermessage.theReceivedData) + ")");
+                return ClientServerManagementResult.WrongMessage;
+            }
+
             // Is the reception complete ????
             if (clientServermessage.theReceivedData.Length < readFrameLength)
             {

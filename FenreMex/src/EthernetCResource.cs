@@ -340,7 +340,8 @@ namespace FenreMex
 				}
 				// chained read
 			}
-			if (theSocket!=null && theSocket.Connected)
+			// a read of nothing is the peer's close, or the end of a socket that a reconnection replaced
+			if (BytesRead > 0 && theSocket!=null && theSocket.Connected)
 			{
 				try
 				{
@@ -1275,6 +1276,8 @@ namespace FenreMex
 				status = ResourceStatus.Free;
 				return;
 			case ResourceStatus.RemoteDisconnected:
+				// the next connection opens a socket of its own
+				theSocket?.Close();
 				/* chiude tutte le richieste aperte da iOpenRead che sono in attesa di dati */
 				try
 				{

@@ -652,7 +652,7 @@ namespace FenreMex
                     }
                     if (theCandidateList.Count > 0)
                     {
-                        theCandidateList.Sort();
+                        theCandidateList.Sort((first, second) => SetupVersion(first).CompareTo(SetupVersion(second)));
                         setupFileName = theCandidateList[theCandidateList.Count - 1];
                         // the name as the site lists it: a site on Linux tells the case apart
                         setupFileName = thePage.Substring(downloadedPageContent.IndexOf(setupFileName), setupFileName.Length);
@@ -661,6 +661,14 @@ namespace FenreMex
             }
 
             return setupFileName;
+        }
+
+        /// <summary>the version in the name of a setup file: build 10 comes after build 9</summary>
+        private static Version SetupVersion(string setupFileName)
+        {
+            Version version;
+            Version.TryParse(setupFileName.Replace(SETUPFILE, "").Replace(SETUPFILEEXT, ""), out version);
+            return version ?? new Version();
         }
 
         private static void CheckForUpdates(object theMainThread)

@@ -302,6 +302,14 @@ public class UI : Form {
 										icon = Icon.FromHandle((((Bitmap)(imageList1.Images[1])).GetHicon()));
 										break;
 								}
+								if (icon != null) {
+									// a copy that owns its handle: the handle of GetHicon is destroyed at once
+									Icon fromHandle = icon;
+									icon = new Icon(fromHandle, fromHandle.Size);
+									try {
+										DestroyIcon(fromHandle.Handle);
+									} catch (Exception) { }
+								}
 							} catch (Exception e) {
 								Logger.LogError(e.Message);
 							}
@@ -376,6 +384,14 @@ public class UI : Form {
 									case ResourceType.Ethernet:
 										resourceIcon = Icon.FromHandle((((Bitmap)(imageList1.Images[1])).GetHicon()));
 										break;
+								}
+								if (resourceIcon != null) {
+									// a copy that owns its handle: the handle of GetHicon is destroyed at once
+									Icon fromHandle = resourceIcon;
+									resourceIcon = new Icon(fromHandle, fromHandle.Size);
+									try {
+										DestroyIcon(fromHandle.Handle);
+									} catch (Exception) { }
 								}
 							} catch (Exception e) {
 								Logger.LogError(e.Message);

@@ -449,7 +449,8 @@ namespace FenreMex
                     }
                 }
             }
-            if (((This.ServerSocket != null) 
+            // a read of nothing is the server's close
+            if (((BytesReceived > 0) && (This.ServerSocket != null) 
                         && This.ServerSocket.Connected))
             {
                 try
@@ -719,12 +720,20 @@ namespace FenreMex
                     }
                     if (Matches.Count > 0)
                     {
-                        Matches.Sort();
+                        Matches.Sort((First, Second) => SetupVersion(First).CompareTo(SetupVersion(Second)));
                         FileName = Matches[Matches.Count - 1];
                     }
                 }
             }
             return FileName;
+        }
+
+        /// <summary>the version in the name of a setup file: build 10 comes after build 9</summary>
+        private static Version SetupVersion(string SetupFileName)
+        {
+            Version TheVersion;
+            Version.TryParse(SetupFileName.Replace(SETUPFILE, "").Replace(SETUPFILEEXT, ""), out TheVersion);
+            return TheVersion ?? new Version();
         }
 
         private void DownloadCommServer(ConnectingForm ConnectForm)

@@ -230,7 +230,8 @@ namespace BoardPrg4.Biz.Comm
                     }
                 }
             }
-            if (commClient.locServerSocket != null && commClient.locServerSocket.Connected)
+            // a read of nothing is the server's close
+            if (bytesReceived > 0 && commClient.locServerSocket != null && commClient.locServerSocket.Connected)
             {
                 try
                 {
@@ -499,12 +500,20 @@ namespace BoardPrg4.Biz.Comm
                     }
                     if (matches.Count > 0)
                     {
-                        matches.Sort();
+                        matches.Sort((first, second) => SetupVersion(first).CompareTo(SetupVersion(second)));
                         result = matches[matches.Count - 1];
                     }
                 }
             }
             return result;
+        }
+
+        /// <summary>the version in the name of a setup file: build 10 comes after build 9</summary>
+        private static Version SetupVersion(string setupFileName)
+        {
+            Version version;
+            Version.TryParse(setupFileName.Replace(SETUPFILE, "").Replace(SETUPFILEEXT, ""), out version);
+            return version ?? new Version();
         }
 
         private void DownloadCommServer(ConnectingForm ConnectForm)
