@@ -20,7 +20,7 @@ namespace BoardPrg4.UI
 		{
 		public const string NULL_IMAGE_KEY						= "";
 		public const string NO_IMAGE_KEY					    = "No";
-		public const string OK_IMAGE_KEY						= "No";
+		public const string OK_IMAGE_KEY						= "Ok";
 		public const string DIFF_IMAGE_KEY						= "Different";
 
 		public const string COMMON_LANGUAGES_FOLDER				= "CommonLanguageFiles";

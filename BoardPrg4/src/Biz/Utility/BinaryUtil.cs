@@ -504,7 +504,27 @@ namespace BoardPrg4.Biz.Utility
             MemoryStream stm = new MemoryStream(fromHexString(asciiHex).ToArray(), false);
             BinaryFormatter fmt = new BinaryFormatter();
             fmt.SurrogateSelector = new SkipUnserializable();
+            fmt.Binder = new PrintingTypesOnly();
             return fmt.Deserialize(stm);
+        }
+
+        /// <summary>
+        /// lets through only the types that page and printer settings are made of: the printing types, the values they hold
+        /// and the name-value collection of the printer's options; any other type stops the reading
+        /// </summary>
+        private class PrintingTypesOnly : SerializationBinder
+        {
+            private static readonly Type[] allowed = { typeof(System.Drawing.RectangleF), typeof(System.Collections.Specialized.NameValueCollection),
+                typeof(System.Collections.CaseInsensitiveComparer), typeof(System.Collections.CaseInsensitiveHashCodeProvider), typeof(CompareInfo) };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type != null && (type.Namespace == "System.Drawing.Printing" || allowed.Contains(type)
+                    || type.Assembly == typeof(object).Assembly && (type.IsPrimitive || type.IsEnum || type == typeof(string))))
+                    return type;
+                throw new SerializationException("'" + typeName + "' is not a type of the page or printer settings");
+            }
         }
 
         /// <summary>
