@@ -50,9 +50,15 @@ namespace Tests
 
         private ushort Modbus(uint[] link, bool background, ushort rateMs, byte framing, byte slave, ModbusOpcode opcode, params ushort[] parameters)
         {
+            return client.Send(AddMessage, ModbusItems(link, background, rateMs, framing, slave, opcode, parameters));
+        }
+
+        // the items of ADD_MESSAGE for a Modbus request
+        private static object[] ModbusItems(uint[] link, bool background, ushort rateMs, byte framing, byte slave, ModbusOpcode opcode, params ushort[] parameters)
+        {
             List<object> items = new List<object> { link[0], link[1], (byte)(background ? 1 : 0), rateMs, (ushort)1, (ushort)1000, (byte)Protocols.Modbus, framing, (byte)1, slave, (byte)opcode };
             items.AddRange(parameters.Cast<object>());
-            return client.Send(AddMessage, items.ToArray());
+            return items.ToArray();
         }
 
         private Reply Answer(ushort id)
@@ -233,8 +239,7 @@ namespace Tests
         public void AnswersTheMessagesThatFollowOneWaitingForTheBoardInTheSameChunk()
         {
             uint[] link = ConnectedLink();
-            byte[] items = new object[] { link[0], link[1], (byte)0, (ushort)0, (ushort)1, (ushort)1000, (byte)Protocols.Modbus, Tcp, (byte)1, (byte)1, (byte)ModbusOpcode.ReadHoldingRegisters, (ushort)100, (ushort)1 }
-                .SelectMany(item => ServerConnection.Item(item).getDataBuffer()).ToArray();
+            byte[] items = ModbusItems(link, false, 0, Tcp, 1, ModbusOpcode.ReadHoldingRegisters, 100, 1).SelectMany(item => ServerConnection.Item(item).getDataBuffer()).ToArray();
             client.SendRaw(ClientServerProtocol.CreateClientServerMessage(500, AddMessage, items).Concat(ClientServerProtocol.CreateClientServerMessage(501, AddMessage, items)).ToArray());
             ushort[] answered = { client.WaitFor(r => r.Opcode == MessageAnswer).Id, client.WaitFor(r => r.Opcode == MessageAnswer).Id };
             Assert.Equal(new ushort[] { 500, 501 }, answered.OrderBy(id => id));
